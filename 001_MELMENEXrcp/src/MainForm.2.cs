@@ -9,14 +9,10 @@ using System.Threading;
 using System.Messaging;
 using System.Resources;
 using MELMENEX.pp.BLogic;
-using MELMENEX.pp.PrjPersistence;
 using MELMENEX.rcp.PlugInCommunication;
-using MELMENEX.rcp.PlugInCommunication.DCI;
 using MELMENEX.rcp.RCPEnums;
 using MELMENEX.rcp.RCPData;
-using MELMENEX.RF;
 using MELMENEX.rcp.Controls;
-using MELMENEX.PDB;
 
 
 namespace MELMENEX.rcp

@@ -612,7 +612,7 @@ namespace MELMENEX.rcp
 
         private string ReadPrinterSettingFromRegistry()
         {
-            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Northwind Controls\Raum Control Panel", true);
+            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Raum Control Panel", true);
             string val = null;
             if (key != null) 
             {
@@ -627,7 +627,7 @@ namespace MELMENEX.rcp
         private void WritePrinterSettingToRegistry(Margins margins)
         {
             RegistryKey key = Registry.CurrentUser.OpenSubKey(
-                @"Software\Northwind Controls\Raum Control Panel", true);
+                @"Software\BelveRix Elektro\Raum Control Panel", true);
             if (key != null) 
             {
                 key.SetValue("PrinterSettings", 

@@ -17,8 +17,6 @@ using MELMENEX.rcp.PlugInCommunication.ETS;
 using MELMENEX.rcp.PlugInCommunication.PP;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.rcp.RCPEnums;
-using MELMENEX.rcp.PersistenceManager;
-using MELMENEX.rcp.ResourceFactory;
 using Action = MELMENEX.pp.BLogic.Action;
 using SortOrder = MELMENEX.pp.PDBEnums.SortOrder;
 
@@ -607,7 +605,7 @@ namespace MELMENEX.rcp.Controls
 
             // The stored splitter position must exist under the current user's key as an integer
             // value. Otherwise the key or the cast fails here.
-            RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Northwind Devices\Raum Control Panel");
+            RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Raum Control Panel");
             splitter2.SplitPosition = (int) regKey.GetValue("SplitterPosAddress");
 
             // Subscribed only after the stored position is applied, so restoring it does not go
@@ -1191,7 +1189,7 @@ namespace MELMENEX.rcp.Controls
                     }
                     catch (Exception ex)
                     {
-                        Utilities.Utilities.WriteLine("Error RCPControls/Addresses/IncludeExternalAddress(): " + ex.Message);
+                        MELMENEX.pp.Utilities.Utilities.WriteLine("Error RCPControls/Addresses/IncludeExternalAddress(): " + ex.Message);
                         MessageBox.Show(ex.Message, ResourceFactory.RManager.GetString("general_#Hinweis"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
 					break;
@@ -1220,7 +1218,7 @@ namespace MELMENEX.rcp.Controls
 			if(!insert) MainGroups.Add(mainGroup);
 
 			InsertMainGroup(selectedNode, mainGroup, include);
-            Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewMainGroup(): new maingroup({0}) was created", mainGroup.address.ToString()));
+            MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewMainGroup(): new maingroup({0}) was created", mainGroup.address.ToString()));
 
             if(!selectedNode.IsExpanded) selectedNode.Expand();
 
@@ -1255,7 +1253,7 @@ namespace MELMENEX.rcp.Controls
 			middleGroup.guid = Guid.NewGuid();
 
 			InsertMiddleGroup(selectedNode, middleGroup, include);
-            Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewMiddleGroup(): new middlegroup({0}.{1}) was created", mainGroup.address.ToString(), middleGroup.address.ToString()));
+            MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewMiddleGroup(): new middlegroup({0}.{1}) was created", mainGroup.address.ToString(), middleGroup.address.ToString()));
 
             if(!selectedNode.IsExpanded) selectedNode.Expand();
 
@@ -1341,7 +1339,7 @@ namespace MELMENEX.rcp.Controls
 			subGroup.guid = Guid.NewGuid();
 
 			InsertSubGroup(selectedNode, middleGroupAddress, subGroup, include);
-            Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewSubGroup(): new subgroup({0}.{1}.{2}) was created", mainGroup.address.ToString(), middleGroup.address.ToString(), subGroup.address.ToString()));
+            MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewSubGroup(): new subgroup({0}.{1}.{2}) was created", mainGroup.address.ToString(), middleGroup.address.ToString(), subGroup.address.ToString()));
             if(!selectedNode.IsExpanded) selectedNode.Expand();
             NewSubGroups.Add(subGroup.guid, subGroup);
 		}
@@ -1371,7 +1369,7 @@ namespace MELMENEX.rcp.Controls
 			
 			InsertSubGroup(selectedNode, middleGroup.address, subGroup, include);
             NewSubGroups.Add(subGroup.guid, subGroup);
-            Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewSubGroup(): new subgroup({0}.{1}) was created", middleGroup.address.ToString(), subGroup.address.ToString()));
+            MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewSubGroup(): new subgroup({0}.{1}) was created", middleGroup.address.ToString(), subGroup.address.ToString()));
 		}
 
 		/// <summary>
@@ -2191,7 +2189,7 @@ namespace MELMENEX.rcp.Controls
 			{
 				if(IsInternal(action) && ia.Address == action.GroupAddress) 
                 {
-                    Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/RemoveInternalAddress(): interal address ({0}) was deleted", action.GroupAddress.ToString()));
+                    MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/RemoveInternalAddress(): interal address ({0}) was deleted", action.GroupAddress.ToString()));
                     actions.Delete(action);
                     break;
                 }
@@ -2350,7 +2348,7 @@ namespace MELMENEX.rcp.Controls
 					break;
 			}
 			Trace.WriteLine("Der erste Parent wurde nicht gefunden.");
-			Utilities.Utilities.WriteLine("Error RCPControls/Addresses: The first parent was not found.");
+			MELMENEX.pp.Utilities.Utilities.WriteLine("Error RCPControls/Addresses: The first parent was not found.");
             return null;
 		}
 
@@ -2380,7 +2378,7 @@ namespace MELMENEX.rcp.Controls
 					return InsertRoom(parentNode, action.Room);
 			}
 			Trace.WriteLine("Der zweite Parent kann nur für die RFA- und FRA-Sicht angefordert werden.");
-			Utilities.Utilities.WriteLine("Error RCPControls/Addresses: The second parent was not found.");
+			MELMENEX.pp.Utilities.Utilities.WriteLine("Error RCPControls/Addresses: The second parent was not found.");
 			return null;
 		}
 
@@ -2405,7 +2403,7 @@ namespace MELMENEX.rcp.Controls
 					InsertAction(secondParent, action, include);
 					break;
 				default:
-                    Utilities.Utilities.WriteLine("Error RCPControls/Addresses: addresses_#Unbekannte Ansicht.");
+                    MELMENEX.pp.Utilities.Utilities.WriteLine("Error RCPControls/Addresses: addresses_#Unbekannte Ansicht.");
 					throw new Exception(ResourceFactory.RManager.GetString("addresses_#Unbekannte Ansicht."));
 			}
 
@@ -2441,7 +2439,7 @@ namespace MELMENEX.rcp.Controls
 			// 300 / 400 = 0.75.
 			SplitterPosFactor = (float)externalAddresses.Size.Height/(float)Size.Height;
 			// The key is opened writable here. Init opens it read-only.
-			RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Northwind Devices\Raum Control Panel", true);
+			RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Raum Control Panel", true);
             regKey.SetValue("SplitterPosAddress", splitter2.SplitPosition);
         }
 
@@ -3254,7 +3252,7 @@ namespace MELMENEX.rcp.Controls
 			switch(ViewType)
 			{
 				case RoomView.RA:
-					if(obj is Room)
+					if(obj is MELMENEX.pp.BLogic.Room)
 					{
 						((Actions) ((IRoom) obj).Actions).SortByGroupAddress(SortOrder.Ascending);
 						actionNode.Nodes.Clear();
@@ -3317,7 +3315,7 @@ namespace MELMENEX.rcp.Controls
                             InsertActions(functionNode, room.ActionsOfFunction((IFunction)obj));
 						}
 					}
-					else if(obj is Room)
+					else if(obj is MELMENEX.pp.BLogic.Room)
 					{
 						((ActionsList) ((IFunction) actionNode.Parent.Tag).ActionsInRoom((IRoom) obj)).SortByGroupAddress(SortOrder.Ascending);
                         actionNode.Nodes.Clear();
@@ -3349,7 +3347,7 @@ namespace MELMENEX.rcp.Controls
 						actionNode.Nodes.Clear();
 						InsertActions(actionNode, ((IFunction) obj).ActionsInRoom((IRoom) actionNode.Parent.Tag));
 					}
-					else if(obj is Room)
+					else if(obj is MELMENEX.pp.BLogic.Room)
 					{
 						actionNode.Nodes.Clear();
 						foreach(IFunction function in ((IRoom) obj).Functions)
@@ -3966,7 +3964,7 @@ namespace MELMENEX.rcp.Controls
             {
                 if(act.GroupAddress == action.GroupAddress && IsInternal(act)==IsInternal(action))
                 {
-                    Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/DeleteActionFromRaum(): action({0}) was deleted from room {1}", act.GroupAddress.ToString(), Room.Name));
+                    MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/DeleteActionFromRaum(): action({0}) was deleted from room {1}", act.GroupAddress.ToString(), Room.Name));
                     ((Actions) Room.Actions).DeleteFromCollectionOnly(act);
                     break;
                 }
@@ -3992,7 +3990,7 @@ namespace MELMENEX.rcp.Controls
 			newAction.ObjectType = action.ObjectType;
 			newAction.SignalTon = action.SignalTon;
 			((Action) newAction).ExternalGroupAddressID = action.ItemID;
-            Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewActionToRaum(): new action({0}) was added to room {1}", newAction.GroupAddress.ToString(), Room.Name));
+            MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewActionToRaum(): new action({0}) was added to room {1}", newAction.GroupAddress.ToString(), Room.Name));
 		}
 
 		public void AddNewInternalActionToRaum(int internalAddress, string name)
@@ -4010,7 +4008,7 @@ namespace MELMENEX.rcp.Controls
 			newAction.LockTimeEvent = false;
 			newAction.DisplayOrder = 0;
             ((Action)newAction).InternalAddress = true;
-            Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewInternalActionToRaum(): internal action({0}) was added to room {1}", newAction.GroupAddress.ToString(), Room.Name));
+            MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewInternalActionToRaum(): internal action({0}) was added to room {1}", newAction.GroupAddress.ToString(), Room.Name));
         }
 
 		/// <summary>
@@ -4068,7 +4066,7 @@ namespace MELMENEX.rcp.Controls
 			// Display order follows the group address number.
 			newAction.DisplayOrder = groupAddress.Number;
             ((Action)newAction).ExternalGroupAddressID = groupAddress.ExternalGroupAddressID;
-            Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewAddressToRaum(): new action({0}) was added to room {1}", newAction.GroupAddress.ToString(), Room.Name));
+            MELMENEX.pp.Utilities.Utilities.WriteLine(String.Format("Info RCPControls/Addresses/AddNewAddressToRaum(): new action({0}) was added to room {1}", newAction.GroupAddress.ToString(), Room.Name));
 
         }
 

@@ -13,7 +13,6 @@ using SourceGrid2.Cells.Models;
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.PDBEnums;
 using MELMENEX.pp.Utilities;
-using MELMENEX.pp.BTypes;
 
 namespace MELMENEX.rcp.Controls
 {

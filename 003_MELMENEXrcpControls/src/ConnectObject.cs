@@ -8,7 +8,6 @@ using MELMENEX.rcp.PlugInCommunication.ETS;
 using MELMENEX.pp.BLogic;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.rcp.RCPEnums;
-using MELMENEX.rcp.Resources;
 
 namespace MELMENEX.rcp.Controls
 {

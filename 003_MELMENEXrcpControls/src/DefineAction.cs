@@ -5,9 +5,6 @@ using System.Windows.Forms;
 
 using MELMENEX.pp.PDBEnums;
 using MELMENEX.pp.BLogic;
-using MELMENEX.pp.Languages;
-using MELMENEX.pp.PropertyPanel;
-using MELMENEX.pp.BTypes;
 
 namespace MELMENEX.rcp.Controls
 {

@@ -177,7 +177,7 @@ namespace MELMENEX.rcp.Controls
 			// Opened writable because SetValue needs write access. The key is never created here,
 			// so positions are saved only if the key already exists.
 			RegistryKey key 
-				= Registry.CurrentUser.OpenSubKey(@"Software\Example Vendor\Raum Control Panel", true);
+				= Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Raum Control Panel", true);
 			if(key != null)
 			{
 				key.SetValue("SplitterPosFunction", splitter1.SplitPosition);
@@ -310,7 +310,7 @@ namespace MELMENEX.rcp.Controls
 			}
 
 			RegistryKey key 
-				= Registry.CurrentUser.OpenSubKey(@"Software\Example Vendor\Raum Control Panel");
+				= Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Raum Control Panel");
 
 			if(key != null) 
 			{			

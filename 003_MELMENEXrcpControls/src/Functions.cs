@@ -10,11 +10,8 @@ namespace MELMENEX.rcp.Controls
 	using MELMENEX.pp.BLogic;
 	using MELMENEX.rcp.RCPData;
 	using MELMENEX.rcp.PlugInCommunication;
-	using MELMENEX.rcp.UIElements;
 	using PP = MELMENEX.rcp.PlugInCommunication.PP;
 	using MELMENEX.rcp.RCPEnums;
-	using MELMENEX.rcp.ProductData;
-	using ControlArt;
 	
 	/// <summary>
 	/// Summary description for Functions.
@@ -204,7 +201,7 @@ namespace MELMENEX.rcp.Controls
 			if(!doNotResetInitialized)
 				gridFunctionView.Initialized = true;
 			RegistryKey key 
-				= Registry.CurrentUser.OpenSubKey(@"Software\Example Vendor\Raum Control Panel", true);
+				= Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Raum Control Panel", true);
 			if(key != null)
 			{
 				// Saved as e.X, the splitter's x position from the event.
@@ -227,7 +224,7 @@ namespace MELMENEX.rcp.Controls
 			headerColumns.Splitter.SplitterMoved += new System.Windows.Forms.SplitterEventHandler(this.Splitter_SplitterMoved);
 
 			RegistryKey key 
-				= Registry.CurrentUser.OpenSubKey(@"Software\Example Vendor\Raum Control Panel");
+				= Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Raum Control Panel");
 
 			if(key != null)
 			{

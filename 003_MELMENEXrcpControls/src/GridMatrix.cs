@@ -21,12 +21,7 @@ using VisualModels = SourceGrid2.VisualModels;
 
 using CustomEvents = SourceGrid2.BehaviorModels.CustomEvents;
 
-using MELMENEX.pp.PrjPersistence;
-using MELMENEX.pp.RCPEnums;
-using MELMENEX.pp.RCPTypes;
 using MELMENEX.pp.ProductData;
-using MELMENEX.pp.RCPData;
-using MELMENEX.pp.PlugInCommunication;
 using MELMENEX.pp.PDBEnums;
 using MELMENEX.pp.Utilities;
 using MELMENEX.pp.BLogic;

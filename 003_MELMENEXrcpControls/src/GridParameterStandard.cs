@@ -20,7 +20,6 @@ using MELMENEX.pp.BLogic;
 using MELMENEX.pp.PDBEnums;
 using MELMENEX.rcp.RCPData;
 
-using MELMENEX.pp.RCPEnums;
 using MELMENEX.pp.Utilities;
 using MELMENEX.pp.Persistence;
 using System.Reflection;

@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Resources;
 
-using MELMENEX.Data;
-using MELMENEX.rcp.TypeDefs;
 
 
 namespace MELMENEX.rcp.Controls

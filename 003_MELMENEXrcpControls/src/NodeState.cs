@@ -12,6 +12,10 @@ namespace MELMENEX.rcp.Controls
 		/// <summary>
 		/// Die Sammlung ist expandiert (die enthaltenen Objekte werden angezeigt).
 		/// </summary>
-		Expanded
+		Expanded,
+		/// <summary>
+		/// Der Knoten hat keine Objekte zum Anzeigen.
+		/// </summary>
+		Neutral
 	}
 }

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using System.Reflection;
 
 using MELMENEX.pp.BLogic;
-using MELMENEX.pp.PDB;
-using MELMENEX.pp.Enums;
 
 namespace MELMENEX.rcp.Controls
 {

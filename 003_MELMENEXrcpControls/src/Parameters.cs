@@ -5,11 +5,9 @@ using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
 using MELMENEX.pp.PDBEnums;
-using MELMENEX.pp.SGrid;
 using System.Text;
 using SourceGrid2;
 using Microsoft.Win32;
-using MELMENEX.pp;
 
 namespace MELMENEX.rcp.Controls
 {
@@ -298,7 +296,7 @@ namespace MELMENEX.rcp.Controls
 			// link the header columns with the grid
 			headerColumns.ColumnOneText = ResourceFactory.RManager.GetString("parameters_Title_#Parameteransicht");
 			headerColumns.ColumnTwoText = "";
-			RegistryKey myKey = Registry.CurrentUser.OpenSubKey ("Software\\Example Vendor\\Raum Control Panel");
+			RegistryKey myKey = Registry.CurrentUser.OpenSubKey ("Software\\BelveRix Elektro\\Raum Control Panel");
 			Splitter splitter = headerColumns.Splitter;
 			// A MinExtra of 0 lets the header splitter move right up to the far edge.
 			splitter.MinExtra = 0;
@@ -323,7 +321,7 @@ namespace MELMENEX.rcp.Controls
 			// layout neither set Initialized nor write the registry.
 			headerColumns.Splitter.SplitterMoved += new System.Windows.Forms.SplitterEventHandler(this.Splitter_SplitterMoved);
 
-			RegistryKey myKey = Registry.CurrentUser.OpenSubKey ("Software\\Example Vendor\\Raum Control Panel");
+			RegistryKey myKey = Registry.CurrentUser.OpenSubKey ("Software\\BelveRix Elektro\\Raum Control Panel");
 			if (myKey != null)
 			{
 				// set the initialized flag to eliminate the reset of the resizing column header to default width
@@ -349,7 +347,7 @@ namespace MELMENEX.rcp.Controls
 			}
 			gridParameterStandard.ResizeColumn(headerColumns.Splitter);
 			// The key is opened writable but not created, so if it is absent no position is saved.
-			RegistryKey myKey = Registry.CurrentUser.OpenSubKey ("Software\\Example Vendor\\Raum Control Panel", true);
+			RegistryKey myKey = Registry.CurrentUser.OpenSubKey ("Software\\BelveRix Elektro\\Raum Control Panel", true);
 			if (myKey != null)
 			{
 				myKey.SetValue("SplitterPosParameterColumnHeader", e.X);

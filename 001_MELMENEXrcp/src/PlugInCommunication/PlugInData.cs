@@ -14,7 +14,6 @@ using System.Diagnostics;
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
 using MELMENEX.pp.PDBEnums;
-using MELMENEX.rcp.RCPData.Storage;
 using MELMENEX.rcp.PlugInCommunication.ETS;
 using MELMENEX.rcp.PlugInCommunication.PP;
 using MELMENEX.rcp.RCPEnums;

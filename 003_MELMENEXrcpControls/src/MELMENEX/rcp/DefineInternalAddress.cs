@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.pp.Utilities;
-using MELMENEX.pp.ResourceFactory;
 using MELMENEX.rcp.Controls;
 
 namespace MELMENEX.rcp
