@@ -144,12 +144,12 @@ namespace MELMENEX.rcp
                                 // For shutter relays and slave objects, the link is removed from
                                 // every device object whose type matches the action's ObjectSize,
                                 // and only when the action has no associations left.
-                                if (association.CommunicationObject.Type == ObjectType.ShutterRelays ||
-                                    association.CommunicationObject.Type == ObjectType.SlaveUpDown ||
-                                    association.CommunicationObject.Type == ObjectType.SlaveVariable ||
-                                    association.CommunicationObject.Type == ObjectType.SlaveStep ||
-                                    association.CommunicationObject.Type == ObjectType.SlaveAbsolut ||
-                                    association.CommunicationObject.Type == ObjectType.SlaveValue)
+                                if (association.CommunicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.ShutterRelays ||
+                                    association.CommunicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.SlaveUpDown ||
+                                    association.CommunicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.SlaveVariable ||
+                                    association.CommunicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.SlaveStep ||
+                                    association.CommunicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.SlaveAbsolut ||
+                                    association.CommunicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.SlaveValue)
                                 {
                                     foreach (DeviceCommObject deviceAssociationObject in PlugInData.DeviceObjects)
                                     {

@@ -3530,7 +3530,7 @@ namespace MELMENEX.rcp.Controls
                     {
                         if (ass.Action.ItemID == (action.ItemID))
                         {
-                            ((Association) ass).IsSelected = searchmode;
+                            ((MELMENEX.pp.BLogic.Association) ass).IsSelected = searchmode;
                             ((CommunicationObject) co).IsSelected = searchmode;
                             foundChannel = true;
                         }
@@ -3589,7 +3589,7 @@ namespace MELMENEX.rcp.Controls
                         // internal addresses use the same numbers.
                         if (ass.Action.GroupAddress == (sub.groupAddress) && !(((Action)ass.Action).InternalAddress))
                         {
-                            ((Association) ass).IsSelected = searchmode;
+                            ((MELMENEX.pp.BLogic.Association) ass).IsSelected = searchmode;
                             ((CommunicationObject) co).IsSelected = searchmode;
                             foundChannel = true;
                         }
@@ -4001,7 +4001,7 @@ namespace MELMENEX.rcp.Controls
             ((Action) newAction).PlugIn = true;
             newAction.GroupAddress = internalAddress;
 			newAction.Name = name;
-			((Action) newAction).SetTypeFromRCP(ObjectType.Switch);
+			((Action) newAction).SetTypeFromRCP(MELMENEX.pp.PDBEnums.ObjectType.Switch);
             newAction.Central = false;
             newAction.Message = 0;
 			newAction.SignalTon = false;
@@ -4058,7 +4058,7 @@ namespace MELMENEX.rcp.Controls
             ((Action) newAction).PlugIn = true;
             newAction.GroupAddress = groupAddress.Number;
 			newAction.Name = name;
-			((Action) newAction).SetTypeFromRCP(ObjectType.Switch);
+			((Action) newAction).SetTypeFromRCP(MELMENEX.pp.PDBEnums.ObjectType.Switch);
 			newAction.Central = false;
 			newAction.Message = 0;
 			newAction.SignalTon = false;

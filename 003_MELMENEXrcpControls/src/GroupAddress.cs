@@ -22,7 +22,7 @@ namespace MELMENEX.rcp.Controls
         private static MediumType _mediumType;
 
         private string name;
-        private ObjectType externalActionType = PDBEnums.ObjectType.Unknown;
+        private PDBEnums.ObjectType externalActionType = PDBEnums.ObjectType.Unknown;
         private string functionName;
         public SubGroup subGroup;
         private int number;
@@ -280,7 +280,7 @@ namespace MELMENEX.rcp.Controls
         /// <summary>
         /// Ermittle den ObjektTyp für die externe Aktion abhängig von der Gruppenadresse. (Kodierung von ETS 3.0c)
         /// </summary>
-        private ObjectType GetExternalActionType(ObjectSize size)
+        private PDBEnums.ObjectType GetExternalActionType(ObjectSize size)
         {
             switch (size)
             {
@@ -307,7 +307,7 @@ namespace MELMENEX.rcp.Controls
             }
             throw new InvalidOperationException("Nicht unterstützte Objektgröße.");
         }
-        public ObjectType ExternalActionType
+        public PDBEnums.ObjectType ExternalActionType
         {
             get
             {

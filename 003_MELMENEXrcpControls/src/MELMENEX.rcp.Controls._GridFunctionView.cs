@@ -1082,7 +1082,7 @@ namespace MELMENEX.rcp.Controls
 				bool obInSuchmodusReset= false;
                 if (this.AddressCtrl.IsSearchMode)
                 {
-					if (((Association)association).IsSelected)
+					if (((MELMENEX.pp.BLogic.Association)association).IsSelected)
 					{
 						// ChangeSearchMode is called twice around the delete. The first call
 						// leaves search mode, the second one turns it back on.
@@ -1246,12 +1246,12 @@ namespace MELMENEX.rcp.Controls
 						// object size. All other types need exactly the same size. Example: an
 						// object of size 8 keeps an action of size 7 if its type is numeric, but
 						// loses it if its type is not numeric.
-						if ((communicationObject.Type == ObjectType.IntValue)
-							|| (communicationObject.Type == ObjectType.SignedByteValue)
-							|| (communicationObject.Type == ObjectType.UnsignedIntValue)
-							|| (communicationObject.Type == ObjectType.SignedIntValue)
-							|| (communicationObject.Type == ObjectType.RealValue)
-							|| (communicationObject.Type == ObjectType.PercentValue))
+						if ((communicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.IntValue)
+							|| (communicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.SignedByteValue)
+							|| (communicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.UnsignedIntValue)
+							|| (communicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.SignedIntValue)
+							|| (communicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.RealValue)
+							|| (communicationObject.Type == MELMENEX.pp.PDBEnums.ObjectType.PercentValue))
 						{
 							if ((uint)((Action)association.Action).ObjectSize > (uint)communicationObject.Size)
 							{
@@ -1439,10 +1439,10 @@ namespace MELMENEX.rcp.Controls
 					cell = (SourceGrid2.Cells.Real.Cell)base[row, item.Level + 1];
 					this.SetColor(cell, ((CommunicationObject)o).IsSelected);
 				}
-				else if (o is Association)
+				else if (o is MELMENEX.pp.BLogic.Association)
 				{
 					cell = (SourceGrid2.Cells.Real.Cell)base[row, item.Level];
-					this.SetColor(cell, ((Association)o).IsSelected);
+					this.SetColor(cell, ((MELMENEX.pp.BLogic.Association)o).IsSelected);
 				}
 			}
 		}
@@ -2197,7 +2197,7 @@ namespace MELMENEX.rcp.Controls
 				{
 					if (action.ObjectType == -1)
 					{
-						((Action)action).SetTypeFromRCP(ObjectType.IntValue);
+						((Action)action).SetTypeFromRCP(MELMENEX.pp.PDBEnums.ObjectType.IntValue);
 					}
 					return action;
 				}
@@ -2324,7 +2324,7 @@ namespace MELMENEX.rcp.Controls
 			int index;
 			IAssociations associations = communicationObject.Associations;
 			associations.AddNew(out association, out index);
-			((Association)association).PlugIn = true;
+			((MELMENEX.pp.BLogic.Association)association).PlugIn = true;
 			IRoom room = communicationObject.Channel.Device.Room;
 
 			// The display order is computed from the grid before the action is resolved, because
@@ -2339,7 +2339,7 @@ namespace MELMENEX.rcp.Controls
 			NewAssociations.Add(association.ItemID, association);
 			// SubGroup-Größe bestimmen
 			groupAddress.subGroup.type = (short)((Action)association.Action).ObjectSize;
-			groupAddress.ExternalActionType = (ObjectType)association.Action.ObjectType;
+			groupAddress.ExternalActionType = (MELMENEX.pp.PDBEnums.ObjectType)association.Action.ObjectType;
 			MELMENEX.pp.Utilities.Utilities.WriteLine(string.Format("Info RCPControls/GridFunctionView/CreateAssociation NewAssociation: Action(address={0}); Size={1}; Type={2}",
 				action.GroupAddress.ToString(), groupAddress.subGroup.type.ToString(), groupAddress.ExternalActionType.ToString()));
 			return association;
@@ -2359,7 +2359,7 @@ namespace MELMENEX.rcp.Controls
 			int index;
 			IAssociations associations = communicationObject.Associations;
 			associations.AddNew(out association, out index);
-			((Association)association).PlugIn = true;
+			((MELMENEX.pp.BLogic.Association)association).PlugIn = true;
 			IRoom room = communicationObject.Channel.Device.Room;
 			IAction action = GetAction(room, externalAction);
 			association.DisplayOrder = GetNextDisplayOrderForAssociation(row);
@@ -2392,7 +2392,7 @@ namespace MELMENEX.rcp.Controls
 			// is no reordering and no grid lookup.
 			int index;
 			communicationObject.Associations.AddNew(out association, out index);
-			((Association)association).PlugIn = true;
+			((MELMENEX.pp.BLogic.Association)association).PlugIn = true;
 			IRoom room = communicationObject.Channel.Device.Room;
 			association.DisplayOrder = displayOrder;
 			association.Action = action;
@@ -2420,7 +2420,7 @@ namespace MELMENEX.rcp.Controls
 			int index;
 			IAssociations associations = communicationObject.Associations;
 			associations.AddNew(out association, out index);
-			((Association)association).PlugIn = true;
+			((MELMENEX.pp.BLogic.Association)association).PlugIn = true;
 			IRoom room = communicationObject.Channel.Device.Room;
 			IAction action = GetAction(room, internalAddress, communicationObject);
 			association.DisplayOrder = GetNextDisplayOrderForAssociation(row);
@@ -2639,7 +2639,7 @@ namespace MELMENEX.rcp.Controls
 			bool obInSuchmodusRest= false;
 			if (this.AddressCtrl.IsSearchMode)
 			{
-				if (((Association)a).IsSelected)
+				if (((MELMENEX.pp.BLogic.Association)a).IsSelected)
 				{
 					this.AddressCtrl.ChangeSearchMode();
 					AddressCtrl.ChangeActionsModus(a.Action);
@@ -2735,40 +2735,40 @@ namespace MELMENEX.rcp.Controls
 			SubGroup subGroup = AddressCtrl.GetSubGroupForAction(action);
 			if (subGroup != null && subGroup.linkToExternalObject)
 			{
-				ObjectType newObjectType;
+				MELMENEX.pp.PDBEnums.ObjectType newObjectType;
 				// Maps the sub group's objectSize code to an object type. Sizes not listed, and
 				// -1, fall back to IntValue.
 				switch (subGroup.objectSize)
 				{
 					case 10:
-						newObjectType = ObjectType.LevelValue;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.LevelValue;
 						break;
 					case 0:
-						newObjectType = ObjectType.BinaryValue;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.BinaryValue;
 						break;
 					case -1:
-						newObjectType = ObjectType.IntValue;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.IntValue;
 						break;
 					case 3:
-						newObjectType = ObjectType.NibbleValue;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.NibbleValue;
 						break;
 					case 1:
-						newObjectType = ObjectType.SByteValue;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.SByteValue;
 						break;
 					case 9:
-						newObjectType = ObjectType.UInt32Value;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.UInt32Value;
 						break;
 					case 8:
-						newObjectType = ObjectType.FloatValue;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.FloatValue;
 						break;
 					case 7:
-						newObjectType = ObjectType.Int32Value;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.Int32Value;
 						break;
 					case 14:
-						newObjectType = ObjectType.ControlDim;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.ControlDim;
 						break;
 					default:
-						newObjectType = ObjectType.IntValue;
+						newObjectType = MELMENEX.pp.PDBEnums.ObjectType.IntValue;
 						break;
 				}
 				((Action)action).SetTypeFromRCP(newObjectType);
