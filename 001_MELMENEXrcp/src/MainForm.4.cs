@@ -11,6 +11,7 @@ using MELMENEX.rcp.Controls;
 using MELMENEX.rcp.RCPEnums;
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
+using Utilities = MELMENEX.pp.Utilities.Utilities;
 using RCPImage = MELMENEX.rcp.RCPData.RCPImage.RCPImage;
 using Microsoft.Win32;
 using ResourceFactory;

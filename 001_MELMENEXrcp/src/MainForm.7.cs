@@ -14,6 +14,7 @@ using PrjDB = MELMENEX.pp.BLogic.Data;
 using Action = MELMENEX.pp.BLogic.Action;
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
+using Utilities = MELMENEX.pp.Utilities.Utilities;
 using MELMENEX.rcp;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.rcp.PlugInCommunication;

@@ -6,6 +6,7 @@ using System.Messaging;
 
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
+using Utilities = MELMENEX.pp.Utilities.Utilities;
 using MELMENEX.pp.PDBEnums;
 using MELMENEX.rcp.Controls;
 using MELMENEX.rcp.PlugInCommunication;

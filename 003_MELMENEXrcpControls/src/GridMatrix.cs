@@ -53,6 +53,12 @@ namespace MELMENEX.rcp.Controls
 		DotBorder visualModelEditor;
 
 
+		public GridMatrix()
+		{
+			InitializeComponent();
+			this.Click += new System.EventHandler(this.GridMatrix_Click);
+		}
+
 		#region properties
 		private GridColWidths ColWidths
 		{
@@ -704,6 +710,15 @@ namespace MELMENEX.rcp.Controls
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Shows the parameter's current value: the cell is built again by SetEditor, which gives the
+		/// value as the cell type shows it.
+		/// </summary>
+		private void SetValue(SourceCell cell, IParameter parameter)
+		{
+			this[cell.Row, cell.Column] = SetEditor(parameter);
 		}
 		#endregion "Updates"
 

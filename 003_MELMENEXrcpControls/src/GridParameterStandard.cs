@@ -28,6 +28,10 @@ namespace MELMENEX.rcp.Controls {
   public class GridParameterStandard : GridTree {
 
     #region constructor
+    public GridParameterStandard() {
+      InitializeComponent();
+      this.Click += new EventHandler(GridParameterStandard_Click);
+    }
     #endregion
 
     #region properties
@@ -553,6 +557,112 @@ namespace MELMENEX.rcp.Controls {
           break;
       }
 
+      return cell;
+    }
+
+    /// <summary>
+    /// Builds the value cell of a parameter: the cell from CreateCell with the parameter in Tag,
+    /// its value as that cell type shows it, the matching editor and its validators.
+    /// </summary>
+    protected internal Cell SetEditor(IParameter parameter) {
+      Cell cell = CreateCell(parameter);
+      cell.Tag = parameter;
+      cell.VisualModel = VisualModelEditor;
+      switch (parameter.Type) {
+        case ParamType.BITMAP: {
+            EditorParameterBitmap editor = new EditorParameterBitmap();
+            editor.ImageList = ((ParameterBitmapCell) cell).ImageList;
+            cell.DataModel = editor;
+            // Each bitmap cell shows its own image, so it gets its own copy of the visual model.
+            cell.VisualModel = (Common) VisualModelEditor.Clone(false);
+            ((ParameterBitmapCell) cell).ExternalIndex = (int) parameter.Value;
+            ((BitmapComboBox) editor.GetEditorComboBox(this)).SelectedIndexChanged += new EventHandler(GridParameterStandard_SelectedImageChanged);
+            break;
+          }
+        case ParamType.USER_BITMAP: {
+            EditorParameterUserBitmap editor = new EditorParameterUserBitmap();
+            cell.DataModel = editor;
+            cell.VisualModel = (Common) VisualModelEditor.Clone(false);
+            // A value outside the symbol range shows the symbol at the range minimum.
+            ((Common) cell.VisualModel).Image = RCPData.InnerProject.RCPUserBitmaps[(int) Math.Max(RCPInit.SymbolValueRangeMin, Math.Min(RCPInit.SymbolValueRangeMax, parameter.Value))].PreviewImage;
+            ((BitmapComboBox) editor.GetEditorComboBox(this)).SelectedIndexChanged += new EventHandler(GridParameterStandard_SelectedUserBitmapChanged);
+            break;
+          }
+        case ParamType.FLOAT:
+          // The cell brings its own float text box editor.
+          ((EditorTextBox) cell.DataModel).Validating += new ValidatingCellEventHandler(floatCell_ValidatingValue);
+          ((EditorTextBox) cell.DataModel).EditException += new EditExceptionEventHandler(floatCell_EditException);
+          break;
+        case ParamType.TIME:
+          cell.DataModel = new EditorTextBox(typeof(string));
+          ((ParameterTimeCell) cell).SetInternalValue(parameter.Value);
+          ((EditorTextBox) cell.DataModel).Validating += new ValidatingCellEventHandler(timeCell_ValidatingValue);
+          ((EditorTextBox) cell.DataModel).Validated += new CellEventHandler(timeCell_ValidatedValue);
+          break;
+        case ParamType.BITARRAY:
+        case ParamType.LIST:
+        case ParamType.OPTION: {
+            IOptionStruct options = ((IVariable_Enum) parameter.Variable).Option;
+            object[] values = new object[options.Count];
+            for (int i = 0; i < options.Count; i++) {
+              ((ParameterEnumCell) cell).Add(options[i]);
+              values[i] = options[i].Value;
+              if (options[i].Key == parameter.Value) {
+                cell.Value = values[i];
+                ((ParameterEnumCell) cell).Index = i;
+              }
+            }
+            ((ParameterEnumCell) cell).StandardValues = values;
+            EditorParameterEnum editor = new EditorParameterEnum(typeof(string), values, true);
+            cell.DataModel = editor;
+            // All enum editors share one combo box, so the handler is only added once.
+            ComboBoxEnum comboBox = (ComboBoxEnum) editor.GetEditorComboBox(ScrollablePanel);
+            comboBox.SelectedIndexChanged -= new EventHandler(GridParameterStandard_SelectedOptionChanged);
+            comboBox.SelectedIndexChanged += new EventHandler(GridParameterStandard_SelectedOptionChanged);
+            break;
+          }
+        case ParamType.INT:
+        case ParamType.LONG:
+          if (parameter.Variable is IVariable_Signed) {
+            cell.DataModel = new EditorParameterNumeric(typeof(long), ((IVariable_Signed) parameter.Variable).Max, ((IVariable_Signed) parameter.Variable).Min, 1);
+          } else {
+            cell.DataModel = new EditorParameterNumeric(typeof(long), ((IVariable_UnSigned) parameter.Variable).Max, ((IVariable_UnSigned) parameter.Variable).Min, 1);
+          }
+          cell.Value = parameter.Value;
+          // CellValueValidated finds the parameter through the row's Item, which a GridMatrix
+          // does not have.
+          if (!(this is GridMatrix)) {
+            ((EditorParameterNumeric) cell.DataModel).Validated += new CellEventHandler(CellValueValidated);
+          }
+          break;
+        case ParamType.STRING:
+        case ParamType.TEXT200:
+        case ParamType.TEXT020:
+        case ParamType.TEXT010: {
+            cell.Value = parameter.StringValue;
+            cell.DataModel = new EditorTextBox(typeof(string));
+            CustomEvents cellEvents = new CustomEvents();
+            cellEvents.ValueChanged += new PositionEventHandler(stringValue_Changed);
+            cell.Behaviors.Add(cellEvents);
+            break;
+          }
+        case ParamType.TIMER4:
+        case ParamType.TIMER5:
+        case ParamType.TIMER9:
+          cell.DataModel = new EditorTextBox(typeof(string));
+          ((ParameterTimerCell) cell).SetInternalValue(parameter.Value);
+          ((EditorTextBox) cell.DataModel).Validating += new ValidatingCellEventHandler(timerCell_Validating);
+          break;
+        case ParamType.NODE:
+        case ParamType.Text:
+          // Nothing to show or edit, like the Text rows of a matrix.
+          break;
+        default:
+          cell.Value = parameter.Value;
+          cell.DataModel = new EditorTextBox(typeof(long));
+          break;
+      }
+      cell.EditableMode = EditableMode.Focus | EditableMode.AnyKey | EditableMode.SingleClick | EditableMode.F2Key;
       return cell;
     }
 

@@ -99,6 +99,14 @@ namespace MELMENEX.rcp.Controls
 		private int maxWidth;
 		#endregion
 
+		public GridFunctionView()
+		{
+			InitializeComponent();
+			this.DragOver += new DragEventHandler(this.GridFunctionView_DragOver);
+			this.DragDrop += new DragEventHandler(this.GridFunctionView_DragDrop);
+			this.KeyUp += new KeyEventHandler(this.GridFunctionView_KeyUp);
+		}
+
 		private void GridFunctionView_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
 			if (e.KeyCode == Keys.Delete)

@@ -13,6 +13,9 @@ using System.Diagnostics;
 
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
+using Utilities = MELMENEX.pp.Utilities;
+using Association = MELMENEX.rcp.PlugInCommunication.ETS.Association;
+using Application = System.Windows.Forms.Application;
 using MELMENEX.pp.PDBEnums;
 using MELMENEX.rcp.PlugInCommunication.ETS;
 using MELMENEX.rcp.PlugInCommunication.PP;
