@@ -96,7 +96,7 @@ namespace MELMENEX.rcp
             #region delete existing image files
 
             string execPath = Assembly.GetExecutingAssembly().Location;
-            execPath = execPath.Substring(0, execPath.LastIndexOf("\\"));
+            execPath = execPath.Substring(0, execPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
             // Numbering starts at 1 and stops at the first missing number, so files after a gap in
             // the sequence are left in place.

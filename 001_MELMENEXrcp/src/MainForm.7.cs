@@ -374,7 +374,7 @@ namespace MELMENEX.rcp
             // HelpFile am Assemblyverzeichnis
             // => RCP-Home-Verzeichnis
             string applicationPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            applicationPath = applicationPath.Substring(0, applicationPath.LastIndexOf("\\"));
+            applicationPath = applicationPath.Substring(0, applicationPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
             // HelpFile anpassbar für verschiedene Kulturen
             CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
@@ -392,7 +392,7 @@ namespace MELMENEX.rcp
         {
             string appDir = 
                    System.Reflection.Assembly.GetExecutingAssembly().Location;
-            appDir = appDir.Substring(0, appDir.LastIndexOf("\\"));
+            appDir = appDir.Substring(0, appDir.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             string fileNameTXT = appDir + @"\print.txt";
  
             CountBmp = 0;   // Counter für Bmps (wegen Löschung)

@@ -754,7 +754,7 @@ namespace MELMENEX.rcp.PlugInCommunication
 			string rcploacation = Assembly.GetExecutingAssembly().Location;
 			// The log file sits next to the assembly and is named after Utilities.ProjectName. A
 			// failed delete is ignored, so logging goes on into the existing file.
-			string logPath = rcploacation.Substring(0, rcploacation.LastIndexOf("\\")) + "\\" + Utilities.Utilities.ProjectName + ".log";
+			string logPath = rcploacation.Substring(0, rcploacation.LastIndexOf(System.IO.Path.DirectorySeparatorChar)) + "\\" + Utilities.Utilities.ProjectName + ".log";
 			if (File.Exists(logPath))
 				try
 				{
@@ -1519,14 +1519,14 @@ namespace MELMENEX.rcp.PlugInCommunication
             string rcploacation = Assembly.GetExecutingAssembly().Location;
             // The path is cut after the last backslash of the assembly path, giving the install
             // directory, for example "C:\X\Rcp.dll" gives "C:\X".
-            rcploacation = rcploacation.Substring(0, rcploacation.LastIndexOf("\\"));
+            rcploacation = rcploacation.Substring(0, rcploacation.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             rcpproductpath = rcploacation + "\\Products\\";
         }
 
         void IPlugInData.RcpPath(out string rcppath)
         {
             string rcploacation = Assembly.GetExecutingAssembly().Location;
-            rcploacation = rcploacation.Substring(0, rcploacation.LastIndexOf("\\"));
+            rcploacation = rcploacation.Substring(0, rcploacation.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             rcppath = rcploacation + "\\";
         }
 
