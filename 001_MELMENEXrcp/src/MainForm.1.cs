@@ -171,6 +171,8 @@ namespace MELMENEX.rcp
 					InnerProject.SetPPDevice(PlugInData.SubTypeMap, PlugInData.Device);
 					InnerProject.ForceUpdate = true;
 					innerProject = InnerProject.GetProjectData(PlugInData.PlugInVersion, PlugInData.BlobData, GetCode());
+					// The address tree is filled later in MainForm_Load, with these same groups.
+					addressCtrl.MainGroups = PlugInData.MainGroups;
 					CompareAddresses(innerProject);
 				}
 				return innerProject;

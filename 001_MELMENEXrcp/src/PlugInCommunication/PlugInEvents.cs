@@ -30,10 +30,6 @@ namespace MELMENEX.rcp.PlugInCommunication
 		/// </summary>
 		private object Invoke(string name, params object[] args)
 		{
-			if (host == null)
-			{
-				throw new InvalidOperationException("PlugInEvents." + name + ": no host (SetHost was not called)");
-			}
 			try
 			{
 				return host.GetType().InvokeMember(name, BindingFlags.InvokeMethod, null, host, args);
@@ -105,9 +101,13 @@ namespace MELMENEX.rcp.PlugInCommunication
 			Invoke("CreateAssociation", deviceCommObjectId, subGroupId, send, groupSpeaker);
 		}
 
+		/// <summary>
+		/// Removes the link in the host and from the host's links the plug-in was handed.
+		/// </summary>
 		public void DeleteAssociation(int deviceCommObjectId, object subGroupId)
 		{
 			Invoke("DeleteAssociation", deviceCommObjectId, subGroupId);
+			PlugInData.Instance.DeleteAssociation(deviceCommObjectId, subGroupId);
 		}
 
 		public void SetAcknowledgeFlag(int deviceCommObjectId, object subGroupId, int acknowledge)
