@@ -113,20 +113,39 @@ namespace MELMENEX.pp.BLogic
 			innerProjectBlob = blob.IsNull ? null : blob.Value;
 		}
 
+		[NonSerialized] byte[] lastImage;
+
 		/// <summary>The plug-in's project blob last saved with SaveInnerProject (null if none).</summary>
 		public byte[] InnerProjectBlob { get { return innerProjectBlob; } }
 
-		/// <summary>The download data for the controller. No image compiler is part of this stand-in:
-		/// the data is the inner project serialized with BinaryFormatter; visualData is null.</summary>
+		/// <summary>The download image for the controller, from the program's own image compiler
+		/// (MELMENEX.rcp.RCPData.RCPImage.RCPImage, found in the inner project's assembly, which this library
+		/// cannot reference): the whole image for deviceIndex -1, else that device's part of the image made
+		/// before. The header holds this device's physical address and domain address 0.</summary>
 		public byte[] GetImageForController(object innerProject, int deviceIndex, out object visualData)
 		{
+			Type imageType = innerProject.GetType().Assembly.GetType("MELMENEX.rcp.RCPData.RCPImage.RCPImage", true);
+			object image = Activator.CreateInstance(imageType);
+			imageType.GetMethod("SetHost").Invoke(image, new object[] { "POWERPRO_40" });
+			int code = (int)innerProject.GetType().GetMethod("GetCode").Invoke(innerProject, null);
+			imageType.GetMethod("SetImagCommData").Invoke(image, new object[] { (short)7, 0, (short)6064, (short)0, (short)PhysAddr, (short)0, 0, code });
+			byte[] result = null;
+			object[] args;
 			visualData = null;
-			Utilities.Utilities.WriteLine(string.Format("Info Device_GetImageForController({0}): serialized project, no image compiler", deviceIndex));
-			using (MemoryStream stream = new MemoryStream())
+			if (deviceIndex >= 0 && lastImage != null)
 			{
-				new BinaryFormatter().Serialize(stream, innerProject);
-				return stream.ToArray();
+				args = new object[] { "POWERPRO_40", innerProject, deviceIndex, lastImage, null };
+				result = (byte[])imageType.GetMethod("CreateImageETS", new[] { typeof(string), typeof(object), typeof(int), typeof(byte[]), typeof(object).MakeByRefType() }).Invoke(image, args);
+				visualData = args[4];
 			}
+			if (result == null)
+			{
+				args = new object[] { "POWERPRO_40", innerProject, null };
+				result = (byte[])imageType.GetMethod("CreateImageETS", new[] { typeof(string), typeof(object), typeof(object).MakeByRefType() }).Invoke(image, args);
+				visualData = args[2];
+			}
+			lastImage = result;
+			return result;
 		}
 
 		/// <summary>Removes from this (host) device the links to the address of the given link's action.</summary>
