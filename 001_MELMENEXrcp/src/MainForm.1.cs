@@ -488,11 +488,20 @@ namespace MELMENEX.rcp
 				case ParamType.TEXT010:
 				case ParamType.TEXT020:
 				case ParamType.TEXT200:
+					return parameter.StringValue;
 				case ParamType.TIME:
+					// Times and timers read as the parameter grid shows them.
+					ParameterTimeCell timeCell = new ParameterTimeCell();
+					timeCell.Tag = parameter;
+					timeCell.SetInternalValue(parameter.Value);
+					return Convert.ToString(timeCell.Value);
 				case ParamType.TIMER4:
 				case ParamType.TIMER5:
 				case ParamType.TIMER9:
-					return parameter.StringValue;
+					ParameterTimerCell timerCell = new ParameterTimerCell();
+					timerCell.Tag = parameter;
+					timerCell.SetInternalValue(parameter.Value);
+					return Convert.ToString(timerCell.Value);
 				case ParamType.BITMAP:
 					Variable_Bitmap bitmaps = (Variable_Bitmap)parameter.Variable;
 					int internalIndex = bitmaps.GetInternalIndex((int)parameter.Value);

@@ -378,8 +378,8 @@ namespace MELMENEX.rcp
 
             // HelpFile anpassbar für verschiedene Kulturen
             CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
-            string helpFile = string.Format("{0}\\on_hilfe\\Help_{1}.chm",
-                applicationPath, uiCulture.Name);
+            string helpFile = string.Format("{0}{2}on_hilfe{2}Help_{1}.chm",
+                applicationPath, uiCulture.Name, System.IO.Path.DirectorySeparatorChar);
             helpProvider.HelpNamespace = helpFile;
 
             helpProvider.SetShowHelp(this, true);

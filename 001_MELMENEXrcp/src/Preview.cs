@@ -28,7 +28,9 @@ namespace MELMENEX.rcp {
         public static void Close() {
             if (IsOpen()) {
                 Send("close");
-                simulator.WaitForExit(5000);
+                if (!simulator.WaitForExit(5000)) {
+                    simulator.Kill();
+                }
             }
             simulator = null;
         }
