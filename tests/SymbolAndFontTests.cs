@@ -1,0 +1,129 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using MELMENEX.pp.Utilities;
+using MELMENEX.rcp.RCPData;
+using MELMENEX.rcp.RCPTypes;
+using Xunit;
+
+namespace MELMENEX.rcp.Tests
+{
+	/// <summary>
+	/// User symbols, pictures, system texts and the font of panels of code 7 and more.
+	/// </summary>
+	public class SymbolAndFontTests
+	{
+		private class German : IAskForLanguage
+		{
+			public string SelectLanguage() { return "de-DE"; }
+			public bool IsLanguageInstalled(string cultureName) { return true; }
+		}
+
+		private static void WriteBitmap(string file, Color color)
+		{
+			using (Bitmap bitmap = new Bitmap(128, 128))
+			{
+				using (Graphics graphics = Graphics.FromImage(bitmap))
+				{
+					graphics.Clear(color);
+				}
+				bitmap.Save(file, ImageFormat.Bmp);
+			}
+		}
+
+		[Fact]
+		public void SymbolsOfTheFolderAreImportedWithIndicesAndDroppedWithTheirFile()
+		{
+			string symbols = Path.Combine(Utilities.CurrentDir, RCPInit.PathOfSymbolFiles);
+			string pictures = Path.Combine(Utilities.CurrentDir, RCPInit.PathOfPictureFiles);
+			Directory.CreateDirectory(symbols);
+			Directory.CreateDirectory(pictures);
+			string first = "11111111-2222-3333-4444-555555555555.bmp";
+			string second = "aaaaaaaa-bbbb-cccc-dddd-eeeeeeeeeeee.bmp";
+			try
+			{
+				WriteBitmap(Path.Combine(symbols, "s1_" + first), Color.Black);
+				WriteBitmap(Path.Combine(symbols, "s1_" + second), Color.White);
+				WriteBitmap(Path.Combine(pictures, "screen.bmp"), Color.Gray);
+				RCPUserBitmaps bitmaps = new RCPUserBitmaps(new SymbolManagement());
+
+				Assert.True(bitmaps.SymbolManagement());
+				UserSymbol[] imported = bitmaps.UserSymbols;
+				Assert.Equal(new[] { RCPInit.SymbolValueRangeMin, (ushort)2, (ushort)3 }, Array.ConvertAll(imported, s => s.Index));
+				Assert.Equal(first, imported[1].FileName);
+				Assert.Equal(0xFF, imported[1].BigImage[0]);
+				Assert.Equal(0, imported[2].BigImage[0]);
+				Assert.False(bitmaps.SymbolManagement());
+
+				File.Delete(Path.Combine(symbols, "s1_" + first));
+				Assert.True(bitmaps.SymbolManagement());
+				Assert.Equal(new[] { RCPInit.SymbolValueRangeMin, (ushort)3 }, Array.ConvertAll(bitmaps.UserSymbols, s => s.Index));
+
+				RCPPictures.PictureManagement();
+			}
+			finally
+			{
+				Directory.Delete(symbols, true);
+				Directory.Delete(pictures, true);
+			}
+		}
+
+		[Fact]
+		public void UsedSymbolsCompileToTheirIndexAndBothImages()
+		{
+			UserSymbol symbol = new UserSymbol(null, null, 5, UserSymbolType.user);
+			byte[] block = new SymbolManagement().CompileSymbols(0x1000, new[] { symbol, symbol });
+
+			int size = 1 + symbol.BigImage.Length + symbol.SmallImage.Length;
+			Assert.Equal(2 * size, block.Length);
+			Assert.Equal(5, block[0]);
+			Assert.Equal(5, block[size]);
+			Assert.Null(new SymbolManagement().CompileSymbols(0x1000, new UserSymbol[0]));
+		}
+
+		[Fact]
+		public void TextPoolCountsEachCharacterOnceAndKeepsSystemCharacters()
+		{
+			RCPTextPool pool = new RCPTextPool();
+			Assert.True(pool.AddCharacter('a', false));
+			Assert.True(pool.AddCharacter('a', true));
+			Assert.True(pool.AddCharacter('b', true));
+			Assert.Equal(new[] { 'a', 'b' }, pool.CharList);
+
+			pool.RemoveProjectedCharacters();
+			Assert.Equal(new[] { 'a' }, pool.CharList);
+			pool.RemoveProjectedCharacter('a');
+			Assert.Equal(1u, pool.Count);
+
+			for (char c = 'c'; pool.Count < RCPInit.MaximumOfCharacters; c++)
+			{
+				Assert.True(pool.AddCharacter(c, true));
+			}
+			Assert.False(pool.AddCharacter('\u20ac', true));
+			Assert.True(pool.AddCharacter('a', true));
+		}
+
+		[Fact]
+		public void FontFollowsTheTextsAndCompilesTheirCharacters()
+		{
+			RCPSystemTexts systemTexts = new RCPSystemTexts(new German());
+			RCPFont font = new RCPFont(systemTexts);
+			int changes = 0;
+			font.Changed += delegate { changes++; };
+			uint free = font.FreeNumberOfCharacters;
+
+			Assert.True(font.AddString("\u20acqjv"));
+			Assert.Equal(free - 4, font.FreeNumberOfCharacters);
+			Assert.Equal(1, changes);
+			font.RemoveString("qjv");
+			Assert.Equal(free - 1, font.FreeNumberOfCharacters);
+
+			byte[] block = font.Compile(0x1000);
+			Assert.Equal(systemTexts.CharPool.Count, BitConverter.ToUInt16(block, 0));
+			Assert.Equal(3, block[2]);
+			Assert.NotEmpty(systemTexts.SystemTextItems);
+			Assert.NotNull(systemTexts.Compile(0x2000));
+		}
+	}
+}
