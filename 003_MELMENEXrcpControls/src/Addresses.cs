@@ -3398,7 +3398,7 @@ namespace MELMENEX.rcp.Controls
 			
 			if(obj is MiddleGroup)
 			{
-				((MiddleGroup) externalAddresses.SelectedNode.Tag).subGroups.Sort();
+				((MiddleGroup) externalAddresses.SelectedNode.Tag).subGroups.Sort(new ComparerForSubGroups());
 				selectedNode.Nodes.Clear();
 				foreach(SubGroup subGroup in ((MiddleGroup) externalAddresses.SelectedNode.Tag).subGroups)
 				{
@@ -3409,7 +3409,7 @@ namespace MELMENEX.rcp.Controls
 			}
 			else if(obj is MainGroup)
 			{
-				((MainGroup) externalAddresses.SelectedNode.Tag).middleGroups.Sort();
+				((MainGroup) externalAddresses.SelectedNode.Tag).middleGroups.Sort(new ComparerForMiddleGroups());
 				selectedNode.Nodes.Clear();
 				foreach(MiddleGroup middleGroup in ((MainGroup) externalAddresses.SelectedNode.Tag).middleGroups)
 				{
@@ -3424,7 +3424,7 @@ namespace MELMENEX.rcp.Controls
 				selectedNode.Nodes.Clear();
 				externalAddresses.SelectedNode.Remove();
 
-				MainGroups.Sort();
+				MainGroups.Sort(new ComparerForMainGroups());
                 InsertAddresses(MainGroups, AddressLevel);
                 
 			}
