@@ -1,0 +1,421 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using MELMENEX.pp.BLogic;
+using MELMENEX.rcp.Controls;
+using Microsoft.Win32;
+using Xunit;
+
+namespace MELMENEX.rcp.Tests
+{
+	/// <summary>
+	/// The window's file, view and dialog jobs, started as the host starts it.
+	/// </summary>
+	public class MainFormTests
+	{
+		private const string Key = @"Software\BelveRix Elektro\Raum Control Panel";
+
+		/// <summary>The backup file of the test device: %TEMP%\_haus_6936_30m_0101005.paf.</summary>
+		private static readonly string Backup = Path.GetTempPath() + "_haus_6936_30m_0101005.paf";
+
+		/// <summary>The window's text in the host's language (1033).</summary>
+		private static string English(string key)
+		{
+			System.Globalization.CultureInfo before = System.Threading.Thread.CurrentThread.CurrentUICulture;
+			System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(1033);
+			try
+			{
+				return ResourceFactory.RManager.GetString(key);
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentUICulture = before;
+			}
+		}
+
+		private static GridFunctionView Grid(HostedWindow window)
+		{
+			return window.Field<FunctionView>("functionView").GridFunctionView;
+		}
+
+		private static int VisibleRows(GridFunctionView grid)
+		{
+			int count = 0;
+			for (int row = 0; row < grid.RowsCount; row++)
+			{
+				if (grid.Rows[row].Height > 0)
+				{
+					count++;
+				}
+			}
+			return count;
+		}
+
+		/// <summary>
+		/// Answers a file dialog as its user does: notes the proposed name, types the file's name
+		/// and presses its Save or Open button.
+		/// </summary>
+		private static Action<Form> ChooseFile(FileDialog dialog, string file, List<string> proposed)
+		{
+			return f =>
+			{
+				ComboBox name = HostedWindow.Field<ComboBox>(dialog, "fileNameComboBox");
+				proposed.Add(name.Text);
+				name.Text = file;
+				HostedWindow.Field<Button>(dialog, "openSaveButton").PerformClick();
+			};
+		}
+
+		/// <summary>
+		/// A template: the saved project with the fourth key set to blinds and its first link's
+		/// address changed.
+		/// </summary>
+		private static byte[] Template(byte[] blob, int groupAddress)
+		{
+			MELMENEX.rcp.RCPData.InnerProject project = HostedWindow.Read(blob);
+			project.Project.Domains[0].Rooms[0].Actions.Item(0).GroupAddress = groupAddress;
+			IChannel channel = project.RCPDevicesList.Item(0).Channels.Item(3);
+			foreach (IPDApplication application in channel.Applications)
+			{
+				if (application.Name == "Jalousie")
+				{
+					channel.SetApplication(application);
+				}
+			}
+			MemoryStream stream = new MemoryStream();
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, project);
+			return stream.ToArray();
+		}
+
+		private static void SetAutoSave(int on, int minutes)
+		{
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key))
+			{
+				key.SetValue("AutoSave", on);
+				key.SetValue("AutoSaveTime", minutes);
+			}
+		}
+
+		[Fact]
+		public void SaveAsksForTheFileOnceAndWritesTheProject()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "rcp-save-test.rcp");
+			File.Delete(file);
+			using (HostedWindow window = HostedWindow.Open(HostedWindow.Blob(false)))
+			{
+				List<string> proposed = new List<string>();
+				window.Click("mainMenuSave_Click", ChooseFile(window.Field<SaveFileDialog>("saveFileDialog"), file, proposed));
+				Assert.Equal(new[] { "haus_6936_30m_0101005.rcp" }, proposed);
+				IDevice saved = HostedWindow.Read(File.ReadAllBytes(file)).RCPDevicesList.Item(0);
+				Assert.Equal("Schalten", saved.Channels.Item(0).Application.Name);
+
+				// The second save goes to the same file without asking.
+				File.Delete(file);
+				window.Click("buttonSave_Click");
+				Assert.True(File.Exists(file));
+				Assert.Single(window.Dialogs);
+				// Saving hands nothing to the host.
+				Assert.Equal(new[] { "HideHostWindow" }, window.Host.Calls);
+			}
+			File.Delete(file);
+		}
+
+		[Fact]
+		public void OpenTemplateWithoutGroupAddressesKeepsItsSettingsButNotItsLinks()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "rcp-open-test.rcp");
+			File.WriteAllBytes(file, Template(HostedWindow.Blob(true), 0x0801));
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				List<string> proposed = new List<string>();
+				window.Click("mainMenuOpen_Click",
+					ChooseFile(window.Field<OpenFileDialog>("openFileDialog"), file, proposed),
+					f =>
+					{
+						((DlgImport)f).SetImportWithoutGroupAddressState(true);
+						f.DialogResult = DialogResult.OK;
+					});
+				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
+				Assert.Equal("Jalousie", device.Channels.Item(3).Application.Name);
+				Assert.Empty(HostTests.Links(device));
+			}
+			File.Delete(file);
+		}
+
+		[Fact]
+		public void OpenRefusesATemplateInAnotherLanguageOrWithAnAddressTheHostLacks()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "rcp-open-test.rcp");
+			byte[] german = Template(HostedWindow.Blob(false, "de-DE"), 0x0801);
+			// With group addresses: 1/0/1 is the host's, 1/0/7 is not.
+			byte[] missing = Template(HostedWindow.Blob(false), 0x0807);
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				File.WriteAllBytes(file, german);
+				window.Click("mainMenuOpen_Click",
+					ChooseFile(window.Field<OpenFileDialog>("openFileDialog"), file, new List<string>()),
+					HostedWindow.Reply(DialogResult.OK),
+					HostedWindow.Reply(DialogResult.OK));
+				Assert.EndsWith(English("msgBoxProjectsLanguageNotCompatible_#Die Sprache stimmen nicht überein.{n}Die Vorlagendatei kann daher nicht eingelesen werden."), window.Dialogs[2]);
+
+				File.WriteAllBytes(file, missing);
+				window.Click("mainMenuOpen_Click",
+					ChooseFile(window.Field<OpenFileDialog>("openFileDialog"), file, new List<string>()),
+					f =>
+					{
+						((DlgImport)f).SetImportWithGroupAddressState(true);
+						f.DialogResult = DialogResult.OK;
+					},
+					HostedWindow.Reply(DialogResult.OK));
+				Assert.Equal(6, window.Dialogs.Count);
+				Assert.Contains("2055", window.Dialogs[5]);
+				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
+				Assert.NotEqual("Jalousie", device.Channels.Item(3).Application.Name);
+			}
+			File.Delete(file);
+		}
+
+		[Fact]
+		public void AutoSaveBacksUpChangesOnlyWhileSwitchedOn()
+		{
+			File.Delete(Backup);
+			SetAutoSave(1, 1);
+			using (HostedWindow window = HostedWindow.Open(HostedWindow.Blob(false)))
+			{
+				Timer timer = window.Field<Timer>("timerAutoSave");
+				Assert.True(window.OnUi(() => timer.Enabled));
+				Assert.Equal(60000, window.OnUi(() => timer.Interval));
+
+				// Nothing changed: no backup.
+				window.Click("timerAutoSave_Tick");
+				Assert.False(File.Exists(Backup));
+
+				HostTests.ChangeGroupsAndLinks(window);
+				window.Click("timerAutoSave_Tick");
+				IDevice device = HostedWindow.Read(File.ReadAllBytes(Backup)).RCPDevicesList.Item(0);
+				Assert.Equal(0x0800, HostTests.Links(device)[0].Action.GroupAddress);
+
+				// Switched off in the settings: the registry says so and no backup is made.
+				File.Delete(Backup);
+				window.Click("mainMenuSettings_Click", f =>
+				{
+					HostedWindow.Field<CheckBox>(f, "cbAutoSave").Checked = false;
+					HostedWindow.Press("btOK")(f);
+				});
+				Assert.False(window.OnUi(() => timer.Enabled));
+				Assert.Equal(0, Registry.CurrentUser.OpenSubKey(Key).GetValue("AutoSave"));
+				window.Close(DialogResult.No);
+				Assert.False(File.Exists(Backup));
+			}
+			SetAutoSave(1, 1);
+		}
+
+		[Fact]
+		public void AutoSaveSettingsTakeTheIntervalInMinutes()
+		{
+			SetAutoSave(0, 1);
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				Timer timer = window.Field<Timer>("timerAutoSave");
+				Assert.False(window.OnUi(() => timer.Enabled));
+				window.Click("mainMenuSettings_Click", f =>
+				{
+					HostedWindow.Field<CheckBox>(f, "cbAutoSave").Checked = true;
+					HostedWindow.Field<NumericUpDown>(f, "nudAutoSaveTime").Value = 5;
+					HostedWindow.Press("btOK")(f);
+				});
+				Assert.True(window.OnUi(() => timer.Enabled));
+				Assert.Equal(300000, window.OnUi(() => timer.Interval));
+				Assert.Equal(5, Registry.CurrentUser.OpenSubKey(Key).GetValue("AutoSaveTime"));
+
+				// Cancel changes nothing.
+				window.Click("mainMenuSettings_Click", f =>
+				{
+					HostedWindow.Field<CheckBox>(f, "cbAutoSave").Checked = false;
+					f.DialogResult = DialogResult.Cancel;
+				});
+				Assert.True(window.OnUi(() => timer.Enabled));
+				Assert.Equal(1, Registry.CurrentUser.OpenSubKey(Key).GetValue("AutoSave"));
+			}
+			SetAutoSave(1, 1);
+		}
+
+		[Fact]
+		public void RecoverTakesTheBackupAndQueuesItsLinksForTheHost()
+		{
+			File.Delete(Backup);
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				// No backup: nothing happens.
+				window.Click("mainMenuRecover_Click");
+				Assert.Empty(HostTests.Links(window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0))));
+
+				File.WriteAllBytes(Backup, HostedWindow.Blob(true));
+				window.Click("mainMenuRecover_Click");
+				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
+				Assert.Equal(2, HostTests.Links(device).Count);
+				Assert.Empty(window.Dialogs);
+
+				// The host already links 1/0/1 with object 101; 1/0/2 gets the first free one-bit object.
+				window.Close(DialogResult.Yes);
+				List<string> calls = window.Host.Calls;
+				Assert.Contains("CreateAssociation 101 4 1 0", calls);
+				Assert.DoesNotContain(calls, c => c.StartsWith("CreateAssociation") && c.Contains(" 3 "));
+				Assert.Equal(2, HostTests.Links(HostedWindow.Read(window.Host.Blob.Value).RCPDevicesList.Item(0)).Count);
+			}
+			File.Delete(Backup);
+		}
+
+		[Fact]
+		public void ResetRemovesAllLinksAndTheHostLosesThemAtTheClose()
+		{
+			using (HostedWindow window = HostedWindow.Open(HostedWindow.Blob(false)))
+			{
+				window.Click("mainMenuReset_Click", HostedWindow.Reply(DialogResult.No));
+				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
+				Assert.Single(HostTests.Links(device));
+
+				// For a device without Unicode texts (code 4) the handler ends with a
+				// NullReferenceException after the reset (InnerProject.RCPFont is null; reported).
+				Record.Exception(() => window.Click("mainMenuReset_Click", HostedWindow.Reply(DialogResult.Yes)));
+				device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
+				Assert.Empty(HostTests.Links(device));
+
+				window.Close(DialogResult.No);
+				Assert.Contains("DeleteAssociation 101 3", window.Host.Calls);
+			}
+		}
+
+		[Fact]
+		public void ExpandAndCollapseShowAndHideTheRowsBelowTheDevices()
+		{
+			using (HostedWindow window = HostedWindow.Open(HostedWindow.Blob(false)))
+			{
+				GridFunctionView grid = Grid(window);
+				int devices = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Count);
+				window.Click("buttonCollapseAll_Click");
+				Assert.Equal(devices, window.OnUi(() => VisibleRows(grid)));
+				window.Click("mainMenuExpand_Click");
+				int expanded = window.OnUi(() => VisibleRows(grid));
+				Assert.True(expanded > devices);
+				window.Click("mainMenuCollapse_Click");
+				Assert.Equal(devices, window.OnUi(() => VisibleRows(grid)));
+				window.Click("buttonExpandAll_Click");
+				Assert.Equal(expanded, window.OnUi(() => VisibleRows(grid)));
+			}
+		}
+
+		[Fact]
+		public void FunctionViewMenuHidesAndShowsADevice()
+		{
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				GridFunctionView grid = Grid(window);
+				MenuItem functionView = window.Field<MenuItem>("mainMenuFunctionView");
+				ToolBar toolBar = window.Field<ToolBar>("toolBarBottom");
+				int rows = window.OnUi(() => VisibleRows(grid));
+
+				// Item 3 is the second device ("Anzeige"): its row and its two buttons go.
+				MenuItem second = functionView.MenuItems[3];
+				window.OnUi(() => grid.SelectFirstDevice());
+				window.OnUi(() => second.PerformClick());
+				Assert.False(second.Checked);
+				Assert.Equal(rows - 1, window.OnUi(() => VisibleRows(grid)));
+				Assert.False(toolBar.Buttons[2].Visible);
+
+				// "Show all functions" brings it back.
+				window.OnUi(() => functionView.MenuItems[0].PerformClick());
+				Assert.True(second.Checked);
+				Assert.Equal(rows, window.OnUi(() => VisibleRows(grid)));
+				Assert.True(toolBar.Buttons[2].Visible);
+
+				// The selected device is not hidden.
+				MenuItem first = functionView.MenuItems[2];
+				window.OnUi(() =>
+				{
+					window.Answer(HostedWindow.Reply(DialogResult.OK));
+					first.PerformClick();
+				});
+				Assert.True(first.Checked);
+				Assert.Equal(rows, window.OnUi(() => VisibleRows(grid)));
+			}
+		}
+
+		[Fact]
+		public void DeviceSettingsRefuseAnAddressTheHostHasAndHandTheNewOneOver()
+		{
+			using (HostedWindow window = new HostedWindow())
+			{
+				window.HandInActionMode();
+				window.Host.TakenAddresses.Add(0x1109);
+				window.Show();
+				bool[] valid = new bool[2];
+				window.Click("mainMenuChangeAddress_Click", f =>
+					{
+						TextBox address = HostedWindow.Field<TextBox>(f, "tbAddress");
+						Assert.Equal("1.1.5", address.Text);
+						Assert.Equal("Flur", HostedWindow.Field<TextBox>(f, "tbLocation").Text);
+						address.Text = "1.1.9";
+						valid[0] = f.ValidateChildren();
+						address.Text = "1.1.7";
+						HostedWindow.Field<TextBox>(f, "tbLocation").Text = "Bad";
+						valid[1] = f.ValidateChildren();
+						HostedWindow.Press("btOK")(f);
+					},
+					HostedWindow.Reply(DialogResult.OK));
+				Assert.Equal(new[] { false, true }, valid);
+				Assert.EndsWith(English("msgBoxOpenWarning_#Die physikalische Adresse ist bereits vergeben."), window.Dialogs[1]);
+				Assert.Equal("6936/30M/Küche/1.1.7", window.OnUi(() => window.Form.Text));
+				Assert.Equal(0x1107, window.PlugInData.PhysAddress);
+				Assert.Equal(0x1107, window.HostDevice.PhysAddr);
+				// Probing puts the host back to the old address; OK sets the new one and the place.
+				List<string> calls = window.Host.Calls;
+				Assert.Equal(new[] { "SetPhysAddr 4361 False", "SetPhysAddr 4357 True", "SetPhysAddr 4359 True", "SetPhysAddr 4357 True", "SetPhysAddr 4359 True", "SetInstallationPlace Bad" },
+					calls.GetRange(1, calls.Count - 1));
+			}
+		}
+
+		[Fact]
+		public void AboutBoxOpensTheLicence()
+		{
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				window.Click("mainMenuAbout_Click", f =>
+					{
+						HostedWindow.Press("btLicenses")(f);
+						f.DialogResult = DialogResult.OK;
+					},
+					HostedWindow.Reply(DialogResult.OK));
+				Assert.Equal(2, window.Dialogs.Count);
+				Assert.StartsWith(English("dlgAboutBox_#Info über ..."), window.Dialogs[0]);
+				Assert.StartsWith(English("license_Title_#Lizenzbedingungen"), window.Dialogs[1]);
+			}
+		}
+
+		[Fact]
+		public void LoadCreatesTheSettingsAndDeletesThePrintImages()
+		{
+			Registry.CurrentUser.DeleteSubKeyTree(Key, false);
+			string folder = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+			foreach (string name in new[] { "image1.bmp", "image2.bmp", "image4.bmp" })
+			{
+				File.WriteAllText(Path.Combine(folder, name), "");
+			}
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				RegistryKey key = Registry.CurrentUser.OpenSubKey(Key);
+				Assert.Equal(170, key.GetValue("SplitterPos"));
+				Assert.Equal(1, key.GetValue("AutoSave"));
+				Assert.Equal(1, key.GetValue("AutoSaveTime"));
+				Assert.Equal(0, Registry.CurrentUser.OpenSubKey(@"Software\BelveRix Elektro\Settings").GetValue("LCDType"));
+				// Numbered from 1 up to the first gap.
+				Assert.False(File.Exists(Path.Combine(folder, "image1.bmp")));
+				Assert.False(File.Exists(Path.Combine(folder, "image2.bmp")));
+				Assert.True(File.Exists(Path.Combine(folder, "image4.bmp")));
+			}
+			File.Delete(Path.Combine(folder, "image4.bmp"));
+		}
+	}
+}
