@@ -216,6 +216,7 @@ namespace MELMENEX.rcp.Tests
 					window.Form.Close();
 				});
 				Assert.True(show.Join(30000));
+				Assert.Equal(0, host.ApplicationHandle);
 			}
 		}
 

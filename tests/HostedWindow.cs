@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.PDBEnums;
+using MELMENEX.rcp.Controls;
 using MELMENEX.rcp.PlugInCommunication;
 using MELMENEX.rcp.RCPData;
 using Action = MELMENEX.pp.BLogic.Action;
@@ -408,22 +409,33 @@ namespace MELMENEX.rcp.Tests
 			// The window's first read of its project sets this; without a blob nothing clears it,
 			// and a later project read in this process would update its actions from our maps.
 			InnerProject.ForceUpdate = false;
-			if (thread == null || !thread.IsAlive || Form == null)
+			if (thread != null && thread.IsAlive && Form != null)
 			{
-				return;
-			}
-			try
-			{
-				IAsyncResult result = Form.BeginInvoke((System.Action)(() =>
+				try
 				{
-					Answer(Reply(DialogResult.No));
-					Form.Close();
-				}));
-				result.AsyncWaitHandle.WaitOne(Timeout);
-				thread.Join(Timeout);
+					IAsyncResult result = Form.BeginInvoke((System.Action)(() =>
+					{
+						Answer(Reply(DialogResult.No));
+						Form.Close();
+					}));
+					result.AsyncWaitHandle.WaitOne(Timeout);
+					thread.Join(Timeout);
+				}
+				catch (Exception)
+				{
+				}
 			}
-			catch (Exception)
+			// The parameter editors keep one control for all grids, made on (and bound to) the
+			// first grid that edits: this window's, whose thread has ended.
+			foreach (Type editor in new[] { typeof(EditorParameterEnum), typeof(EditorParameterNumeric) })
 			{
+				foreach (FieldInfo field in editor.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+				{
+					if (typeof(Control).IsAssignableFrom(field.FieldType))
+					{
+						field.SetValue(null, null);
+					}
+				}
 			}
 		}
 

@@ -277,9 +277,7 @@ namespace MELMENEX.rcp.Tests
 				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
 				Assert.Single(HostTests.Links(device));
 
-				// For a device without Unicode texts (code 4) the handler ends with a
-				// NullReferenceException after the reset (InnerProject.RCPFont is null; reported).
-				Record.Exception(() => window.Click("mainMenuReset_Click", HostedWindow.Reply(DialogResult.Yes)));
+				window.Click("mainMenuReset_Click", HostedWindow.Reply(DialogResult.Yes));
 				device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
 				Assert.Empty(HostTests.Links(device));
 

@@ -171,6 +171,7 @@ namespace MELMENEX.rcp
 					InnerProject.SetPPDevice(PlugInData.SubTypeMap, PlugInData.Device);
 					InnerProject.ForceUpdate = true;
 					innerProject = InnerProject.GetProjectData(PlugInData.PlugInVersion, PlugInData.BlobData, GetCode());
+					InnerProject.ForceUpdate = false;
 					// The address tree is filled later in MainForm_Load, with these same groups.
 					addressCtrl.MainGroups = PlugInData.MainGroups;
 					CompareAddresses(innerProject);

@@ -570,8 +570,9 @@ namespace MELMENEX.rcp
                 functionView.CollapseAll();
                 functionView.GridFunctionView.SelectFirstDevice();
                 // Characters added to the font by the old configuration are removed, so the reset
-                // project does not carry them.
-                RCPData.InnerProject.RCPFont.RemoveProjectedCharacters();
+                // project does not carry them; only panels with Unicode texts have a font.
+                if (RCPData.InnerProject.RCPSupports.SupportsUnicode)
+                    RCPData.InnerProject.RCPFont.RemoveProjectedCharacters();
                 Cursor.Current = Cursors.Default;
 
                 if (Preview.IsOpen())

@@ -555,6 +555,7 @@ namespace MELMENEX.rcp.PlugInCommunication
 				plugInInstance = null;
 
 				rcp.Dispose();
+				rcp = null;
                 if (MainForm.dlgAbBox != null)
                 {
                     MainForm.dlgAbBox.Close();
