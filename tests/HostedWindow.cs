@@ -133,14 +133,12 @@ namespace MELMENEX.rcp.Tests
 		public readonly List<string> Dialogs = new List<string>();
 
 		/// <summary>
-		/// Hands in the host's data of a group address host: main group 1 "Licht" (id 1), middle
-		/// group 1/0 (id 2), sub groups 1/0/1 (id "3") and 1/0/2 (id "4"), two one-bit objects 101
-		/// and 102, the host's link 101 - 1/0/1, the parameter rcpdatabase = 4, and the blob.
+		/// The host's calls that name it and the device, first in both modes.
 		/// </summary>
-		public void HandIn(byte[] blob)
+		private IPlugInData HandInDevice(string version)
 		{
 			IPlugInData host = PlugInData;
-			host.SetPlugInVersion(Ets);
+			host.SetPlugInVersion(version);
 			host.SetHost(Host);
 			host.SetLanguageId(1033);
 			host.SetArtNumber("6936/30M");
@@ -150,6 +148,17 @@ namespace MELMENEX.rcp.Tests
 			host.SetGroupAddressLevel(3);
 			host.SetDomainAddress(0);
 			host.SetPhysAddress(0x1105);
+			return host;
+		}
+
+		/// <summary>
+		/// Hands in the host's data of a group address host: main group 1 "Licht" (id 1), middle
+		/// group 1/0 (id 2), sub groups 1/0/1 (id "3") and 1/0/2 (id "4"), two one-bit objects 101
+		/// and 102, the host's link 101 - 1/0/1, the parameter rcpdatabase = 4, and the blob.
+		/// </summary>
+		public void HandIn(byte[] blob)
+		{
+			IPlugInData host = HandInDevice(Ets);
 			host.SetMediumType((int)MELMENEX.rcp.MediumType.TP0);
 			host.SetSubGroups3(new[] { 2, 2 }, new[] { "3", "4" }, new[] { 1, 2 }, new[] { "Licht Küche", "Licht Flur" }, new[] { "", "" },
 				new short[] { 0, 0 }, new[] { false, false }, new[] { false, false }, new[] { 0x0801, 0x0802 }, new[] { false, false });
@@ -188,17 +197,7 @@ namespace MELMENEX.rcp.Tests
 			HostDevice = (Device)((MELMENEX.pp.BLogic.Project)project).RCPDevicesList.Item(0);
 			HostDevice.PhysAddr = 0x1105;
 
-			IPlugInData host = PlugInData;
-			host.SetPlugInVersion("POWERPRO_40");
-			host.SetHost(Host);
-			host.SetLanguageId(1033);
-			host.SetArtNumber("6936/30M");
-			host.SetRoomName("Küche");
-			host.SetDeviceAddress("1.1.5");
-			host.SetProjectName(Project);
-			host.SetGroupAddressLevel(3);
-			host.SetDomainAddress(0);
-			host.SetPhysAddress(0x1105);
+			IPlugInData host = HandInDevice("POWERPRO_40");
 			host.SetMediumType((int)MELMENEX.rcp.MediumType.TP);
 			host.SetInstallationPlace("Flur");
 			host.SetRoomView((int)MELMENEX.rcp.PlugInCommunication.PP.RoomView.RoomActions);
