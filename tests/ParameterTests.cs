@@ -142,6 +142,23 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		[Fact]
+		public void InvertSceneSwapsOnAndOffAndKeepsUnchanged()
+		{
+			using (Panel panel = new Panel())
+			{
+				panel.Grid.SelectObject(panel.Channel(3, 0));
+				GridMatrix matrix = Ui.Field<GridMatrix>(Ui.Field<Parameters>(panel.View, "parameterView"), "gridMatrix");
+				int scene = Column(matrix, "Szene 1");
+				IParametersList outputs = ((IParameter)matrix[0, scene].Tag).Parameters;
+				outputs.Item(0).Value = 0;
+				outputs.Item(1).Value = 1;
+
+				MatrixMenu(matrix, scene, "menuItemInvertSceneObjects_Click");
+				Assert.Equal(new long[] { 1, 0, 2 }, new[] { outputs.Item(0).Value, outputs.Item(1).Value, outputs.Item(2).Value });
+			}
+		}
+
+		[Fact]
 		public void DeviceTextsComeFromTheLanguageChosenInTheDialog()
 		{
 			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
