@@ -66,6 +66,41 @@ namespace MELMENEX.rcp.Tests
 			return project.RCPDevicesList.Item(device).Channels.Item(channel).Application.Parameters.Item(parameter);
 		}
 
+		private class German : IAskForLanguage
+		{
+			public string SelectLanguage() { return "de-DE"; }
+			public bool IsLanguageInstalled(string cultureName) { return true; }
+		}
+
+		[Fact]
+		public void ImageOfAUnicodePanelHoldsItsSystemTextsAndFont()
+		{
+			InnerProject.askForLanguage = new German();
+			InnerProject.RCPSupports = null;
+			InnerProject.RCPSystemTexts = null;
+			InnerProject.RCPFont = null;
+			try
+			{
+				InnerProject project = InnerProject.GetProjectData(Ets, null, 7);
+				PlugInData plugInData = Host();
+				((IPlugInData)plugInData).SetArtNumber("6136/30M-101");
+				object info;
+				byte[][] sections = Sections(plugInData.GetChangedProjectImage(project, -1, out info));
+
+				int devices = project.RCPDevicesList.Count;
+				Assert.Equal(devices + 3, sections.Length);
+				Assert.Equal(InnerProject.RCPSystemTexts.SystemTextItems.Length, BitConverter.ToUInt16(sections[devices], 0));
+				Assert.Equal(InnerProject.RCPSystemTexts.CharPool.Count, BitConverter.ToUInt16(sections[devices + 1], 0));
+			}
+			finally
+			{
+				InnerProject.askForLanguage = null;
+				InnerProject.RCPSupports = null;
+				InnerProject.RCPSystemTexts = null;
+				InnerProject.RCPFont = null;
+			}
+		}
+
 		[Fact]
 		public void HeaderHoldsCommDataPhysicalAddressAndCodeAndTheSectionsFollowTheTable()
 		{
