@@ -13,15 +13,13 @@ namespace MELMENEX.rcp.PlugInCommunication
 	public class PlugInEvents
 	{
 		private object host;
-		// The host's method names and arguments are the same for every host version.
-		private string plugInVersion;
 
 		/// <param name="hostDispatch">the host object (PlugInData.HostDispatch)</param>
-		/// <param name="plugInVersion">the host version (PlugInData.PlugInVersion)</param>
+		/// <param name="plugInVersion">the host version (PlugInData.PlugInVersion); the host's method
+		/// names and arguments are the same for every version</param>
 		public PlugInEvents(object hostDispatch, string plugInVersion)
 		{
 			this.host = hostDispatch;
-			this.plugInVersion = plugInVersion;
 		}
 
 		/// <summary>
