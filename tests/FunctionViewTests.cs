@@ -86,6 +86,10 @@ namespace MELMENEX.rcp.Tests.Views
 			get { return Project.Project.Domains[0].Rooms[0]; }
 		}
 
+		/// <summary>
+		/// Writes the program's settings key with every value its first load writes, so that a
+		/// window opened later in this run finds the key whole.
+		/// </summary>
 		public static void WriteRegistry()
 		{
 			RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\BelveRix Elektro\Raum Control Panel");
@@ -94,6 +98,9 @@ namespace MELMENEX.rcp.Tests.Views
 			key.SetValue("SplitterPosFunction", 480);
 			key.SetValue("SplitterPosFunctionColumnHeader", 240);
 			key.SetValue("SplitterPosParameterColumnHeader", 240);
+			key.SetValue("AutoSave", 1);
+			key.SetValue("AutoSaveTime", 1);
+			key.SetValue("AutoMove", 0);
 			key.Close();
 		}
 

@@ -224,22 +224,49 @@ namespace MELMENEX.rcp.Tests
 		public void Show()
 		{
 			PlugInData.rcp = null;
-			IPlugInData host = PlugInData;
-			host.SetNotModal();
-			host.Show();
-			thread = PlugInData.mainFormThread;
-			DateTime end = DateTime.Now + Timeout;
-			while (PlugInData.rcp == null || !PlugInData.rcp.IsHandleCreated)
+			// Mono reports an exception of a window's handler (its Load too) here, for every
+			// thread, and goes on with the half-loaded window; the test fails on it instead.
+			Exception loadError = null;
+			ThreadExceptionEventHandler failed = (sender, e) =>
 			{
-				if (DateTime.Now > end || !thread.IsAlive)
+				if (Thread.CurrentThread == PlugInData.mainFormThread)
 				{
-					throw new TimeoutException("The window did not open.");
+					loadError = e.Exception;
 				}
-				Thread.Sleep(50);
+			};
+			Application.ThreadException += failed;
+			try
+			{
+				IPlugInData host = PlugInData;
+				host.SetNotModal();
+				host.Show();
+				thread = PlugInData.mainFormThread;
+				DateTime end = DateTime.Now + Timeout;
+				while (PlugInData.rcp == null || !PlugInData.rcp.IsHandleCreated)
+				{
+					if (DateTime.Now > end || !thread.IsAlive)
+					{
+						throw new TimeoutException("The window did not open.");
+					}
+					Thread.Sleep(50);
+				}
+				Form = PlugInData.rcp;
+				// Runs after the form's Load, which ShowDialog raises before its message loop.
+				OnUi(() => { });
+				if (loadError != null)
+				{
+					throw new InvalidOperationException("The window failed to load.", loadError);
+				}
 			}
-			Form = PlugInData.rcp;
-			// Runs after the form's Load, which ShowDialog raises before its message loop.
-			OnUi(() => { });
+			catch (Exception)
+			{
+				Dispose();
+				throw;
+			}
+			finally
+			{
+				Application.ThreadException -= failed;
+			}
 		}
 
 		/// <summary>
@@ -408,6 +435,7 @@ namespace MELMENEX.rcp.Tests
 			// The window's first read of its project sets this; without a blob nothing clears it,
 			// and a later project read in this process would update its actions from our maps.
 			InnerProject.ForceUpdate = false;
+			Form = Form ?? PlugInData.rcp;
 			if (thread != null && thread.IsAlive && Form != null)
 			{
 				try
@@ -418,7 +446,13 @@ namespace MELMENEX.rcp.Tests
 						Form.Close();
 					}));
 					result.AsyncWaitHandle.WaitOne(Timeout);
-					thread.Join(Timeout);
+					// A window that failed on load may refuse to close: its thread's message loops
+					// are ended, so that the run does not wait for it at its end.
+					if (!thread.Join(Timeout))
+					{
+						Form.BeginInvoke((System.Action)Application.ExitThread);
+						thread.Join(Timeout);
+					}
 				}
 				catch (Exception)
 				{
