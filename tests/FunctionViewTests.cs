@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
 using MELMENEX.rcp.Controls;
@@ -12,6 +14,7 @@ using MELMENEX.rcp.RCPEnums;
 using Microsoft.Win32;
 using Xunit;
 using Application = System.Windows.Forms.Application;
+using Timer = System.Windows.Forms.Timer;
 
 namespace MELMENEX.rcp.Tests.Views
 {
@@ -238,6 +241,57 @@ namespace MELMENEX.rcp.Tests.Views
 				}
 			}
 			return null;
+		}
+	}
+
+	/// <summary>
+	/// The mouse of the virtual display, moved and pressed through the X server (XTest), so the
+	/// program gets the events a user's mouse gives, grabs included.
+	/// </summary>
+	internal static class Mouse
+	{
+		public const uint Left = 1, Right = 3;
+
+		[DllImport("libX11.so.6")]
+		private static extern IntPtr XOpenDisplay(IntPtr name);
+
+		[DllImport("libX11.so.6")]
+		private static extern int XFlush(IntPtr display);
+
+		[DllImport("libXtst.so.6")]
+		private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
+
+		[DllImport("libXtst.so.6")]
+		private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, UIntPtr delay);
+
+		private static readonly IntPtr display = XOpenDisplay(IntPtr.Zero);
+
+		/// <summary>Presses and releases the button at the point (screen coordinates).</summary>
+		public static void Click(Point point, uint button)
+		{
+			XTestFakeMotionEvent(display, -1, point.X, point.Y, UIntPtr.Zero);
+			XTestFakeButtonEvent(display, button, true, UIntPtr.Zero);
+			XTestFakeButtonEvent(display, button, false, UIntPtr.Zero);
+			XFlush(display);
+		}
+
+		/// <summary>The middle of the cell's left part, on the screen.</summary>
+		public static Point At(GridFunctionView grid, SourceGrid2.Cells.Real.Cell cell)
+		{
+			grid.ShowCell(cell);
+			Rectangle bounds = (Rectangle)Ui.Call(grid, "CellDisplayRectangle", cell);
+			return grid.PointToScreen(new Point(bounds.X + 5, bounds.Y + bounds.Height / 2));
+		}
+
+		/// <summary>Handles the window's events for a while.</summary>
+		public static void Wait(int milliseconds)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			while (DateTime.Now < end)
+			{
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
 		}
 	}
 
@@ -552,6 +606,32 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal(-1, panel.Row(link));
 				Assert.False(panel.NewAssociations.ContainsKey(link.ItemID));
 				Assert.True(panel.Grid.RemovedAssociations.ContainsKey(link.ItemID));
+			}
+		}
+
+		[Fact]
+		public void RightClickedLinkIsTheOneTheContextMenuRemoves()
+		{
+			using (Panel panel = new Panel())
+			{
+				panel.View.ExpandAll();
+				IAssociation first = panel.Link(panel.Channel(0, 0).Application.CommunicationObjects.Item(0));
+				IAssociation second = panel.Link(panel.Channel(0, 1).Application.CommunicationObjects.Item(0));
+				panel.Focus(panel.Row(second));
+				int row = panel.Row(first);
+				Point point = Mouse.At(panel.Grid, (SourceGrid2.Cells.Real.Cell)panel.Grid[row, panel.Grid.GetItem(row).Level]);
+				// The menu's own loop runs no timers; a click beside the window closes it.
+				Thread closer = new Thread(delegate () { Thread.Sleep(1500); Mouse.Click(new Point(1270, 1010), Mouse.Left); });
+				closer.Start();
+				Mouse.Click(point, Mouse.Right);
+				Mouse.Wait(3000);
+				closer.Join();
+				using (new Modal(DialogResult.Yes))
+				{
+					Ui.Call(panel.Grid, "menuItemAssociationDeleteAssociation_Click", null, EventArgs.Empty);
+				}
+				Assert.Equal(-1, panel.Row(first));
+				Assert.NotEqual(-1, panel.Row(second));
 			}
 		}
 

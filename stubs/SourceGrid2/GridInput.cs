@@ -42,8 +42,9 @@ namespace SourceGrid2
 		}
 
 		/// <summary>
-		/// Focus and single-click edit on release, then MouseUp (any button) and Click (left) on the
-		/// cell where the button went down; a right click shows the items ContextMenuPopUp adds.
+		/// Focus (left or right button) and single-click edit on release, then MouseUp (any button) and
+		/// Click (left) on the cell where the button went down; a right click shows the items
+		/// ContextMenuPopUp adds.
 		/// </summary>
 		internal void PanelMouseUp(MouseEventArgs e)
 		{
@@ -64,6 +65,8 @@ namespace SourceGrid2
 				if (!startedOnFocus && focus == cell && cell.DataModel != null && (cell.EditableMode & EditableMode.SingleClick) != 0 && !cell.IsEditing())
 					cell.StartEdit(cell.Position, null);
 			}
+			else if (!resized && e.Button == MouseButtons.Right && CellAt(e.Location) == cell && IsSelectable(cell))
+				MoveFocus(cell, false);
 			foreach (IBehaviorModel behavior in behaviors)
 				if (behavior is CustomEvents)
 					((CustomEvents)behavior).OnMouseUp(new PositionMouseEventArgs(cell, e));
