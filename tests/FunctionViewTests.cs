@@ -739,6 +739,38 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		[Fact]
+		public void ApplicationIsChosenWithTheMouse()
+		{
+			using (Panel panel = new Panel())
+			{
+				panel.View.ExpandAll();
+				IChannel channel = panel.Channel(0, 0);
+				string other = channel.Applications.Item(1).Name;
+				Timer timer = new Timer();
+				timer.Interval = 300;
+				timer.Tick += delegate
+				{
+					foreach (Form form in Application.OpenForms)
+					{
+						if (form.Visible && form.FormBorderStyle == FormBorderStyle.None && form.Controls.Count > 0)
+						{
+							timer.Stop();
+							ListBox list = (ListBox)form.Controls[0];
+							Rectangle item = list.GetItemRectangle(list.Items.IndexOf(other));
+							Mouse.Click(list.PointToScreen(new Point(item.X + 5, item.Y + item.Height / 2)), Mouse.Left);
+							return;
+						}
+					}
+				};
+				timer.Start();
+				Mouse.Click(Mouse.At(panel.Grid, (SourceGrid2.Cells.Real.Cell)panel.Grid[panel.Row(channel), panel.Grid.ColumnsCount - 1]), Mouse.Left);
+				Mouse.Wait(3000);
+				timer.Stop();
+				Assert.Equal(other, channel.Application.Name);
+			}
+		}
+
+		[Fact]
 		public void CopyingFromASiblingTakesItsValuesAndOptionallyItsLinks()
 		{
 			using (Panel panel = new Panel())

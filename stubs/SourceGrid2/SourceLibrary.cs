@@ -314,6 +314,10 @@ namespace SourceLibrary.Windows.Forms
 					form.Hide();
 			};
 			form.Show(ParentControl.FindForm());
+			// The control whose click opened the list may still hold the mouse; taking it and letting
+			// it go frees it, so that a press on an item reaches the list.
+			inner.Capture = true;
+			inner.Capture = false;
 			inner.Focus();
 			while (form.Visible && !ParentControl.IsDisposed)
 			{
