@@ -453,6 +453,26 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		[Fact]
+		public void HidingADeviceLeavesTheOtherDevicesNames()
+		{
+			using (Panel panel = new Panel())
+			{
+				IDevicesList devices = panel.Project.RCPDevicesList;
+				Color shown = Name(panel, devices.Item(0)).ForeColor;
+				Assert.True(panel.Grid.HideDevice(devices.Item(1), devices.Item(2), true));
+				Assert.Equal(Name(panel, devices.Item(1)).BackColor, Name(panel, devices.Item(1)).ForeColor);
+				Assert.Equal(shown, Name(panel, devices.Item(0)).ForeColor);
+				Assert.Equal(shown, Name(panel, devices.Item(2)).ForeColor);
+			}
+		}
+
+		private static SourceGrid2.Cells.Real.Cell Name(Panel panel, IDevice device)
+		{
+			int row = panel.Row(device);
+			return (SourceGrid2.Cells.Real.Cell)panel.Grid[row, panel.Grid.GetItem(row).Level + 1];
+		}
+
+		[Fact]
 		public void JumpToChannelExpandsItsDeviceAndShowsItsApplication()
 		{
 			using (Panel panel = new Panel())

@@ -168,6 +168,7 @@ namespace SourceGrid2.Cells.Real
 	public class Cell : CellVirtual
 	{
 		private int columnSpan = 1;
+		private Common ownModel;
 
 		public Cell() { }
 
@@ -236,14 +237,15 @@ namespace SourceGrid2.Cells.Real
 			get { return VisualModel as Common ?? new Common(); }
 		}
 
+		/// <summary>The cell's own copy of its model, so that a colour set through the cell is its own.</summary>
 		private Common WritableModel
 		{
 			get
 			{
 				Common model = VisualModel as Common;
-				if (model == null || model.IsReadOnly)
-					VisualModel = model = model == null ? new Common() : (Common)model.Clone(false);
-				return model;
+				if (model == null || model != ownModel)
+					VisualModel = ownModel = model == null ? new Common() : (Common)model.Clone(false);
+				return ownModel;
 			}
 		}
 	}

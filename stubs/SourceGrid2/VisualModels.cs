@@ -45,8 +45,6 @@ namespace SourceGrid2.VisualModels
 		public RectangleBorder Border { get; set; }
 		public RectangleBorder SelectionBorder { get; set; }
 
-		internal bool IsReadOnly { get { return readOnly; } }
-
 		public object Clone(bool readOnly)
 		{
 			Common clone = (Common)MemberwiseClone();
