@@ -1,7 +1,11 @@
 using System;
+using System.Data.SqlTypes;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using MELMENEX.pp.Utilities;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.rcp.RCPTypes;
@@ -102,6 +106,57 @@ namespace MELMENEX.rcp.Tests
 			}
 			Assert.False(pool.AddCharacter('\u20ac', true));
 			Assert.True(pool.AddCharacter('a', true));
+		}
+
+		/// <summary>
+		/// Makes the program build its supports, device texts, font and symbols anew, asking the
+		/// language of the device texts there.
+		/// </summary>
+		private static void Renew(IAskForLanguage language)
+		{
+			InnerProject.askForLanguage = language;
+			InnerProject.RCPSupports = null;
+			InnerProject.RCPSystemTexts = null;
+			InnerProject.RCPFont = null;
+			InnerProject.RCPUserBitmaps = null;
+		}
+
+		/// <summary>Runs the code with German device texts, and renews the program's state after.</summary>
+		private static void WithGermanTexts(System.Action code)
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Renew(new German());
+			try
+			{
+				code();
+			}
+			finally
+			{
+				Renew(null);
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void UnicodePanelProjectIsSavedAndReadBackWithItsTexts()
+		{
+			WithGermanTexts(delegate
+			{
+				// As SaveBlob keeps it: the project with its symbols, texts and font.
+				InnerProject project = InnerProject.GetProjectData("ETS3 PROFESSIONAL", null, 7);
+				Assert.NotEmpty(InnerProject.RCPUserBitmaps.UserSymbols);
+				Assert.True(InnerProject.RCPFont.AddString("\u20ac"));
+				int texts = InnerProject.RCPSystemTexts.SystemTextItems.Length;
+				MemoryStream blob = new MemoryStream();
+				new BinaryFormatter().Serialize(blob, project);
+
+				InnerProject.RCPSystemTexts = null;
+				InnerProject loaded = InnerProject.GetProjectData("ETS3 PROFESSIONAL", new SqlBinary(blob.ToArray()), 7);
+				Assert.Equal(project.RCPDevicesList.Count, loaded.RCPDevicesList.Count);
+				Assert.Equal("de-DE", InnerProject.RCPSystemTexts.CultureName);
+				Assert.Equal(texts, InnerProject.RCPSystemTexts.SystemTextItems.Length);
+				Assert.Contains('\u20ac', InnerProject.RCPSystemTexts.CharPool.CharList);
+			});
 		}
 
 		[Fact]

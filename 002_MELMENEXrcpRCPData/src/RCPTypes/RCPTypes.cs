@@ -16,6 +16,7 @@ namespace MELMENEX.rcp.RCPTypes
 	/// <summary>
 	/// One item of the panel's system texts.
 	/// </summary>
+	[Serializable]
 	public class SystemTextItem
 	{
 		public int number;
