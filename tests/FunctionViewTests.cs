@@ -32,10 +32,15 @@ namespace MELMENEX.rcp.Tests.Views
 		/// <summary>How often the trees reported a change (MainForm redraws the preview then).</summary>
 		public int Changes;
 
-		public Panel()
+		public Panel() : this(4)
+		{
+		}
+
+		/// <summary>The same with a new project of a panel of that code.</summary>
+		public Panel(int code)
 		{
 			WriteRegistry();
-			Project = InnerProject.GetProjectData("ETS3 PROFESSIONAL", null, 4);
+			Project = InnerProject.GetProjectData("ETS3 PROFESSIONAL", null, code);
 			MainGroup main = new MainGroup();
 			main.name = "Haupt";
 			main.middleGroups = new ArrayList();

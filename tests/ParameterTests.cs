@@ -13,7 +13,7 @@ namespace MELMENEX.rcp.Tests.Views
 	/// </summary>
 	public class ParameterTests
 	{
-		private static GridParameterStandard Show(Panel panel, object deviceOrChannel)
+		internal static GridParameterStandard Show(Panel panel, object deviceOrChannel)
 		{
 			panel.Grid.SelectObject(deviceOrChannel);
 			return Ui.Field<GridParameterStandard>(Ui.Field<Parameters>(panel.View, "parameterView"), "gridParameterStandard");
