@@ -91,6 +91,10 @@ namespace MELMENEX.rcp.Tests.Views
 			get { return Project.Project.Domains[0].Rooms[0]; }
 		}
 
+		/// <summary>
+		/// The settings the program writes on its first start: a window's Load writes none into a
+		/// key that exists, so a later window of this run reads them from here.
+		/// </summary>
 		public static void WriteRegistry()
 		{
 			RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\BelveRix Elektro\Raum Control Panel");
@@ -99,6 +103,9 @@ namespace MELMENEX.rcp.Tests.Views
 			key.SetValue("SplitterPosFunction", 480);
 			key.SetValue("SplitterPosFunctionColumnHeader", 240);
 			key.SetValue("SplitterPosParameterColumnHeader", 240);
+			key.SetValue("AutoSave", 1);
+			key.SetValue("AutoSaveTime", 1);
+			key.SetValue("AutoMove", 0);
 			key.Close();
 		}
 
