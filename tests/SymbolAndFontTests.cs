@@ -1,11 +1,20 @@
 using System;
+using System.Data.SqlTypes;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using System.Windows.Forms;
+using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.rcp.RCPTypes;
+using MELMENEX.rcp.Tests.Views;
 using Xunit;
+using Cell = SourceGrid2.Cells.Real.Cell;
+using Panel = MELMENEX.rcp.Tests.Views.Panel;
 
 namespace MELMENEX.rcp.Tests
 {
@@ -102,6 +111,94 @@ namespace MELMENEX.rcp.Tests
 			}
 			Assert.False(pool.AddCharacter('\u20ac', true));
 			Assert.True(pool.AddCharacter('a', true));
+		}
+
+		/// <summary>
+		/// Makes the program build its supports, device texts, font and symbols anew, asking the
+		/// language of the device texts there.
+		/// </summary>
+		private static void Renew(IAskForLanguage language)
+		{
+			InnerProject.askForLanguage = language;
+			InnerProject.RCPSupports = null;
+			InnerProject.RCPSystemTexts = null;
+			InnerProject.RCPFont = null;
+			InnerProject.RCPUserBitmaps = null;
+		}
+
+		/// <summary>Runs the code with German device texts, and renews the program's state after.</summary>
+		private static void WithGermanTexts(System.Action code)
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Renew(new German());
+			try
+			{
+				code();
+			}
+			finally
+			{
+				Renew(null);
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void UnicodePanelProjectIsSavedAndReadBackWithItsTexts()
+		{
+			WithGermanTexts(delegate
+			{
+				// As SaveBlob keeps it: the project with its symbols, texts and font.
+				InnerProject project = InnerProject.GetProjectData("ETS3 PROFESSIONAL", null, 7);
+				Assert.NotEmpty(InnerProject.RCPUserBitmaps.UserSymbols);
+				Assert.True(InnerProject.RCPFont.AddString("\u20ac"));
+				int texts = InnerProject.RCPSystemTexts.SystemTextItems.Length;
+				MemoryStream blob = new MemoryStream();
+				new BinaryFormatter().Serialize(blob, project);
+
+				InnerProject.RCPSystemTexts = null;
+				InnerProject loaded = InnerProject.GetProjectData("ETS3 PROFESSIONAL", new SqlBinary(blob.ToArray()), 7);
+				Assert.Equal(project.RCPDevicesList.Count, loaded.RCPDevicesList.Count);
+				Assert.Equal("de-DE", InnerProject.RCPSystemTexts.CultureName);
+				Assert.Equal(texts, InnerProject.RCPSystemTexts.SystemTextItems.Length);
+				Assert.Contains('\u20ac', InnerProject.RCPSystemTexts.CharPool.CharList);
+			});
+		}
+
+		[Fact]
+		public void UserSymbolChosenInTheGridSetsTheParameter()
+		{
+			string symbols = Path.Combine(Utilities.CurrentDir, RCPInit.PathOfSymbolFiles);
+			Directory.CreateDirectory(symbols);
+			WithGermanTexts(delegate
+			{
+				try
+				{
+					WriteBitmap(Path.Combine(symbols, "s1_11111111-2222-3333-4444-555555555555.bmp"), Color.Black);
+					using (Panel panel = new Panel(7))
+					{
+						Assert.True(InnerProject.RCPUserBitmaps.SymbolManagement());
+						// "Startbild" of the display device.
+						MELMENEX.rcp.Controls.GridParameterStandard display = ParameterTests.Show(panel, panel.Project.RCPDevicesList.Item(1));
+						int column = display.ColumnsCount - 1;
+						IParameter logo = (IParameter)display[5, column].Tag;
+						using (new Modal(delegate (Form form)
+						{
+							((ListBox)form.Controls[0]).SelectedIndex = 1;
+							return DialogResult.OK;
+						}))
+						{
+							((Cell)display[5, column]).StartEdit(new SourceGrid2.Position(5, column), null);
+						}
+						ushort chosen = InnerProject.RCPUserBitmaps.UserSymbols[1].Index;
+						Assert.Equal(chosen, logo.Value);
+						Assert.Equal(chosen, InnerProject.RCPUserBitmaps.Compile(0x1000)[0]);
+					}
+				}
+				finally
+				{
+					Directory.Delete(symbols, true);
+				}
+			});
 		}
 
 		[Fact]
