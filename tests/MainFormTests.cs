@@ -170,7 +170,7 @@ namespace MELMENEX.rcp.Tests
 					},
 					HostedWindow.Reply(DialogResult.OK));
 				Assert.Equal(6, window.Dialogs.Count);
-				Assert.Contains("2055", window.Dialogs[5]);
+				Assert.Contains(" 1/0/7 ", window.Dialogs[5]);
 				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
 				Assert.NotEqual("Jalousie", device.Channels.Item(3).Application.Name);
 			}

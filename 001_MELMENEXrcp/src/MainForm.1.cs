@@ -268,7 +268,7 @@ namespace MELMENEX.rcp
 					if (!((Action)action).InternalAddress && action.Associations.Count > 0 && !HasExternalAddress(action))
 					{
 						AddHandlerToRCPFont(true);
-						string text = string.Format(ResourceFactory.RManager.GetString("msgBoxImportAddressMissing_#Die Gruppenadresse {0} der Vorlage ist im Projekt nicht vorhanden. Der Import wird abgebrochen."), action.GroupAddress);
+						string text = string.Format(ResourceFactory.RManager.GetString("msgBoxImportAddressMissing_#Die Gruppenadresse {0} der Vorlage ist im Projekt nicht vorhanden. Der Import wird abgebrochen."), ConvertGroupadressToString(action.GroupAddress, PlugInData.HostGroupAddressLevel));
 						MessageBox.Show(text, ResourceFactory.RManager.GetString("general_#Hinweis"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						return;
 					}
