@@ -365,7 +365,7 @@ namespace MELMENEX.rcp
 			string filename = Assembly.GetExecutingAssembly().Location;
 			// The file is written next to the executing assembly. FileMode.Create overwrites it on
 			// every call.
-			filename = filename.Substring(0, filename.LastIndexOf("\\") + 1) + "GroupAdress.txt";
+			filename = filename.Substring(0, filename.LastIndexOf(Path.DirectorySeparatorChar) + 1) + "GroupAdress.txt";
 			FileStream fileStream = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
 			StreamWriter streamWriter = new StreamWriter(fileStream, System.Text.Encoding.Default);
 
