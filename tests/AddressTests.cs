@@ -72,7 +72,7 @@ namespace MELMENEX.rcp.Tests.Views
 		{
 			using (Panel panel = new Panel())
 			{
-				AddSubGroup(panel, "7", "Sieben");
+				SubGroup seven = AddSubGroup(panel, "7", "Sieben");
 				AddSubGroup(panel, "3", "Drei");
 				TreeNode middle = panel.LightNode.Parent;
 				((MiddleGroup)middle.Tag).subGroups.Reverse();
@@ -83,6 +83,16 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal(new[] { 1, 3, 7 }, Array.ConvertAll(((MiddleGroup)middle.Tag).subGroups.ToArray(), g => ((SubGroup)g).address));
 				Assert.Equal(3, middle.Nodes.Count);
 				Assert.Same(panel.Light, middle.Nodes[0].Tag);
+
+				// After sorting the root, a menu command still runs once.
+				panel.Addresses.externalAddresses.SelectedNode = panel.Addresses.externalAddresses.Nodes[0];
+				Ui.Call(panel.Addresses, "menuItemSortExternalAddresses_Click", null, EventArgs.Empty);
+				panel.Addresses.externalAddresses.SelectedNode = Ui.Find(panel.Addresses.externalAddresses.Nodes, seven);
+				using (Modal modal = new Modal(DialogResult.Cancel))
+				{
+					Ui.Field<MenuItem>(panel.Addresses, "menuItemChangeAddress").PerformClick();
+					Assert.Single(modal.Seen);
+				}
 			}
 		}
 

@@ -3419,13 +3419,10 @@ namespace MELMENEX.rcp.Controls
 			}
 			else
 			{
-				// The root node is removed, and InsertAddresses rebuilds a new root from the
-				// sorted MainGroups.
 				selectedNode.Nodes.Clear();
-				externalAddresses.SelectedNode.Remove();
 
 				MainGroups.Sort(new ComparerForMainGroups());
-                InsertAddresses(MainGroups, AddressLevel);
+                foreach(MainGroup mainGroup in MainGroups) InsertMainGroup(selectedNode, mainGroup, false);
                 
 			}
 		}
