@@ -342,6 +342,22 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
+		public void BottomToolbarDropDownListsTheKeysAndSelectsOne()
+		{
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				ToolBar toolBar = window.Field<ToolBar>("toolBarBottom");
+				ContextMenu menu = window.Field<ContextMenu>("contextMenuToolBarBottom");
+				IChannel first = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0).Channels.Item(0));
+				MethodInfo dropDown = typeof(MainForm).GetMethod("toolBarBottom_ButtonDropDown", BindingFlags.NonPublic | BindingFlags.Instance);
+				window.OnUi(() => dropDown.Invoke(window.Form, new object[] { toolBar, new ToolBarButtonClickEventArgs(toolBar.Buttons[0]) }));
+				Assert.Equal("Taste 1", window.OnUi(() => menu.MenuItems[0].Text));
+				window.OnUi(() => menu.MenuItems[0].MenuItems[0].PerformClick());
+				Assert.Same(first, window.OnUi(() => Grid(window).GetSelectedObject()));
+			}
+		}
+
+		[Fact]
 		public void DeviceSettingsRefuseAnAddressTheHostHasAndHandTheNewOneOver()
 		{
 			using (HostedWindow window = new HostedWindow())
