@@ -214,8 +214,8 @@ namespace HostStandIn
 		}
 
 		/// <summary>
-		/// The host's device: the panel of the PP40_Host catalogue in the one room of a new project,
-		/// with the project's functions, actions (keeping their ids) and links.
+		/// The host's device: the panel of the PP40_Host catalogue in the one room of a new project (the
+		/// room named in SetRoomName), with the project's functions, actions (keeping their ids) and links.
 		/// </summary>
 		private Device BuildDevice()
 		{
@@ -226,6 +226,7 @@ namespace HostStandIn
 			hostProject.Name = project.Name;
 			hostProject.ProductDatabaseCompletePath = Path.Combine(MELMENEX.pp.Utilities.Utilities.CurrentDir, "Products", "RCP", "PP40_Host.xml");
 			IRoom room = hostProject.Domains.Item(0).Rooms.Item(0);
+			((MELMENEX.pp.BLogic.Room)room).Name = project.Room;
 
 			Dictionary<string, IFunction> functions = new Dictionary<string, IFunction>();
 			foreach (FunctionData f in project.Functions)

@@ -173,10 +173,12 @@ namespace MELMENEX.pp.BLogic
 			actions = new Actions(this);
 		}
 
-		public string Name { get; private set; }
+		/// <summary>The host names its room, as it hands the name to the plug-in (SetRoomName).</summary>
+		public string Name { get; set; }
 		public IDomain Domain { get; private set; }
 		public IProject Project { get { return project ?? Domain.Project; } set { project = value; } }
 		public IActions Actions { get { return actions; } }
+		public override string ToString() { return Name; }
 
 		/// <summary>The functions that have actions in this room.</summary>
 		public IFunctions Functions
