@@ -170,7 +170,7 @@ namespace MELMENEX.rcp.Tests
 					},
 					HostedWindow.Reply(DialogResult.OK));
 				Assert.Equal(6, window.Dialogs.Count);
-				Assert.Contains("2055", window.Dialogs[5]);
+				Assert.Contains(" 1/0/7 ", window.Dialogs[5]);
 				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
 				Assert.NotEqual("Jalousie", device.Channels.Item(3).Application.Name);
 			}
@@ -338,6 +338,22 @@ namespace MELMENEX.rcp.Tests
 				});
 				Assert.True(first.Checked);
 				Assert.Equal(rows, window.OnUi(() => VisibleRows(grid)));
+			}
+		}
+
+		[Fact]
+		public void BottomToolbarDropDownListsTheKeysAndSelectsOne()
+		{
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				ToolBar toolBar = window.Field<ToolBar>("toolBarBottom");
+				ContextMenu menu = window.Field<ContextMenu>("contextMenuToolBarBottom");
+				IChannel first = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0).Channels.Item(0));
+				MethodInfo dropDown = typeof(MainForm).GetMethod("toolBarBottom_ButtonDropDown", BindingFlags.NonPublic | BindingFlags.Instance);
+				window.OnUi(() => dropDown.Invoke(window.Form, new object[] { toolBar, new ToolBarButtonClickEventArgs(toolBar.Buttons[0]) }));
+				Assert.Equal("Taste 1", window.OnUi(() => menu.MenuItems[0].Text));
+				window.OnUi(() => menu.MenuItems[0].MenuItems[0].PerformClick());
+				Assert.Same(first, window.OnUi(() => Grid(window).GetSelectedObject()));
 			}
 		}
 
