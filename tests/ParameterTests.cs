@@ -70,6 +70,20 @@ namespace MELMENEX.rcp.Tests.Views
 			}
 		}
 
+		/// <summary>Chooses the second option in the row's value cell.</summary>
+		private static void ChooseSecond(GridParameterStandard grid, int row)
+		{
+			Cell cell = (Cell)grid[row, grid.ColumnsCount - 1];
+			using (new Modal(delegate (Form form)
+			{
+				((ListBox)form.Controls[0]).SelectedIndex = 1;
+				return DialogResult.OK;
+			}))
+			{
+				cell.StartEdit(new SourceGrid2.Position(row, grid.ColumnsCount - 1), null);
+			}
+		}
+
 		[Fact]
 		public void OptionAndTextCellsWriteTheParameter()
 		{
@@ -78,15 +92,7 @@ namespace MELMENEX.rcp.Tests.Views
 				GridParameterStandard display = Show(panel, panel.Project.RCPDevicesList.Item(1));
 				IParameter language = Parameter(display, 0);
 				IOptionStruct options = ((IVariable_Enum)language.Variable).Option;
-				Cell cell = (Cell)display[0, display.ColumnsCount - 1];
-				using (new Modal(delegate (Form form)
-				{
-					((ListBox)form.Controls[0]).SelectedIndex = 1;
-					return DialogResult.OK;
-				}))
-				{
-					cell.StartEdit(new SourceGrid2.Position(0, display.ColumnsCount - 1), null);
-				}
+				ChooseSecond(display, 0);
 				Assert.Equal(options[1].Key, language.Value);
 
 				IParameter greeting = Parameter(display, 4);
@@ -95,6 +101,20 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal("Hallo", greeting.StringValue);
 				Edit(display, 4, "");
 				Assert.Equal(((Parameter)greeting).DefaultStringValue, greeting.StringValue);
+			}
+		}
+
+		[Fact]
+		public void AParameterEditReportsAProjectChange()
+		{
+			using (Panel panel = new Panel())
+			{
+				GridParameterStandard keys = Show(panel, panel.Project.RCPDevicesList.Item(0));
+				int changes = panel.Changes;
+				ChooseSecond(keys, 0);
+				Assert.Equal("Tastensperre", Parameter(keys, 0).Text);
+				Assert.Equal(1L, Parameter(keys, 0).Value);
+				Assert.True(panel.Changes > changes);
 			}
 		}
 

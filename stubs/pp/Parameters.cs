@@ -95,19 +95,20 @@ namespace MELMENEX.pp.BLogic
 				else
 					this.value = value;
 				ChannelContentChanged();
+				Finished();
 			}
 		}
 
 		public string StringValue
 		{
 			get { return stringValue ?? ""; }
-			set { if (value != stringValue && !Cancelled()) stringValue = value; }
+			set { if (value != stringValue && !Cancelled()) { stringValue = value; Finished(); } }
 		}
 
 		public float FloatValue
 		{
 			get { return floatValue; }
-			set { if (value != floatValue && !Cancelled()) floatValue = value; }
+			set { if (value != floatValue && !Cancelled()) { floatValue = value; Finished(); } }
 		}
 
 		/// <summary>The symbol number shown: for BITMAP the image of the value, for symbols the value itself.</summary>
@@ -128,6 +129,9 @@ namespace MELMENEX.pp.BLogic
 
 		/// <summary>Raises OnClientCancel before a change; true when a handler cancels it.</summary>
 		bool Cancelled() { return Database != null && Database.RaiseClientCancel(this, this); }
+
+		/// <summary>Raises OnFinished once a change of the value is done.</summary>
+		void Finished() { if (Database != null) Database.RaiseFinished(this, this); }
 
 		/// <summary>A value that shows or hides communication objects changes the channel's content.</summary>
 		void ChannelContentChanged()
