@@ -27,15 +27,24 @@ namespace MELMENEX.rcp.Tests.Views
 		/// <summary>Types the text into the row's value cell and leaves it; returns the messages shown.</summary>
 		private static string Edit(GridParameterStandard grid, int row, string text)
 		{
-			int column = grid.ColumnsCount - 1;
-			Cell cell = (Cell)grid[row, column];
+			return Edit(grid, (Cell)grid[row, grid.ColumnsCount - 1], text);
+		}
+
+		/// <summary>The same for a cell whose editor may be open already.</summary>
+		private static string Edit(GridParameterStandard grid, Cell cell, string text)
+		{
 			using (Modal modal = new Modal(DialogResult.OK))
 			{
-				cell.StartEdit(new SourceGrid2.Position(row, column), text);
-				NumericUpDown upDown = ((SourceGrid2.DataModels.EditorControlBase)cell.DataModel).GetEditorControl(grid.ScrollablePanel) as NumericUpDown;
+				cell.StartEdit(new SourceGrid2.Position(cell.Row, cell.Column), text);
+				Control editor = ((SourceGrid2.DataModels.EditorControlBase)cell.DataModel).GetEditorControl(grid.ScrollablePanel);
+				NumericUpDown upDown = editor as NumericUpDown;
 				if (upDown != null)
 				{
 					upDown.Value = decimal.Parse(text);
+				}
+				else if (editor is TextBox)
+				{
+					editor.Text = text;
 				}
 				if (cell.IsEditing())
 				{
@@ -118,6 +127,21 @@ namespace MELMENEX.rcp.Tests.Views
 			}
 		}
 
+		[Fact]
+		public void TheChannelNameCellRenamesTheChannel()
+		{
+			using (Panel panel = new Panel())
+			{
+				IChannel channel = panel.Channel(1, 0);
+				GridParameterStandard message = Show(panel, channel);
+				Assert.Equal("Kanalname", Parameter(message, 0).Text);
+				Assert.Equal("", Edit(message, 0, "Fenster"));
+				Assert.Equal("Fenster", Parameter(message, 0).StringValue);
+				Assert.Equal("Fenster", channel.Name);
+				Assert.Equal("Fenster", panel.Grid[panel.Row(channel), panel.Grid.GetItem(panel.Row(channel)).Level + 1].Value);
+			}
+		}
+
 		private static int Column(GridMatrix matrix, string text)
 		{
 			for (int column = 0; column < matrix.ColumnsCount; column++)
@@ -131,6 +155,19 @@ namespace MELMENEX.rcp.Tests.Views
 			throw new ArgumentException(text);
 		}
 
+		/// <summary>Shows the channel of the scenes and times device; returns its matrix.</summary>
+		private static GridMatrix Matrix(Panel panel, int channel)
+		{
+			panel.Grid.SelectObject(panel.Channel(3, channel));
+			return Ui.Field<GridMatrix>(Ui.Field<Parameters>(panel.View, "parameterView"), "gridMatrix");
+		}
+
+		/// <summary>The parameters of the matrix column.</summary>
+		private static IParametersList Cells(GridMatrix matrix, int column)
+		{
+			return ((IParameter)matrix[0, column].Tag).Parameters;
+		}
+
 		private static void MatrixMenu(GridMatrix matrix, int column, string handler)
 		{
 			typeof(GridMatrix).GetField("activeHeaderCell", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(matrix, column);
@@ -142,12 +179,10 @@ namespace MELMENEX.rcp.Tests.Views
 		{
 			using (Panel panel = new Panel())
 			{
-				panel.Grid.SelectObject(panel.Channel(3, 1));
-				GridMatrix matrix = Ui.Field<GridMatrix>(Ui.Field<Parameters>(panel.View, "parameterView"), "gridMatrix");
+				GridMatrix matrix = Matrix(panel, 1);
 				int first = Column(matrix, "Programm 1");
-				int second = Column(matrix, "Programm 2");
-				IParametersList one = ((IParameter)matrix[0, first].Tag).Parameters;
-				IParametersList two = ((IParameter)matrix[0, second].Tag).Parameters;
+				IParametersList one = Cells(matrix, first);
+				IParametersList two = Cells(matrix, Column(matrix, "Programm 2"));
 				one.Item(2).Value = 96;
 				one.Item(3).Value = 0;
 				two.Item(3).Value = 0;
@@ -166,15 +201,30 @@ namespace MELMENEX.rcp.Tests.Views
 		{
 			using (Panel panel = new Panel())
 			{
-				panel.Grid.SelectObject(panel.Channel(3, 0));
-				GridMatrix matrix = Ui.Field<GridMatrix>(Ui.Field<Parameters>(panel.View, "parameterView"), "gridMatrix");
+				GridMatrix matrix = Matrix(panel, 0);
 				int scene = Column(matrix, "Szene 1");
-				IParametersList outputs = ((IParameter)matrix[0, scene].Tag).Parameters;
+				IParametersList outputs = Cells(matrix, scene);
 				outputs.Item(0).Value = 0;
 				outputs.Item(1).Value = 1;
 
 				MatrixMenu(matrix, scene, "menuItemInvertSceneObjects_Click");
 				Assert.Equal(new long[] { 1, 0, 2 }, new[] { outputs.Item(0).Value, outputs.Item(1).Value, outputs.Item(2).Value });
+			}
+		}
+
+		[Fact]
+		public void ASceneIsRenamedInItsHeader()
+		{
+			using (Panel panel = new Panel())
+			{
+				GridMatrix matrix = Matrix(panel, 0);
+				int scene = Column(matrix, "Szene 4");
+				object click = Activator.CreateInstance(typeof(SourceGrid2.PositionEventArgs), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,
+					new object[] { matrix[0, scene] }, null);
+				Ui.Call(matrix, "colHeader_Click", matrix, click);
+				Assert.Equal("", Edit(matrix, (Cell)matrix[0, scene], "Abend"));
+				Assert.Equal("Abend", ((IParameter)matrix[0, scene].Tag).StringValue);
+				Assert.Equal("Abend", matrix[0, scene].Value);
 			}
 		}
 
@@ -220,8 +270,7 @@ namespace MELMENEX.rcp.Tests.Views
 			{
 				using (Panel panel = new Panel())
 				{
-					panel.Grid.SelectObject(panel.Channel(3, 1));
-					GridMatrix matrix = Ui.Field<GridMatrix>(Ui.Field<Parameters>(panel.View, "parameterView"), "gridMatrix");
+					GridMatrix matrix = Matrix(panel, 1);
 					int first = Column(matrix, "Programm 1");
 					matrix.Columns[first].Width = 123;
 					object mouseUp = Activator.CreateInstance(typeof(SourceGrid2.PositionMouseEventArgs), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,

@@ -566,6 +566,11 @@ namespace MELMENEX.rcp.Controls {
     /// </summary>
     protected internal Cell SetEditor(IParameter parameter) {
       Cell cell = CreateCell(parameter);
+      // Channel and scene names are texts, for which CreateCell has no case.
+      if (parameter.Type == ParamType.CHANNEL || parameter.Type == ParamType.MatrixScene) {
+        cell = new ParameterStringCell();
+        ((ParameterStringCell) cell).GridFunctionView = FunctionView.GridFunctionView;
+      }
       cell.Tag = parameter;
       cell.VisualModel = VisualModelEditor;
       switch (parameter.Type) {
@@ -638,7 +643,9 @@ namespace MELMENEX.rcp.Controls {
         case ParamType.STRING:
         case ParamType.TEXT200:
         case ParamType.TEXT020:
-        case ParamType.TEXT010: {
+        case ParamType.TEXT010:
+        case ParamType.CHANNEL:
+        case ParamType.MatrixScene: {
             cell.Value = parameter.StringValue;
             cell.DataModel = new EditorTextBox(typeof(string));
             CustomEvents cellEvents = new CustomEvents();

@@ -9,9 +9,9 @@ namespace MELMENEX.pp.PDBEnums
 	{
 		NODE, GROUP, CHANNEL, OPTION, LIST, BITARRAY, INT, LONG, FLOAT, TIME, TIMER4, TIMER5, TIMER9,
 		STRING, TEXT010, TEXT020, TEXT200, BITMAP, USER_BITMAP, MATRIX, MatrixScene, MatrixTimeSwitch, V_COL,
-		ChannelNameList, Constant, ParamNameChannel, Text,
+		ChannelNameList, Constant, Text,
 		ptCUTouch_Icon, ptImage, ptUTF8_EditText, ptUTF8_SelectableText, ptUTF8_StaticText,
-		Alpha = STRING, ChannelName = CHANNEL, Float = FLOAT, Signed = INT, UnSigned = LONG,
+		Alpha = STRING, ChannelName = CHANNEL, ParamNameChannel = CHANNEL, Float = FLOAT, Signed = INT, UnSigned = LONG,
 		Symbol = BITMAP, Users = USER_BITMAP, BitField = BITARRAY
 	}
 
