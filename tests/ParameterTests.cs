@@ -229,6 +229,25 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		[Fact]
+		public void PastingASceneCopiesItsValues()
+		{
+			using (Panel panel = new Panel())
+			{
+				GridMatrix matrix = Matrix(panel, 0);
+				int first = Column(matrix, "Szene 1");
+				int second = Column(matrix, "Szene 2");
+				Cells(matrix, first).Item(0).Value = 1;
+				Cells(matrix, first).Item(1).Value = 0;
+
+				MatrixMenu(matrix, first, "menuItemCopyScene_Click");
+				MatrixMenu(matrix, second, "menuItemInsertScene_Click");
+				IParametersList two = Cells(matrix, second);
+				Assert.Equal(new long[] { 1, 0, 2, 2 }, new[] { two.Item(0).Value, two.Item(1).Value, two.Item(2).Value, two.Item(3).Value });
+				Assert.Equal("Ein", matrix[1, second].Value);
+			}
+		}
+
+		[Fact]
 		public void DeviceTextsComeFromTheLanguageChosenInTheDialog()
 		{
 			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;

@@ -140,13 +140,20 @@ namespace MELMENEX.pp.BLogic
 		}
 
 		/// <summary>The &lt;Parameter&gt; children of an element; Repeat="n" copies one, putting the
-		/// copy's number in place of {n} in its name, text and default.</summary>
+		/// copy's number in place of {n} in its name, text and default. The copies share the
+		/// definitions of their sub-parameters, so those match from copy to copy.</summary>
 		static List<ParamDef> ReadParameters(XmlElement parent)
 		{
 			List<ParamDef> list = new List<ParamDef>();
 			foreach (XmlElement p in parent.SelectNodes("Parameter"))
+			{
+				List<ParamDef> children = ReadParameters(p);
 				for (int n = 1; n <= Int(p, "Repeat", 1); n++)
+				{
 					list.Add(ReadParameter(p, n.ToString(Inv), list.Count));
+					list[list.Count - 1].Children.AddRange(children);
+				}
+			}
 			return list;
 		}
 
@@ -187,7 +194,6 @@ namespace MELMENEX.pp.BLogic
 				case ParamType.TIMER4: case ParamType.TIMER5: case ParamType.TIMER9:
 					def.Variable = new Variable_Timer(Int(p, "Min", 0), Int(p, "Max", int.MaxValue), Attr(p, "Format", "0.0m")); break;
 			}
-			foreach (ParamDef child in ReadParameters(p)) def.Children.Add(child);
 			return def;
 		}
 
