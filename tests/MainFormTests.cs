@@ -376,6 +376,28 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
+		public void DeviceSettingsRefuseAnAddressOutsideTheirRangeWithoutAskingTheHost()
+		{
+			using (HostedWindow window = new HostedWindow())
+			{
+				window.HandInActionMode();
+				window.Show();
+				bool valid = true;
+				window.Click("mainMenuChangeAddress_Click", f =>
+					{
+						HostedWindow.Field<TextBox>(f, "tbAddress").Text = "9.9.9";
+						valid = f.ValidateChildren();
+						HostedWindow.Press("btCancel")(f);
+					},
+					HostedWindow.Reply(DialogResult.OK));
+				Assert.False(valid);
+				Assert.EndsWith(English("msgBoxFormatWarning_#Bitte überprüfen Sie das Format bzw. den Gültigkeitsbereich der eingegebenen physikalischen Adresse."), window.Dialogs[1]);
+				Assert.DoesNotContain(window.Host.Calls, call => call.StartsWith("SetPhysAddr"));
+				Assert.Equal(0x1105, window.HostDevice.PhysAddr);
+			}
+		}
+
+		[Fact]
 		public void AboutBoxOpensTheLicence()
 		{
 			using (HostedWindow window = HostedWindow.Open(null))

@@ -137,7 +137,8 @@ namespace MELMENEX.pp.Utilities
 		public static void WriteLine(Exception e) { WriteLine(e.ToString()); }
 	}
 
-	/// <summary>Physical addresses "area.line.device" (4, 4 and 8 bits).</summary>
+	/// <summary>Physical addresses "area.line.device" (4, 4 and 8 bits); valid are those in the
+	/// range the device settings state, [1.1.0 - 7.15.254].</summary>
 	public static class PhysicalAddress
 	{
 		public static string ConvertToString(int address)
@@ -151,7 +152,7 @@ namespace MELMENEX.pp.Utilities
 			string[] parts = address.Trim().Split('.');
 			int a, l, d;
 			return parts.Length == 3 && int.TryParse(parts[0], out a) && int.TryParse(parts[1], out l) && int.TryParse(parts[2], out d)
-				&& a >= 0 && a <= 15 && l >= 0 && l <= 15 && d >= 0 && d <= 255;
+				&& a >= 1 && a <= 7 && l >= 1 && l <= 15 && d >= 0 && d <= 254;
 		}
 
 		public static int ConvertToInt32(string address)
