@@ -86,6 +86,8 @@ namespace MELMENEX.rcp.Tests.Views
 			get { return Project.Project.Domains[0].Rooms[0]; }
 		}
 
+		/// <summary>The settings key as the main window's first start writes it: a window opened
+		/// later in the same run reads all of its values.</summary>
 		public static void WriteRegistry()
 		{
 			RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\BelveRix Elektro\Raum Control Panel");
@@ -94,6 +96,9 @@ namespace MELMENEX.rcp.Tests.Views
 			key.SetValue("SplitterPosFunction", 480);
 			key.SetValue("SplitterPosFunctionColumnHeader", 240);
 			key.SetValue("SplitterPosParameterColumnHeader", 240);
+			key.SetValue("AutoSave", 1);
+			key.SetValue("AutoSaveTime", 1);
+			key.SetValue("AutoMove", 0);
 			key.Close();
 		}
 

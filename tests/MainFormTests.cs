@@ -91,6 +91,7 @@ namespace MELMENEX.rcp.Tests
 
 		private static void SetAutoSave(int on, int minutes)
 		{
+			Views.Panel.WriteRegistry();
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key))
 			{
 				key.SetValue("AutoSave", on);

@@ -78,7 +78,7 @@ namespace MELMENEX.rcp.Tests
 			PrintDocument document = new PrintDocument();
 			document.PrinterSettings.PrinterName = "PDF";
 			SetField(form, "printDocument", document);
-			Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\BelveRix Elektro\Raum Control Panel").Close();
+			Views.Panel.WriteRegistry();
 			Call(form, "WritePrinterSettingToRegistry", new Margins(10, 20, 30, 40));
 
 			Assert.Equal("PDF,10,30,20,40", Call(NewWindow(), "ReadPrinterSettingFromRegistry"));
