@@ -91,6 +91,7 @@ namespace MELMENEX.rcp.Tests
 
 		private static void SetAutoSave(int on, int minutes)
 		{
+			Views.Panel.WriteRegistry();
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key))
 			{
 				key.SetValue("AutoSave", on);
@@ -388,6 +389,28 @@ namespace MELMENEX.rcp.Tests
 				List<string> calls = window.Host.Calls;
 				Assert.Equal(new[] { "SetPhysAddr 4361 False", "SetPhysAddr 4357 True", "SetPhysAddr 4359 True", "SetPhysAddr 4357 True", "SetPhysAddr 4359 True", "SetInstallationPlace Bad" },
 					calls.GetRange(1, calls.Count - 1));
+			}
+		}
+
+		[Fact]
+		public void DeviceSettingsRefuseAnAddressOutsideTheirRangeWithoutAskingTheHost()
+		{
+			using (HostedWindow window = new HostedWindow())
+			{
+				window.HandInActionMode();
+				window.Show();
+				bool valid = true;
+				window.Click("mainMenuChangeAddress_Click", f =>
+					{
+						HostedWindow.Field<TextBox>(f, "tbAddress").Text = "9.9.9";
+						valid = f.ValidateChildren();
+						HostedWindow.Press("btCancel")(f);
+					},
+					HostedWindow.Reply(DialogResult.OK));
+				Assert.False(valid);
+				Assert.EndsWith(English("msgBoxFormatWarning_#Bitte überprüfen Sie das Format bzw. den Gültigkeitsbereich der eingegebenen physikalischen Adresse."), window.Dialogs[1]);
+				Assert.DoesNotContain(window.Host.Calls, call => call.StartsWith("SetPhysAddr"));
+				Assert.Equal(0x1105, window.HostDevice.PhysAddr);
 			}
 		}
 
