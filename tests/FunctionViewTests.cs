@@ -572,9 +572,7 @@ namespace MELMENEX.rcp.Tests.Views
 				GroupAddress light = panel.Addresses.GetGroupAddress(panel.LightNode);
 				DataObject data = new DataObject("MELMENEX.rcp.Controls.GroupAddress", light);
 				SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)panel.Grid[row, panel.Grid.GetItem(row).Level + 1];
-				panel.Grid.ShowCell(cell);
-				Rectangle bounds = (Rectangle)Ui.Call(panel.Grid, "CellDisplayRectangle", cell);
-				Cursor.Position = panel.Grid.PointToScreen(new Point(bounds.X + 5, bounds.Y + bounds.Height / 2));
+				Cursor.Position = Mouse.At(panel.Grid, cell);
 				Application.DoEvents();
 				DragEventArgs drop = new DragEventArgs(data, 0, Cursor.Position.X, Cursor.Position.Y, DragDropEffects.Link, DragDropEffects.Link);
 				Ui.Call(panel.Grid, "GridFunctionView_DragOver", panel.Grid, drop);

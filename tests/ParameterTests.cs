@@ -80,7 +80,7 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		/// <summary>Chooses the second option in the row's value cell.</summary>
-		private static void ChooseSecond(GridParameterStandard grid, int row)
+		internal static void ChooseSecond(GridParameterStandard grid, int row)
 		{
 			Cell cell = (Cell)grid[row, grid.ColumnsCount - 1];
 			using (new Modal(delegate (Form form)

@@ -6,14 +6,12 @@ using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
-using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
 using MELMENEX.pp.Utilities;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.rcp.RCPTypes;
 using MELMENEX.rcp.Tests.Views;
 using Xunit;
-using Cell = SourceGrid2.Cells.Real.Cell;
 using Panel = MELMENEX.rcp.Tests.Views.Panel;
 
 namespace MELMENEX.rcp.Tests
@@ -179,16 +177,8 @@ namespace MELMENEX.rcp.Tests
 						Assert.True(InnerProject.RCPUserBitmaps.SymbolManagement());
 						// "Startbild" of the display device.
 						MELMENEX.rcp.Controls.GridParameterStandard display = ParameterTests.Show(panel, panel.Project.RCPDevicesList.Item(1));
-						int column = display.ColumnsCount - 1;
-						IParameter logo = (IParameter)display[5, column].Tag;
-						using (new Modal(delegate (Form form)
-						{
-							((ListBox)form.Controls[0]).SelectedIndex = 1;
-							return DialogResult.OK;
-						}))
-						{
-							((Cell)display[5, column]).StartEdit(new SourceGrid2.Position(5, column), null);
-						}
+						IParameter logo = (IParameter)display[5, display.ColumnsCount - 1].Tag;
+						ParameterTests.ChooseSecond(display, 5);
 						ushort chosen = InnerProject.RCPUserBitmaps.UserSymbols[1].Index;
 						Assert.Equal(chosen, logo.Value);
 						Assert.Equal(chosen, InnerProject.RCPUserBitmaps.Compile(0x1000)[0]);

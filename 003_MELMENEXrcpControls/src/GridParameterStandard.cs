@@ -541,6 +541,8 @@ namespace MELMENEX.rcp.Controls {
         case ParamType.TEXT200:
         case ParamType.TEXT020:
         case ParamType.TEXT010:
+        case ParamType.CHANNEL:
+        case ParamType.MatrixScene:
           cell = new ParameterStringCell();
           ((ParameterStringCell) cell).GridFunctionView = FunctionView.GridFunctionView;
           break;
@@ -566,11 +568,6 @@ namespace MELMENEX.rcp.Controls {
     /// </summary>
     protected internal Cell SetEditor(IParameter parameter) {
       Cell cell = CreateCell(parameter);
-      // Channel and scene names are texts, for which CreateCell has no case.
-      if (parameter.Type == ParamType.CHANNEL || parameter.Type == ParamType.MatrixScene) {
-        cell = new ParameterStringCell();
-        ((ParameterStringCell) cell).GridFunctionView = FunctionView.GridFunctionView;
-      }
       cell.Tag = parameter;
       cell.VisualModel = VisualModelEditor;
       switch (parameter.Type) {
