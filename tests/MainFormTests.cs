@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
@@ -343,18 +344,26 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
-		public void BottomToolbarDropDownListsTheKeysAndSelectsOne()
+		public void BottomToolbarDropDownReachesThePagesAndTheirElements()
 		{
 			using (HostedWindow window = HostedWindow.Open(null))
 			{
 				ToolBar toolBar = window.Field<ToolBar>("toolBarBottom");
 				ContextMenu menu = window.Field<ContextMenu>("contextMenuToolBarBottom");
-				IChannel first = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0).Channels.Item(0));
+				ToolBarButton button = window.OnUi(() => toolBar.Buttons.Cast<ToolBarButton>().Single(b => b.Style == ToolBarButtonStyle.DropDownButton));
+				IDevice pages = (IDevice)button.Tag;
+				Assert.Equal("Bedienseiten", pages.TextItem);
 				MethodInfo dropDown = typeof(MainForm).GetMethod("toolBarBottom_ButtonDropDown", BindingFlags.NonPublic | BindingFlags.Instance);
-				window.OnUi(() => dropDown.Invoke(window.Form, new object[] { toolBar, new ToolBarButtonClickEventArgs(toolBar.Buttons[0]) }));
-				Assert.Equal("Taste 1", window.OnUi(() => menu.MenuItems[0].Text));
-				window.OnUi(() => menu.MenuItems[0].MenuItems[0].PerformClick());
-				Assert.Same(first, window.OnUi(() => Grid(window).GetSelectedObject()));
+				window.OnUi(() => dropDown.Invoke(window.Form, new object[] { toolBar, new ToolBarButtonClickEventArgs(button) }));
+				Assert.Equal(new[] { "Seite 1", "Seite 2" }, window.OnUi(() => new[] { menu.MenuItems[0].Text, menu.MenuItems[1].Text }));
+
+				// Seite 2 > Seite 2 selects the page; Seite 1 > Element 2 (after the separator) selects the element.
+				window.OnUi(() => menu.MenuItems[1].MenuItems[0].PerformClick());
+				Assert.Same(pages.Channels.Item(1), window.OnUi(() => Grid(window).GetSelectedObject()));
+				MenuItem element = menu.MenuItems[0].MenuItems[3];
+				Assert.Equal("Element 2", element.Text);
+				window.OnUi(() => element.PerformClick());
+				Assert.Same(((Channel)pages.Channels.Item(0)).Channels.Item(1), window.OnUi(() => Grid(window).GetSelectedObject()));
 			}
 		}
 

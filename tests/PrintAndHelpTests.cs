@@ -89,7 +89,7 @@ namespace MELMENEX.rcp.Tests
 		{
 			string viewer = Path.Combine(Path.GetTempPath(), "viewer.sh");
 			string opened = Path.Combine(Path.GetTempPath(), "viewer.txt");
-			File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+			File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + opened + ".tmp && mv " + opened + ".tmp " + opened + "\n");
 			File.Delete(opened);
 			System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
 			Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
@@ -104,7 +104,7 @@ namespace MELMENEX.rcp.Tests
 			{
 				System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(1033);
 			}
-			for (int i = 0; i < 50 && !File.Exists(opened); i++)
+			for (int i = 0; i < 300 && !File.Exists(opened); i++)
 			{
 				System.Threading.Thread.Sleep(100);
 			}
