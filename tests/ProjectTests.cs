@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Data.SqlTypes;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using MELMENEX.pp.BLogic;
 using MELMENEX.rcp.RCPData;
 using Xunit;
@@ -73,6 +76,30 @@ namespace MELMENEX.rcp.Tests
 			Assert.Equal(1, links.Count);
 			Assert.Equal(0x0801, links.Item(0).Action.GroupAddress);
 			Assert.Equal(1, links.Item(0).Action.Associations.Count);
+		}
+
+		[Fact]
+		public void BlobHoldingNoProjectIsRefusedBeforeItsObjectsAreMade()
+		{
+			MemoryStream blob = new MemoryStream();
+			new BinaryFormatter().Serialize(blob, new Queue());
+			Assert.Throws<SerializationException>(() => InnerProject.GetProjectData(Ets, new SqlBinary(blob.ToArray()), 4));
+		}
+
+		[Fact]
+		public void ProjectReadAgainLetsTheOldOneGo()
+		{
+			InnerProject.ForceUpdate = false;
+			WeakReference old = null;
+			// Made on a thread of its own, so that no stack of this one still points at it.
+			Thread load = new Thread(() => old = new WeakReference(InnerProject.GetProjectData(Ets, null, 4)));
+			load.Start();
+			load.Join();
+			InnerProject.GetProjectData(Ets, null, 4);
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.Collect();
+			Assert.False(old.IsAlive);
 		}
 	}
 }

@@ -1,3 +1,6 @@
+using System.Globalization;
+using System.Threading;
+using System.Windows.Forms;
 using MELMENEX.rcp.RCPData;
 using Xunit;
 
@@ -29,6 +32,25 @@ namespace MELMENEX.rcp.Tests
 			list.ChangeChannelName("Licht", "Flur");
 			Assert.Equal("Flur", list[3].ToString());
 			Assert.False(list.HasChannelName("Flur"));
+		}
+
+		[Fact]
+		public void LanguageCheckRefusesAnUnknownCultureAndKeepsTheThreadCulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+			try
+			{
+				Assert.True(new AskForLanguage().IsLanguageInstalled("de-DE"));
+				Assert.Equal(CultureInfo.InvariantCulture, Thread.CurrentThread.CurrentCulture);
+				// Its message is answered.
+				new HostedWindow().Answer(HostedWindow.Reply(DialogResult.OK));
+				Assert.False(new AskForLanguage().IsLanguageInstalled("xx-XX"));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using MELMENEX.pp.BLogic;
@@ -11,6 +12,7 @@ using MELMENEX.pp.Utilities;
 using MELMENEX.rcp.RCPData;
 using MELMENEX.rcp.RCPTypes;
 using MELMENEX.rcp.Tests.Views;
+using RcpSymbolsDLL;
 using Xunit;
 using Panel = MELMENEX.rcp.Tests.Views.Panel;
 
@@ -72,6 +74,55 @@ namespace MELMENEX.rcp.Tests
 			finally
 			{
 				Directory.Delete(symbols, true);
+				Directory.Delete(pictures, true);
+			}
+		}
+
+		[Fact]
+		public void LibraryReadsTheSymbolNameToItsEnd()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "symbols" + Guid.NewGuid().ToString("N"));
+			string name = "11111111-2222-3333-4444-555555555555.bmp";
+			UserSymbol[] symbols = { new UserSymbol(null, null, 1, UserSymbolType.user), new UserSymbol(null, name, 2, UserSymbolType.user) };
+			string[] imported, deleted;
+			// The buffer still holds a longer name the library was given before.
+			IntPtr buffer = Marshal.StringToHGlobalUni(new string('x', 260));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				Assert.True(new CRcpSymbolsDLL().SymbolManagement(99, folder, symbols, out imported, out deleted));
+				int bitmap;
+				Assert.True(CRcpSymbolsDLL.QueryUserSymbol(0, out bitmap, buffer, 261));
+				Assert.Equal(name, Marshal.PtrToStringUni(buffer));
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(buffer);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void PicturesGoIntoAReadOnlyCardFolder()
+		{
+			string pictures = Path.Combine(Utilities.CurrentDir, RCPInit.PathOfPictureFiles);
+			string card = Path.Combine(Path.GetTempPath(), "card" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(pictures);
+			Directory.CreateDirectory(Path.Combine(card, RCPInit.PathOfPictureFilesOnSDCard));
+			WriteBitmap(Path.Combine(pictures, "screen.bmp"), Color.Gray);
+			DirectoryInfo folder = new DirectoryInfo(card);
+			folder.Attributes |= FileAttributes.ReadOnly;
+			InnerProject.RCPSupports = new RCPSupports(8);
+			try
+			{
+				RCPPictures.CopyPicture(card);
+				Assert.True(File.Exists(Path.Combine(card, RCPInit.PathOfPictureFilesOnSDCard, "screen.bmp")));
+			}
+			finally
+			{
+				InnerProject.RCPSupports = null;
+				folder.Attributes &= ~FileAttributes.ReadOnly;
+				Directory.Delete(card, true);
 				Directory.Delete(pictures, true);
 			}
 		}

@@ -178,12 +178,16 @@ namespace MELMENEX.rcp.RCPData
 		public InnerProject()
 		{
 			superGlobalList = SuperGlobalParameterList.Instance;
+			PrjParameter.GlobalParameterChanged -= new PrjParameter.GlobalParameterChangedEventHandler(PrjParameter_GlobalParameterChanged);
+			PrjParameter.ManufacturerSymbolInitialized -= new PrjParameter.ManufacturerSymbolInitializedEventHandler(PrjParameter_ManufacturerSymbolInitialized);
 			PrjParameter.GlobalParameterChanged += new PrjParameter.GlobalParameterChangedEventHandler(PrjParameter_GlobalParameterChanged);
 			PrjParameter.ManufacturerSymbolInitialized += new PrjParameter.ManufacturerSymbolInitializedEventHandler(PrjParameter_ManufacturerSymbolInitialized);
 		}
 
 		protected InnerProject(SerializationInfo info, StreamingContext context)
 		{
+			PrjParameter.GlobalParameterChanged -= new PrjParameter.GlobalParameterChangedEventHandler(PrjParameter_GlobalParameterChanged);
+			PrjParameter.ManufacturerSymbolInitialized -= new PrjParameter.ManufacturerSymbolInitializedEventHandler(PrjParameter_ManufacturerSymbolInitialized);
 			PrjParameter.GlobalParameterChanged += new PrjParameter.GlobalParameterChangedEventHandler(PrjParameter_GlobalParameterChanged);
 			PrjParameter.ManufacturerSymbolInitialized += new PrjParameter.ManufacturerSymbolInitializedEventHandler(PrjParameter_ManufacturerSymbolInitialized);
 			version = info.GetInt32("version");
@@ -220,7 +224,7 @@ namespace MELMENEX.rcp.RCPData
 			}
 		}
 
-		private void PrjParameter_GlobalParameterChanged(PrjParameter parameter, PrjParameter.GlobalParameterChangedEventArgs eventArgs)
+		private static void PrjParameter_GlobalParameterChanged(PrjParameter parameter, PrjParameter.GlobalParameterChangedEventArgs eventArgs)
 		{
 			switch (eventArgs.Phase)
 			{
@@ -239,7 +243,7 @@ namespace MELMENEX.rcp.RCPData
 			}
 		}
 
-		private void PrjParameter_ManufacturerSymbolInitialized(PrjParameter parameter, EventArgs eventArgs)
+		private static void PrjParameter_ManufacturerSymbolInitialized(PrjParameter parameter, EventArgs eventArgs)
 		{
 			RCPUserBitmaps.AddReference(Convert.ToUInt16(parameter.ImageValue));
 		}
@@ -332,6 +336,7 @@ namespace MELMENEX.rcp.RCPData
 			InnerProject ip = null;
 
 			IFormatter formatter = new BinaryFormatter();
+			formatter.Binder = new ProjectBinder();
 			Stream stream = new MemoryStream(((SqlBinary)dataBlob).Value);
 			ip = (InnerProject)formatter.Deserialize(stream);
 			stream.Close();
@@ -894,6 +899,31 @@ namespace MELMENEX.rcp.RCPData
 		#endregion
 	}
 
+	/// <summary>
+	/// Admits only the types a saved project holds: those of the MELMENEX assemblies and the few
+	/// framework types they keep their data in. Any other type in a blob stops the reading.
+	/// </summary>
+	public sealed class ProjectBinder : SerializationBinder
+	{
+		// The collections' comparers and, as declared member types, their interfaces come with them.
+		static readonly string[] frameworkTypes = new string[] {
+			"System.Guid", "System.Collections.ArrayList", "System.Collections.Hashtable",
+			"System.Collections.IComparer", "System.Collections.IHashCodeProvider", "System.Collections.IEqualityComparer",
+			"System.Collections.Generic.List`1", "System.Collections.Generic.Dictionary`2", "System.Collections.Generic.KeyValuePair`2",
+			"System.Collections.Generic.IEqualityComparer`1", "System.Collections.Generic.EnumEqualityComparer`1",
+			"System.Collections.Generic.GenericEqualityComparer`1", "System.Collections.Generic.ObjectEqualityComparer`1" };
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			if (!assemblyName.StartsWith("MELMENEX.") && Array.IndexOf(frameworkTypes, typeName.Split('[')[0]) < 0)
+			{
+				throw new SerializationException(string.Format("Der Typ {0} gehört nicht zu einem Projekt.", typeName));
+			}
+			// null: the formatter binds the admitted type as it always has.
+			return null;
+		}
+	}
+
 	public class AskForLanguage : IAskForLanguage
 	{
 		public AskForLanguage()
@@ -925,11 +955,10 @@ namespace MELMENEX.rcp.RCPData
 			// if language id not installed an exception will be raised
 			try
 			{
-				Thread thread = Thread.CurrentThread;
-				thread.CurrentCulture = new CultureInfo(cultureName);
+				new CultureInfo(cultureName);
 				return true;
 			}
-			catch (NotSupportedException e)
+			catch (ArgumentException e)
 			{
 				MessageBox.Show(e.Message);
 				return false;

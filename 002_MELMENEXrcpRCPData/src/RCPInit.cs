@@ -150,34 +150,44 @@ namespace MELMENEX.rcp.RCPData
             }
 
             XmlTextReader reader = new XmlTextReader(InitFile);
-            // External entities and DTD references are not resolved while reading the file.
-            reader.XmlResolver = null;
-
-            reader.MoveToContent();
-
-            while(reader.Read())
+            try
             {
-                switch(reader.NodeType)
-                {
-                    case XmlNodeType.Element:
-                        // Every element met at this level is handed to ConsumeVersion, which reads
-                        // on to the next Version end tag whatever the element's name.
-                        if(reader.Name.Equals("Version"))
-                        {
-                            version = reader.GetAttribute("num");
-                        }
-                        ConsumeVersion(reader);
-                        break;
+                // External entities and DTD references are not resolved while reading the file.
+                reader.XmlResolver = null;
 
-                    case XmlNodeType.EndElement:
-                        if(reader.Name.Equals("Init"))
-                        {
-                            initialized = true;
-                            reader.Close();
-                            reader = null;
-                            return;
-                        }
-                        break;
+                reader.MoveToContent();
+
+                while(reader.Read())
+                {
+                    switch(reader.NodeType)
+                    {
+                        case XmlNodeType.Element:
+                            // Every element met at this level is handed to ConsumeVersion, which reads
+                            // on to the next Version end tag whatever the element's name.
+                            if(reader.Name.Equals("Version"))
+                            {
+                                version = reader.GetAttribute("num");
+                            }
+                            ConsumeVersion(reader);
+                            break;
+
+                        case XmlNodeType.EndElement:
+                            if(reader.Name.Equals("Init"))
+                            {
+                                initialized = true;
+                                reader.Close();
+                                reader = null;
+                                return;
+                            }
+                            break;
+                    }
+                }
+            }
+            finally
+            {
+                if(reader != null)
+                {
+                    reader.Close();
                 }
             }
         }

@@ -52,9 +52,9 @@ namespace MELMENEX.rcp.RCPData
 				Utilities.WriteLine(string.Format("RCPPictures.CopyPictures: Das Ziel-Verzeichnis {0} ist ungültig.", destDir));
 				throw new DirectoryNotFoundException(string.Format("RCPPictures.CopyPictures: Das Ziel-Verzeichnis {0} ist ungültig.", destDir));
 			}
-			// Anything whose attributes are not exactly Directory is taken as a file inside the
-			// target folder, so its parent folder becomes the target.
-			if (dir.Attributes != System.IO.FileAttributes.Directory)
+			// Anything that is not an existing folder is taken as a file inside the target folder,
+			// so its parent folder becomes the target.
+			if (! dir.Exists)
 			{
 				destDir = dir.Parent.FullName;			/// Datei -> Verzeichnis konvertieren
 			}

@@ -224,40 +224,46 @@ namespace MELMENEX.rcp.RCPData
 			}
 			// A missing resource file leaves version, culture and texts unset and keeps
 			// isFirmwarePart true.
-			r.MoveToContent();
-			while (r.Read())
+			try
 			{
-				if (XmlReader.NodeType == XmlNodeType.Element)
+				r.MoveToContent();
+				while (r.Read())
 				{
-					if (r.Name.Equals("Header"))
+					if (XmlReader.NodeType == XmlNodeType.Element)
 					{
-						// The Header must come before the items. Until it sets IsFirmwarePart
-						// false and a font size, Items are skipped and their characters are not
-						// pooled.
-						ConsumeHeader(r);
+						if (r.Name.Equals("Header"))
+						{
+							// The Header must come before the items. Until it sets IsFirmwarePart
+							// false and a font size, Items are skipped and their characters are not
+							// pooled.
+							ConsumeHeader(r);
+						}
+						else if ((r.Name.Equals("Item")) && (this.IsFirmwarePart == false))
+						{
+							TextList.Add(ConsumeTextItem(r));
+						}
+						else if ((r.Name.Equals("ItemInit")) && (this.IsFirmwarePart == false))
+						{
+							// ItemInit entries only feed their characters into the pool. They are not
+							// added to the text list.
+							ConsumeTextItem(r);
+						}
 					}
-					else if ((r.Name.Equals("Item")) && (this.IsFirmwarePart == false))
+					else if (XmlReader.NodeType == XmlNodeType.EndElement)
 					{
-						TextList.Add(ConsumeTextItem(r));
+						if (r.Name.Equals("SystemResource"))
+						{
+							break;
+						}
 					}
-					else if ((r.Name.Equals("ItemInit")) && (this.IsFirmwarePart == false))
-					{
-						// ItemInit entries only feed their characters into the pool. They are not
-						// added to the text list.
-						ConsumeTextItem(r);
-					}
-				}
-				else if (XmlReader.NodeType == XmlNodeType.EndElement)
-				{
-					if (r.Name.Equals("SystemResource"))
-					{
-						break;
-					}
-				}
-			} // End while()
-			// The field still holds the closed reader, so the XmlReader property cannot reopen the
-			// file afterwards.
-			r.Close();
+				} // End while()
+			}
+			finally
+			{
+				// The field still holds the closed reader, so the XmlReader property cannot reopen the
+				// file afterwards.
+				r.Close();
+			}
 		}
 
 		private void ConsumeHeader(XmlTextReader r)
@@ -268,33 +274,33 @@ namespace MELMENEX.rcp.RCPData
 				{
 					if (r.Name.Equals("Version"))
 					{
-						version = r.ReadElementString();
+						version = r.ReadString();
 					}
 					else if (r.Name.Equals("CultureName"))
 					{
 						// Overwrites cultureName but does not change the thread culture set above.
-						cultureName = r.ReadElementString();
+						cultureName = r.ReadString();
 					}
 					else if (r.Name.Equals("IsFirmwarePart"))
 					{
-						isFirmwarePart = Convert.ToBoolean(r.ReadElementString());
+						isFirmwarePart = Convert.ToBoolean(r.ReadString());
 					}
 					else if (r.Name.Equals("Font"))
 					{
-						Font.name = r.ReadElementString();
+						Font.name = r.ReadString();
 					}
 					else if (r.Name.Equals("Fontsize1"))
 					{
 						// Convert.ToByte throws for values outside 0 to 255.
-						Font.sizes[0] = Convert.ToByte(r.ReadElementString());
+						Font.sizes[0] = Convert.ToByte(r.ReadString());
 					}
 					else if (r.Name.Equals("Fontsize2"))
 					{
-						Font.sizes[1] = Convert.ToByte(r.ReadElementString());
+						Font.sizes[1] = Convert.ToByte(r.ReadString());
 					}
 					else if (r.Name.Equals("Fontsize3"))
 					{
-						Font.sizes[2] = Convert.ToByte(r.ReadElementString());
+						Font.sizes[2] = Convert.ToByte(r.ReadString());
 					}
 				}
 				else if (r.NodeType == XmlNodeType.EndElement)
@@ -320,15 +326,15 @@ namespace MELMENEX.rcp.RCPData
 				{
 					if (r.Name.Equals("ItemNb"))
 					{
-						item.number = Convert.ToInt32(r.ReadElementString());
+						item.number = Convert.ToInt32(r.ReadString());
 					}
 					else if (r.Name.Equals("Symbol"))
 					{
-						item.symbol = r.ReadElementString();
+						item.symbol = r.ReadString();
 					}
 					else if (r.Name.Equals("Text"))
 					{
-						item.text = r.ReadElementString();
+						item.text = r.ReadString();
 					}
 				}
 				else if (r.NodeType == XmlNodeType.EndElement)

@@ -156,13 +156,13 @@ namespace MELMENEX.rcp.RCPData
 
     public Image GetImage(UInt16 index)
     {
-      if (index >= Symbols.Count)
+      // The index is a position in the sorted user-only array, which has fewer entries than
+      // Symbols whenever MDS symbols are present.
+      if (index >= UserSymbols.Length)
       {
         return DefaultSymbol.PreviewImage;
       }
 
-      // The bound check uses Symbols.Count, but the lookup goes into the sorted user-only array.
-      // That array has fewer entries than Symbols whenever MDS symbols are present.
       Image image = UserSymbols[index].PreviewImage;
 
       return image;

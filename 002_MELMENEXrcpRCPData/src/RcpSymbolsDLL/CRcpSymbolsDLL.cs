@@ -246,18 +246,20 @@ namespace RcpSymbolsDLL
 			System.Drawing.Bitmap bm = new System.Drawing.Bitmap(sUserSymbol.PreviewImage);
 
 			IntPtr Ptr			= bm.GetHbitmap();
+			bm.Dispose();
 
 			// The GDI bitmap handle is passed to the library as a 32-bit int.
 			hPreviewBitmap		= Ptr.ToInt32();
 			
-			// Checked in characters before anything is written into the library's buffer.
-			if (FileName.Length > nFileNameMaxBufferSize)
+			// Checked in characters, with the terminating zero, before anything is written into
+			// the library's buffer.
+			if (FileName.Length >= nFileNameMaxBufferSize)
 			{
 				throw new ApplicationException("QueryUserSymbol: Maximale Pfadlänge in Element überschritten!");
 			}
 
-			// Copies the characters only; no terminating zero is written here.
-			Marshal.Copy(FileName.ToCharArray(), 0, lpFileName, FileName.Length);			
+			// Copies the characters and the terminating zero.
+			Marshal.Copy((FileName + '\0').ToCharArray(), 0, lpFileName, FileName.Length + 1);
 			
 			return true;
 		}
