@@ -125,6 +125,23 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
+		public void SavingTwiceKeepsTheNewLinksForTheHost()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "rcp-save-twice-test.rcp");
+			File.Delete(file);
+			using (HostedWindow window = HostedWindow.Open(HostedWindow.Blob(false)))
+			{
+				HostTests.ChangeGroupsAndLinks(window);
+				window.Click("mainMenuSave_Click", ChooseFile(window.Field<SaveFileDialog>("saveFileDialog"), file, new List<string>()));
+				window.Click("buttonSave_Click");
+				window.Close(DialogResult.Yes);
+				// The link made in this session still reaches the host after the second save.
+				Assert.Contains(window.Host.Calls, c => c.StartsWith("CreateAssociation 101 100 "));
+			}
+			File.Delete(file);
+		}
+
+		[Fact]
 		public void OpenTemplateWithoutGroupAddressesKeepsItsSettingsButNotItsLinks()
 		{
 			string file = Path.Combine(Path.GetTempPath(), "rcp-open-test.rcp");
@@ -307,6 +324,65 @@ namespace MELMENEX.rcp.Tests
 			}
 		}
 
+		/// <summary>
+		/// Raises the address tree's DragOver for a drag of the text over the node that
+		/// <paramref name="node"/> picks (null: below the nodes), with all nodes expanded.
+		/// </summary>
+		private static void DragOver(HostedWindow window, string text, Func<TreeView, TreeNode> node)
+		{
+			MethodInfo dragOver = typeof(MainForm).GetMethod("externalAddresses_DragOver", BindingFlags.NonPublic | BindingFlags.Instance);
+			window.OnUi(() =>
+			{
+				TreeView tree = window.Field<Addresses>("addressCtrl").externalAddresses;
+				tree.ExpandAll();
+				TreeNode target = node(tree);
+				System.Drawing.Point point = tree.PointToScreen(target == null
+					? new System.Drawing.Point(1, tree.ClientSize.Height - 1)
+					: new System.Drawing.Point(target.Bounds.X + target.Bounds.Width / 2, target.Bounds.Y + target.Bounds.Height / 2));
+				dragOver.Invoke(window.Form, new object[] { tree,
+					new DragEventArgs(new DataObject(DataFormats.Text, text), 0, point.X, point.Y, DragDropEffects.Copy, DragDropEffects.None) });
+			});
+		}
+
+		/// <summary>How many Tick handlers the timer that expands the hovered node has.</summary>
+		private static int TickHandlers(HostedWindow window)
+		{
+			return window.OnUi(() =>
+			{
+				EventHandler tick = HostedWindow.Field<EventHandler>(window.Field<Timer>("timer"), "Tick");
+				return tick == null ? 0 : tick.GetInvocationList().Length;
+			});
+		}
+
+		[Fact]
+		public void DraggingOverTheAddressTreeKeepsOneHandlerOnTheExpandTimer()
+		{
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				// A new sub group held over the middle group 1/0, then moved onto its sub group 1/0/1.
+				for (int pass = 0; pass < 3; pass++)
+				{
+					DragOver(window, "buttonAddSubGroup", tree => tree.Nodes[0].Nodes[0].Nodes[0]);
+				}
+				Assert.Equal(1, TickHandlers(window));
+				DragOver(window, "buttonAddSubGroup", tree => tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0]);
+				Assert.Equal(0, TickHandlers(window));
+			}
+			using (HostedWindow window = new HostedWindow())
+			{
+				// A new action held over the host's room, then moved off the nodes.
+				window.HandInActionMode();
+				window.Show();
+				for (int pass = 0; pass < 3; pass++)
+				{
+					DragOver(window, "buttonAddAction", tree => tree.Nodes[0].Nodes[0]);
+				}
+				Assert.Equal(1, TickHandlers(window));
+				DragOver(window, "buttonAddAction", tree => null);
+				Assert.Equal(0, TickHandlers(window));
+			}
+		}
+
 		[Fact]
 		public void FunctionViewMenuHidesAndShowsADevice()
 		{
@@ -364,6 +440,32 @@ namespace MELMENEX.rcp.Tests
 				Assert.Equal("Element 2", element.Text);
 				window.OnUi(() => element.PerformClick());
 				Assert.Same(((Channel)pages.Channels.Item(0)).Channels.Item(1), window.OnUi(() => Grid(window).GetSelectedObject()));
+			}
+		}
+
+		[Fact]
+		public void BottomToolbarDropDownListsTheChannelsOfItsOwnDevice()
+		{
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				ToolBar toolBar = window.Field<ToolBar>("toolBarBottom");
+				ContextMenu menu = window.Field<ContextMenu>("contextMenuToolBarBottom");
+				IDevice keys = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
+				Assert.Equal("Tastenfeld", keys.TextItem);
+				// With the key panel a complex device too, the function view's new rows give the
+				// toolbar two drop-downs: the keys' first, the pages' last.
+				typeof(Product).GetField("<Type>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(keys.Product, ProductType.ComplexDevice);
+				window.OnUi(() => Grid(window).Devices = window.Form.InnerProject.RCPDevicesList);
+				ToolBarButton button = window.OnUi(() => toolBar.Buttons.Cast<ToolBarButton>().First(b => b.Style == ToolBarButtonStyle.DropDownButton));
+				Assert.Same(keys, button.Tag);
+
+				MethodInfo dropDown = typeof(MainForm).GetMethod("toolBarBottom_ButtonDropDown", BindingFlags.NonPublic | BindingFlags.Instance);
+				window.OnUi(() => dropDown.Invoke(window.Form, new object[] { toolBar, new ToolBarButtonClickEventArgs(button) }));
+				Assert.Equal("Taste 1", window.OnUi(() => menu.MenuItems[0].Text));
+				Assert.Equal(8, window.OnUi(() => menu.MenuItems.Count));
+				// Taste 2 > Taste 2 selects the second key.
+				window.OnUi(() => menu.MenuItems[1].MenuItems[0].PerformClick());
+				Assert.Same(keys.Channels.Item(1), window.OnUi(() => Grid(window).GetSelectedObject()));
 			}
 		}
 

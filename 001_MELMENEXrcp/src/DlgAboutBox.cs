@@ -170,11 +170,9 @@ namespace MELMENEX.rcp {
             // revision.
             string fileVersion = versionInfo.FileMajorPart + "." + versionInfo.FileMinorPart + "." + versionInfo.FileBuildPart;
             System.DateTime pd = System.IO.File.GetLastWriteTime(executableFile);
-            // Date.ToString() appends a midnight time after a space; cutting at the last space
-            // leaves only the date.
-            string date = pd.Date.ToString();
-            int i = date.LastIndexOf(" ");
-            date = date.Substring(0, i);
+            // The short date of the current culture is the date alone, without a time or an
+            // AM/PM marker.
+            string date = pd.Date.ToShortDateString();
 
             this.labelDateVersion.Text
                 = ResourceFactory.RManager.GetString("labelDateVersion_#Ausgabe vom")

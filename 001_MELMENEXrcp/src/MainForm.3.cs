@@ -452,6 +452,7 @@ namespace MELMENEX.rcp
                 // only when AutoSave is non-zero in the registry.
                 this.timerAutoSave.Tick += new EventHandler(this.timerAutoSave_Tick);
             }
+            rk.Close();
             #endregion
 
             #region add menus and eventhandler to them

@@ -51,10 +51,12 @@ namespace MELMENEX.rcp
 							||addressCtrl.externalAddresses.SelectedNode.Tag is IFunction))
 						{
 							// After one second over the root, a room or a function, time_Tick
-							// expands the hovered node. Each pass here adds one more Tick handler,
-							// and the stop paths below and in DragDrop remove one.
+							// expands the hovered node. The handler is removed before it is added,
+							// so the timer keeps one however many passes run, and the stop paths
+							// below and in DragDrop remove it.
 							this.timer.Interval = 1000;
 							this.timer.Start();																				
+							this.timer.Tick -= new EventHandler(this.time_Tick);
 							this.timer.Tick += new EventHandler(this.time_Tick);
 						}
 						else 
@@ -80,6 +82,7 @@ namespace MELMENEX.rcp
 					{
 						this.timer.Interval = 1000;
 						this.timer.Start();																				
+						this.timer.Tick -= new EventHandler(this.time_Tick);
 						this.timer.Tick += new EventHandler(this.time_Tick);
 
 						// A main group may only be dropped on empty space or an untagged node.
@@ -743,7 +746,7 @@ namespace MELMENEX.rcp
 
 		/// <summary>
 		/// Lock, then dismount, then close the handle. It stops and returns false at the first step
-		/// that fails.
+		/// that fails, closing the opened handle when the lock or the dismount fails.
 		/// </summary>
 		private Boolean EjectVolume(string driveLetter)
 		{			
@@ -756,10 +759,12 @@ namespace MELMENEX.rcp
 			}			
 			if(!LockVolume(hVolume))
 			{
+				CloseVolume(hVolume);
 				return false;
 			}
 			if(!DismountVolume(hVolume))
 			{
+				CloseVolume(hVolume);
 				return false;
 			}
 			if(!CloseVolume(hVolume))

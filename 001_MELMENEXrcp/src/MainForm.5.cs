@@ -41,7 +41,7 @@ namespace MELMENEX.rcp
 					toolBarButton.DropDownMenu = this.contextMenuToolBarBottom;
 					this.toolBarBottom.ButtonDropDown += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBarBottom_ButtonDropDown);
 					// The drop-down and channel click handlers all read ButtonDevice, which holds
-					// the complex device added most recently.
+					// the complex device added most recently until a drop-down takes its button's.
 					this.ButtonDevice = device;
 				}
 				ToolBarButton separator = new ToolBarButton();
@@ -88,7 +88,8 @@ namespace MELMENEX.rcp
 		private void toolBarBottom_ButtonDropDown(object sender, ToolBarButtonClickEventArgs e)
 		{
 			// The menu is rebuilt from scratch on each drop-down, so it always reflects the
-			// current channels of ButtonDevice.
+			// current channels of the opened button's device.
+			this.ButtonDevice = (IDevice)e.Button.Tag;
 			this.contextMenuToolBarBottom.MenuItems.Clear();
 			
 			EventHandler eventHandler = null;
@@ -169,10 +170,10 @@ namespace MELMENEX.rcp
 		private void mainMenuSave_Click(object sender, System.EventArgs e)
 		{
 			Cursor.Current = Cursors.WaitCursor;
-			// TempNewAssociations is cleared and then pointed at NewAssociations, so from here on
-			// both names refer to the same list.
+			// TempNewAssociations is cleared and then takes a copy of NewAssociations, so clearing
+			// it on the next save leaves the links of this session in NewAssociations.
 			this.TempNewAssociations.Clear();
-			this.TempNewAssociations = this.NewAssociations;
+			this.TempNewAssociations = (System.Collections.Hashtable)this.NewAssociations.Clone();
 			// An empty name means the project has no file yet, so the user is asked for one.
 			if(SaveFileName == ""){
 				mainMenuSaveAs_Click(sender, e);

@@ -145,11 +145,10 @@ namespace MELMENEX.rcp
                                                             // add address and size
                                                             if (association.Action.GroupAddress == act.GroupAddress && (act.ObjectType == 0 
                                                                 || ((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == ((MELMENEX.pp.BLogic.Action)act).ObjectSize)
-                                                                && (Guid)((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID == act.ItemID)
+                                                                && act.ItemID.Equals(((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID))
                                                             {
-                                                                // Once found is true, the room loop keeps running,
-                                                                // but the inner break runs again on the first act of
-                                                                // each remaining room, so the search just finishes.
+                                                                // The break leaves the act loop, and the check after
+                                                                // it leaves the room loop, so the first match wins.
                                                                 found = true; 
                                                                 break;
                                                             }
@@ -164,6 +163,8 @@ namespace MELMENEX.rcp
                                                             }
                                                         } 
                                                     }
+                                                    // found address
+                                                    if (found) break;
                                                 }
 
                                                 //loop2
@@ -289,7 +290,7 @@ namespace MELMENEX.rcp
                                     } break; // END 1V13
 
                                 // This is the same rule as the sub-channel path. The external-id
-                                // cast to Guid runs only after the group address has matched,
+                                // comparison runs only after the group address has matched,
                                 // because of the short-circuit.
                                 case "POWERPRO_40":
                                     {
@@ -305,7 +306,7 @@ namespace MELMENEX.rcp
                                                     // no internal groupadr & equal types / objectsizes
                                                     // add address and size
                                                     if (association.Action.GroupAddress == act.GroupAddress 
-                                                        && (Guid)((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID == act.ItemID
+                                                        && act.ItemID.Equals(((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID)
                                                         && (((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == ((MELMENEX.pp.BLogic.Action)act).ObjectSize || act.ObjectType == 0))
                                                     {
                                                         found = true;
@@ -322,6 +323,8 @@ namespace MELMENEX.rcp
                                                     }
                                                 }
                                             }
+                                            // found address
+                                            if (found) break;
                                         }
                                         //loop2
                                         if (found) continue;
@@ -556,10 +559,10 @@ namespace MELMENEX.rcp
             string sCaption = ResourceFactory.RManager.GetString("msgBoxResetCaption_#Bestätigen");
             if (MessageBox.Show(sMessage, sCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                // This clears the current list and then points the field at NewAssociations, so
-                // both names refer to the same list afterwards.
+                // This clears the current list and then takes a copy of NewAssociations, so a
+                // later save that clears it leaves NewAssociations as it is.
                 TempNewAssociations.Clear();
-                TempNewAssociations = NewAssociations;
+                TempNewAssociations = (Hashtable)NewAssociations.Clone();
                 (InnerProject.Project as MELMENEX.pp.BLogic.Data).Database.DetachCollections();
                 (InnerProject.Project as MELMENEX.pp.BLogic.Data).Database.DetachEvents();
                 // Collections and events are detached while the devices are reset. Only events are

@@ -56,8 +56,11 @@ namespace MELMENEX.rcp {
 
                 //Wenn Loeschen nicht funktioniert
                 if (!functionView.GridFunctionView.HideDevice(fromDevice, toDevice, true)) {
-                    // Restore the check mark so the menu still shows the group as visible.
+                    // Restore the check mark and the group's buttons, so the menu and the toolbar
+                    // still show the group as visible.
                     menuItem.Checked = !menuItem.Checked;
+                    toolBarBottom.Buttons[2 * menuItem.Index - 4].Visible = true;
+                    toolBarBottom.Buttons[2 * menuItem.Index - 3].Visible = true;
                     return;
                 }
             }
