@@ -221,6 +221,24 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
+		public void WindowClosedAfterTheHostsExitEndsItsThread()
+		{
+			using (HostedWindow window = HostedWindow.Open(null))
+			{
+				// Mono's Application.Exit asks the window's close question on the calling thread:
+				// Cancel there keeps the window open.
+				window.Answer(HostedWindow.Reply(DialogResult.Cancel));
+				((IPlugInData)window.PlugInData).Exit();
+				Assert.Single(window.Dialogs);
+				Assert.False(window.IsClosed);
+
+				window.Close(DialogResult.No);
+				Assert.True(window.IsClosed);
+				Assert.Null(PlugInData.rcp);
+			}
+		}
+
+		[Fact]
 		public void PathsAreTheProgramFolderAndItsProducts()
 		{
 			IPlugInData host = new PlugInData();

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
 using MELMENEX.rcp.Controls;
+using MELMENEX.rcp.RCPData;
 using Microsoft.Win32;
 using Xunit;
 
@@ -268,6 +270,93 @@ namespace MELMENEX.rcp.Tests
 				Assert.Equal(2, HostTests.Links(HostedWindow.Read(window.Host.Blob.Value).RCPDevicesList.Item(0)).Count);
 			}
 			File.Delete(Backup);
+		}
+
+		[Fact]
+		public void RecoverListsTheAddressesOfInternalActionsTheBackupHasNot()
+		{
+			InnerProject project = HostedWindow.Read(HostedWindow.Blob(false));
+			IRoom room = project.Project.Domains[0].Rooms[0];
+			for (int address = 1; address <= 2; address++)
+			{
+				IAction action;
+				int index;
+				room.Actions.AddNew(out action, out index);
+				action.GroupAddress = address;
+				action.Name = "Intern " + address;
+				((MELMENEX.pp.BLogic.Action)action).InternalAddress = true;
+				room.Actions.Update(action);
+			}
+			MemoryStream stream = new MemoryStream();
+			new BinaryFormatter().Serialize(stream, project);
+			File.WriteAllBytes(Backup, stream.ToArray());
+			try
+			{
+				using (HostedWindow window = HostedWindow.Open(null))
+				{
+					window.Click("mainMenuRecover_Click");
+					InternalAddresses addresses = window.OnUi(() => window.Form.InnerProject.InternalAddresses);
+					Assert.Equal(new uint[] { 1, 2 }, addresses.Cast<InternalAddress>().Select(a => a.Address));
+					Assert.Empty(window.Dialogs);
+				}
+			}
+			finally
+			{
+				File.Delete(Backup);
+			}
+		}
+
+		private class German : IAskForLanguage
+		{
+			public string SelectLanguage() { return "de-DE"; }
+			public bool IsLanguageInstalled(string cultureName) { return true; }
+		}
+
+		[Fact]
+		public void RecoverThatCannotTakeTheBackupKeepsCountingTheFreeCharacters()
+		{
+			// The backup of a panel of code 7 (Unicode texts and font).
+			string backup = Path.GetTempPath() + "_haus_6136_30m_101_0101005.paf";
+			// A backup that is no project (or of an older format), then one of another panel.
+			byte[][] backups = { new byte[] { 1, 2, 3 }, HostedWindow.Blob(false) };
+			InnerProject.askForLanguage = new German();
+			InnerProject.RCPSupports = null;
+			InnerProject.RCPSystemTexts = null;
+			InnerProject.RCPFont = null;
+			InnerProject.RCPUserBitmaps = null;
+			HostedWindow window = new HostedWindow();
+			try
+			{
+				window.HandIn(null);
+				((MELMENEX.rcp.PlugInCommunication.IPlugInData)window.PlugInData).SetArtNumber("6136/30M-101");
+				window.Show();
+				TextBox free = window.Field<TextBox>("tbFreeChararcters");
+				char next = '\u20ac';
+				// Each is refused with a message, and a text's new character still shows in the count.
+				for (int i = 0; i < backups.Length; i++)
+				{
+					File.WriteAllBytes(backup, backups[i]);
+					window.Click("mainMenuRecover_Click", HostedWindow.Reply(DialogResult.OK));
+					Assert.Equal(i + 1, window.Dialogs.Count);
+					using (new FileStream(backup, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+					{
+					}
+					string before = window.OnUi(() => free.Text);
+					Assert.True(window.OnUi(() => InnerProject.RCPFont.AddString(next.ToString())));
+					Assert.NotEqual(before, window.OnUi(() => free.Text));
+					next++;
+				}
+			}
+			finally
+			{
+				window.Dispose();
+				File.Delete(backup);
+				InnerProject.askForLanguage = null;
+				InnerProject.RCPSupports = null;
+				InnerProject.RCPSystemTexts = null;
+				InnerProject.RCPFont = null;
+				InnerProject.RCPUserBitmaps = null;
+			}
 		}
 
 		[Fact]

@@ -82,5 +82,19 @@ namespace MELMENEX.rcp.Tests
 				GroupAddress.ETS4MainExtend = false;
 			}
 		}
+
+		[Fact]
+		public void HostKeepsItsDispatchWhenNewEventsCannotBeRequested()
+		{
+			PlugInData plugInData = new PlugInData();
+			IPlugInData host = plugInData;
+			HostRecorder recorder = new HostRecorder();
+			host.SetPlugInVersion("ETS2V13");
+			host.SetHost(recorder);
+			// Without the host's communication window the handle becomes zero and the post fails.
+			host.SetHostWndHandle(1);
+			plugInData.CreateNewIRCPEvents();
+			Assert.Same(recorder, plugInData.HostDispatch);
+		}
 	}
 }

@@ -150,11 +150,27 @@ namespace MELMENEX.rcp
 			AddHandlerToRCPFont(false);
 
 			stream = new FileStream(name, FileMode.Open);
-			InnerProject tmpProject = (InnerProject)formatter.Deserialize(stream);
-			stream.Close();
+			InnerProject tmpProject;
+			try
+			{
+				tmpProject = (InnerProject)formatter.Deserialize(stream);
+			}
+			catch (Exception ex)
+			{
+				AddHandlerToRCPFont(true);
+				MessageBox.Show(ex.Message);
+				return;
+			}
+			finally
+			{
+				stream.Close();
+			}
 
             if (!this.Compatible(tmpProject, this.InnerProject))
-                    return;
+            {
+                AddHandlerToRCPFont(true);
+                return;
+            }
 
 			// Datenbank abkoppeln
             ((PrjDB)InnerProject.Project).Database.DetachCollections();
@@ -191,7 +207,7 @@ namespace MELMENEX.rcp
 						}
                         if (!mapped)
                         {
-                            ((ArrayList)addressCtrl.InternalAddresses).Add(pAction);
+                            ((ArrayList)addressCtrl.InternalAddresses).Add(new InternalAddress((uint)pAction.GroupAddress, pAction.Name));
                             addressCtrl.AddNewInternalActionToRaum(pAction.GroupAddress, pAction.Name);
                         }
 					}

@@ -520,6 +520,8 @@ namespace MELMENEX.rcp.PlugInCommunication
 
                 // The handler repeats the whole form sequence. An exception thrown inside this
                 // catch is not caught here and ends the thread.
+                if (rcp != null)
+                    rcp.Dispose();
                 rcp = new MainForm();
                 rcp.Text = (plugInInstance.ArtNumber + "/" + plugInInstance.RoomName + "/" + plugInInstance.DeviceAddress).Replace("//", "/");
                 rcp.PlugInData = plugInInstance;
@@ -550,8 +552,12 @@ namespace MELMENEX.rcp.PlugInCommunication
 				Utilities.Utilities.WriteLine("Info PlugInData_Close(): Exit RCP Application]");
 				// Close posts to ptrHwnd, so it must run before the instance reference is dropped.
 				// Release only clears the lookup maps.
-				plugInInstance.Release();
-				plugInInstance.Close();
+				// After the host's Exit the instance is gone, and Exit has already done both.
+				if (plugInInstance != null)
+				{
+					plugInInstance.Release();
+					plugInInstance.Close();
+				}
 				plugInInstance = null;
 
 				rcp.Dispose();
@@ -663,12 +669,13 @@ namespace MELMENEX.rcp.PlugInCommunication
 		public void CreateNewIRCPEvents()
 		{
 			// The field is cleared before the message is posted, so HostDispatch waits for the
-			// host to call SetHost again. If the post fails the field stays null, and every later
-			// HostDispatch read waits the full 60 seconds.
+			// host to call SetHost again. If the post fails the host's dispatch is kept.
+			object oldHostDispatch = hostDispatch;
 			hostDispatch = null;
 			bool postmessage = PostMessage(ptrHwnd,RCP_REQUEST,IntPtr.Zero,IntPtr.Zero);
 			if(!postmessage)
 			{
+				hostDispatch = oldHostDispatch;
 				Utilities.Utilities.WriteLine("PostMessage to Plugin Error: maybe old plugin version(vdx or rcppp)");
 				return;
 			}
