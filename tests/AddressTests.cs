@@ -97,6 +97,30 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		[Fact]
+		public void SortingTwoLevelGroupsKeepsTheirSubGroupNumbers()
+		{
+			using (Panel panel = new Panel())
+			{
+				// Main 0, middle 2, sub 52 shows as 564 in a two-level tree.
+				((MiddleGroup)panel.LightNode.Parent.Tag).address = 2;
+				panel.Light.address = 52;
+				Addresses tree = new Addresses();
+				panel.Form.Controls.Add(tree);
+				tree.InsertAddresses(panel.MainGroups, 2);
+				Assert.Equal(564, panel.Light.address);
+
+				tree.externalAddresses.SelectedNode = tree.externalAddresses.Nodes[0].Nodes[0];
+				Ui.Call(tree, "menuItemSortExternalAddresses_Click", null, EventArgs.Empty);
+				tree.externalAddresses.SelectedNode = tree.externalAddresses.Nodes[0];
+				Ui.Call(tree, "menuItemSortExternalAddresses_Click", null, EventArgs.Empty);
+
+				Assert.Equal(564, panel.Light.address);
+				Assert.Equal(564, panel.Light.groupAddress);
+				Assert.StartsWith("[564]", Ui.Find(tree.externalAddresses.Nodes, panel.Light).Text);
+			}
+		}
+
+		[Fact]
 		public void NewGroupsGoIntoTheSortedListsTheTreeAndTheRoom()
 		{
 			using (Panel panel = new Panel())
@@ -182,6 +206,50 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		[Fact]
+		public void DefineGroupLetsAnEditedGroupTakeBackItsOwnNumber()
+		{
+			using (Panel panel = new Panel())
+			using (DefineGroup main = new DefineGroup())
+			using (DefineGroup middle = new DefineGroup())
+			using (DefineGroup sub = new DefineGroup())
+			{
+				AddSubGroup(panel, "7", "Sieben");
+				MainGroup mainGroup = (MainGroup)panel.MainGroups[0];
+				MiddleGroup middleGroup = (MiddleGroup)mainGroup.middleGroups[0];
+
+				main.AddressLevel = 3;
+				main.GroupAddressType = GroupAddressType.Main;
+				main.GroupAddress = new GroupAddress(3);
+				main.MainGroups = panel.MainGroups;
+				main.MiddleGroups = mainGroup.middleGroups;
+				main.GroupName = mainGroup.name;
+				main.Show();
+				Assert.Equal("", Check(main, "1"));
+				Assert.Equal("", Check(main, "0"));
+
+				middle.AddressLevel = 3;
+				middle.GroupAddressType = GroupAddressType.Middle;
+				middle.GroupAddress = new GroupAddress(3);
+				middle.MiddleGroups = mainGroup.middleGroups;
+				middle.SubGroups = middleGroup.subGroups;
+				middle.GroupName = middleGroup.name;
+				middle.Show();
+				Assert.Equal("", Check(middle, "1"));
+				Assert.Equal("", Check(middle, "0"));
+
+				sub.AddressLevel = 3;
+				sub.GroupAddressType = GroupAddressType.Sub;
+				sub.GroupAddress = new GroupAddress(panel.Light.address, 3);
+				sub.SubGroups = middleGroup.subGroups;
+				sub.GroupName = panel.Light.name;
+				sub.Show();
+				Assert.Contains("existiert bereits", Check(sub, "7"));
+				Assert.Equal("", Check(sub, "2"));
+				Assert.Equal("", Check(sub, "1"));
+			}
+		}
+
+		[Fact]
 		public void EditingANewSubGroupRenumbersAndRenamesItsRoomAction()
 		{
 			using (Panel panel = new Panel())
@@ -261,6 +329,17 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal("Zwei", panel.Project.InternalAddresses.GetInternalAddress(2).Name);
 				Assert.Equal(3, panel.Addresses.internalAddresses.Nodes[0].Nodes.Count);
 				Assert.Equal("Zwei", RoomAction(panel, 2, true).Name);
+
+				// With no internal node selected (a click in the other tree clears it), the new
+				// address goes to the end of the list.
+				panel.Addresses.internalAddresses.SelectedNode = null;
+				using (new Modal(delegate (Form form) { return Enter(form, "4", "Vier"); }))
+				{
+					panel.Addresses.IncludeInternalAddress();
+				}
+				Assert.Equal(4, panel.Addresses.internalAddresses.Nodes[0].Nodes.Count);
+				Assert.Same(panel.Project.InternalAddresses.GetInternalAddress(4), panel.Addresses.internalAddresses.Nodes[0].Nodes[3].Tag);
+				Assert.Equal("Vier", RoomAction(panel, 4, true).Name);
 			}
 		}
 
@@ -283,6 +362,21 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal("", Check(dialog, "32767"));
 				Ui.SetText(dialog, "tbName", "");
 				Assert.False(Ui.Field<Button>(dialog, "btOK").Enabled);
+			}
+		}
+
+		[Fact]
+		public void DefineInternalAddressShowsAndKeepsTheNameOfTheEditedAddress()
+		{
+			using (DefineInternalAddress dialog = new DefineInternalAddress())
+			{
+				InternalAddress address = new InternalAddress(5, "Flur");
+				dialog.InternalAddresses = new InternalAddresses();
+				dialog.Address = address;
+				dialog.Show();
+				Assert.Equal("Flur", Ui.Field<TextBox>(dialog, "tbName").Text);
+				Ok(dialog);
+				Assert.Equal("Flur", address.Name);
 			}
 		}
 
@@ -343,6 +437,31 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal(addresses.SplitPosition, key.GetValue("SplitterPosAddress"));
 				Assert.Equal(functions.SplitPosition, key.GetValue("SplitterPosFunction"));
 				key.Close();
+			}
+		}
+
+		[Fact]
+		public void NewActionIsAddedOnceWhenOkIsPressedAgainAfterAnError()
+		{
+			using (Panel panel = new Panel())
+			using (DefineAction dialog = new DefineAction())
+			{
+				dialog.Device = panel.Channel(0, 0).Device;
+				dialog.AddressLevel = 3;
+				dialog.NewAddress = true;
+				dialog.GroupAddress = new GroupAddress(5, 3);
+				dialog.Show();
+				int actions = panel.Room.Actions.Count;
+				Ui.SetText(dialog, "tbNumber", "0/8/5");
+				using (Modal modal = new Modal(DialogResult.OK))
+				{
+					Ok(dialog);
+					Assert.Contains("Mittelgruppe", Assert.Single(modal.Seen));
+				}
+				Ui.SetText(dialog, "tbNumber", "0/0/5");
+				Ok(dialog);
+				Assert.Equal(actions + 1, panel.Room.Actions.Count);
+				Assert.Same(dialog.Action, RoomAction(panel, 5, false));
 			}
 		}
 

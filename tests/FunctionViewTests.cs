@@ -715,6 +715,8 @@ namespace MELMENEX.rcp.Tests.Views
 				ICommunicationObject switching = panel.Channel(0, 0).Application.CommunicationObjects.Item(0);
 				switching.CanSend = true;
 				switching.Read = false;
+				switching.CanReceive = true;
+				switching.Receive = false;
 				panel.Focus(panel.Row(switching));
 				using (new Modal(delegate (Form form)
 				{
@@ -740,6 +742,9 @@ namespace MELMENEX.rcp.Tests.Views
 				}
 				Assert.False(switching.CanSend);
 				Assert.True(switching.Read);
+				// Rows left alone keep their flags, the update flag apart from the write flag.
+				Assert.True(switching.CanReceive);
+				Assert.False(switching.Receive);
 			}
 		}
 
@@ -851,6 +856,27 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal(0, channel.Application.CommunicationObjects.Item(0).Associations.Count);
 				Assert.Equal(-1, panel.Row(link));
 				Assert.Same(channel, panel.Grid.GetSelectedObject());
+			}
+		}
+
+		[Fact]
+		public void ResetChannelSelectsItAgainBelowACollapsedSibling()
+		{
+			using (Panel panel = new Panel())
+			{
+				panel.View.ExpandAll();
+				IChannel channel = panel.Channel(0, 1);
+				panel.Focus(panel.Row(panel.Channel(0, 0)));
+				Ui.Call(panel.Grid, "menuItemBaseFunctionCollapseAll_Click", null, EventArgs.Empty);
+				object shown = null;
+				panel.Grid.SelectionChanged += delegate (object sender, EventArgs e) { shown = sender; };
+				panel.Focus(panel.Row(channel));
+				using (new Modal(DialogResult.Yes))
+				{
+					Ui.Call(panel.Grid, "menuItemChannelParametersReset_Click", null, EventArgs.Empty);
+				}
+				Assert.Same(channel, panel.Grid.GetSelectedObject());
+				Assert.Same(channel, shown);
 			}
 		}
 

@@ -192,6 +192,41 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
+		public void AnotherApplicationTakesTheChannelsTextOutOfTheFont()
+		{
+			WithGermanTexts(delegate
+			{
+				using (Panel panel = new Panel(7))
+				{
+					panel.View.ExpandAll();
+					// "Meldung 1" of the display device, a channel without sub-channels.
+					IChannel channel = panel.Channel(1, 0);
+					foreach (IParameter parameter in channel.Application.Parameters)
+					{
+						if (parameter.Type == MELMENEX.pp.PDBEnums.ParamType.ptUTF8_EditText)
+						{
+							parameter.StringValue = "\u0416";
+							Assert.True(InnerProject.RCPFont.AddString("\u0416"));
+						}
+					}
+					Assert.Contains('\u0416', InnerProject.RCPSystemTexts.CharPool.CharList);
+					string other = channel.Applications.Item(1).Name;
+					using (new Modal(delegate (System.Windows.Forms.Form form)
+					{
+						System.Windows.Forms.ListBox list = (System.Windows.Forms.ListBox)form.Controls[0];
+						list.SelectedIndex = list.Items.IndexOf(other);
+						return System.Windows.Forms.DialogResult.OK;
+					}))
+					{
+						panel.Grid[panel.Row(channel), panel.Grid.ColumnsCount - 1].Focus();
+					}
+					Assert.Equal(other, channel.Application.Name);
+					Assert.DoesNotContain('\u0416', InnerProject.RCPSystemTexts.CharPool.CharList);
+				}
+			});
+		}
+
+		[Fact]
 		public void FontFollowsTheTextsAndCompilesTheirCharacters()
 		{
 			RCPSystemTexts systemTexts = new RCPSystemTexts(new German());

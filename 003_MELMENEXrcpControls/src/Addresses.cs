@@ -2150,8 +2150,8 @@ namespace MELMENEX.rcp.Controls
 
 		/// <summary>
 		/// Skipped when a communication object is set and cannot connect. With include, the node is
-		/// inserted before the selected internal node, or appended under the root. That needs a
-		/// selected node, and the root Nodes[0] must exist.
+		/// inserted before the selected internal node, or appended under the root when the root or
+		/// no node is selected. The root Nodes[0] must exist.
 		/// </summary>
 		public void AddInternalAddress(InternalAddress address, bool include)
 		{
@@ -2162,7 +2162,7 @@ namespace MELMENEX.rcp.Controls
             if(include)
             {
                 TreeNode selectedNode = internalAddresses.SelectedNode;
-                if(selectedNode.Tag == null)
+                if(selectedNode == null || selectedNode.Tag == null)
                 {
                     internalAddresses.Nodes[0].Nodes.Add(newNode);
                 }
@@ -2248,6 +2248,7 @@ namespace MELMENEX.rcp.Controls
 					{
 						FunctionView.GridFunctionView.DeleteAssociation(((IAssociation) obj) as IAssociation);
 						FunctionView.GridFunctionView.Rows.Remove(j);
+						j--;
 					}
 				}
 
@@ -2924,10 +2925,10 @@ namespace MELMENEX.rcp.Controls
                         // At level 2 with no communication object, the middle part is moved into
                         // bits 8 to 10 of the sub number. That combined value is written back into
                         // subGroup.address. Example: middle 2, sub 52 gives (2 << 8) + 52 = 564,
-                        // and groupAddress = 2048 * 2 + 564 = 4660. The subgroup must therefore
-                        // arrive holding only its 8-bit part. Passing the same object through here
-                        // twice would add the middle part a second time.
-                        subAdd = (middleGroupAddress << 8) + subGroup.address;
+                        // and groupAddress = 2048 * 2 + 564 = 4660. Only the low 8 bits of the
+                        // stored number are taken, so a subgroup that passes through here again
+                        // (a sort rebuilds its nodes) keeps its address.
+                        subAdd = (middleGroupAddress << 8) + (subGroup.address & 0xFF);
 
                         subGroup.address = subAdd;
                         subGroup.groupAddress = 2048 * mainAdd + subAdd;

@@ -619,6 +619,13 @@ namespace MELMENEX.rcp.Controls
 			}
 			catch (Exception ex)
 			{
+				// A new action that could not be completed leaves its room again, so the next OK
+				// adds it once.
+				if (NewAddress && Action != null)
+				{
+					Action.Room.Actions.Delete(Action);
+					Action = null;
+				}
 				// None keeps the dialog open after the OK button's preset OK result.
 				DialogResult = DialogResult.None;
 				MessageBox.Show(ex.Message);

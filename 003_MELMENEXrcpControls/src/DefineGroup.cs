@@ -212,10 +212,10 @@ namespace MELMENEX.rcp.Controls
 					else
 					{
 						this.Text            = ResourceFactory.RManager.GetString("defineGroup_DialogTitleHauptgruppeErstellen_#Hauptgruppe bearbeiten");
-						stAddressFormat.Text = GroupAddress.ETS4MainExtend ?
-							ResourceFactory.RManager.GetString("defineGroup_AddressFormat_#[0...31]") 
-							: ResourceFactory.RManager.GetString("defineGroup_AddressFormat_#[0...15]");
 					}
+					stAddressFormat.Text = GroupAddress.ETS4MainExtend ?
+						ResourceFactory.RManager.GetString("defineGroup_AddressFormat_#[0...31]") 
+						: ResourceFactory.RManager.GetString("defineGroup_AddressFormat_#[0...15]");
 					tbAddress.Text         = this.GroupAddress.MainGroup.ToString();
 					break;
 				}
@@ -356,7 +356,7 @@ namespace MELMENEX.rcp.Controls
 							}
 							else
 							{
-								if( mainGroup.address == newAddress ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
+								if( mainGroup.address == newAddress && newAddress != new GroupAddress(OriginalAddress, AddressLevel).MainGroup ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
 							}
 						}
 						if( IsGroupAddressAllowed(newAddress) == false ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse ist nicht erlaubt."));}
@@ -373,7 +373,7 @@ namespace MELMENEX.rcp.Controls
 							}
 							else
 							{
-								if( middleGroup.address == newAddress ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
+								if( middleGroup.address == newAddress && newAddress != new GroupAddress(OriginalAddress, AddressLevel).MiddleGroup ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
 							}
 						}
 						if( IsGroupAddressAllowed(newAddress) == false ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse ist nicht erlaubt."));}
@@ -398,7 +398,7 @@ namespace MELMENEX.rcp.Controls
 										}
 										else
 										{
-											if( subGroup.address == newAddress ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
+											if( subGroup.address == newAddress && newAddress != new GroupAddress(OriginalAddress, AddressLevel).SubGroup ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
 										}
 									}
 								}
@@ -418,7 +418,7 @@ namespace MELMENEX.rcp.Controls
 									}
 									else
 									{
-										if( subGroup.address == newAddress ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
+										if( subGroup.address == newAddress && newAddress != new GroupAddress(OriginalAddress, AddressLevel).SubGroup ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse existiert bereits."));}
 									}
 								}
 								if( IsGroupAddressAllowed(newAddress) == false ) { throw new Exception(ResourceFactory.RManager.GetString("defineGroup_#Die Adresse ist nicht erlaubt."));}

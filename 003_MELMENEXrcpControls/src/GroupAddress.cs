@@ -445,6 +445,10 @@ namespace MELMENEX.rcp.Controls
                         if (parts.Length == 1)
                         {
                             sub = Convert.ToUInt16(parts[0]);
+                            if (sub > 2047)
+                            {
+                                throw new ArgumentOutOfRangeException(ResourceFactory.RManager.GetString("groupAddress_#Die Unteradresse muss im Bereich von 1 bis 2047 liegen."));
+                            }
                             nb = sub;
                         }
                         else

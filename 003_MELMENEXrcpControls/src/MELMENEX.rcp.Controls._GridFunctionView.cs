@@ -150,9 +150,9 @@ namespace MELMENEX.rcp.Controls
 			{
 				return;
 			}
-			// Only visible channels with sub-channels are processed. Their own parameters and each
-			// visible sub-channel are handled, one level deep.
-			if (!((Channel)channel).HasSubChannels || !channel.Visible)
+			// Only visible channels are processed. Their own parameters and each visible
+			// sub-channel are handled, one level deep.
+			if (!channel.Visible)
 			{
 				return;
 			}
@@ -171,7 +171,8 @@ namespace MELMENEX.rcp.Controls
 					{
 						ChangePool(parameter, change);
 					}
-					ChangePool(currentChannel, change);
+					if (((Channel)currentChannel).HasSubChannels)
+						ChangePool(currentChannel, change);
 				}
 			}
 		}
@@ -3456,6 +3457,7 @@ namespace MELMENEX.rcp.Controls
 			BaseFunctionCollapseAll(deviceCell.Row);
 			BaseFunctionExpandAll(deviceCell.Row);
 			this.actualChannel = null;
+			row = FindChannel(deviceCell.Row, channel);
 			cell = (SourceGrid2.Cells.Real.Cell)base[row, GetNode(row).Level];
 			FunctionViewClick(cell);
 			SelectCell(cell);

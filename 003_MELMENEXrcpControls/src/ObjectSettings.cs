@@ -335,7 +335,7 @@ namespace MELMENEX.rcp.Controls
 					break;
 				case ObjectFlagType.Receive:
 					// kann sowohl Receive als auch Read sein!
-					currentState = comObject.CanReceive?stateOn:stateOff;
+					currentState = comObject.Receive?stateOn:stateOff;
 					break;
 				case ObjectFlagType.StateRequest:
 					currentState = comObject.StateRequest?stateOn:stateOff;

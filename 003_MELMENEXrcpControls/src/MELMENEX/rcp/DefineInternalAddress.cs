@@ -221,6 +221,7 @@ namespace MELMENEX.rcp
 			LastValidNumber = this.Address.Address;
 			tbAddress.Text = LastValidNumber.ToString();
 			btOK.Enabled = false;
+			tbName.Text = this.Address.Name;
 			tbAddress.KeyUp += new System.Windows.Forms.KeyEventHandler(tbAddress_KeyUp);
 			// Validation is attached after the initial text is set, so filling the box does not
 			// trigger a check.
