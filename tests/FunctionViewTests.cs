@@ -426,6 +426,55 @@ namespace MELMENEX.rcp.Tests.Views
 
 	public class FunctionViewTests
 	{
+		/// <summary>
+		/// A settings key that holds no position of the function view's splitters (neither has
+		/// been moved yet): the view opens, restores its header splitter after its timer, and
+		/// keeps where the user then moves it.
+		/// </summary>
+		[Fact]
+		public void ViewOpensWithASettingsKeyWithoutItsSplitterPositions()
+		{
+			const string Key = @"Software\BelveRix Elektro\Raum Control Panel";
+			Panel.WriteRegistry();
+			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Key, true))
+			{
+				key.DeleteValue("SplitterPosFunction");
+				key.DeleteValue("SplitterPosFunctionColumnHeader");
+			}
+			Exception error = null;
+			ThreadExceptionEventHandler failed = delegate (object sender, ThreadExceptionEventArgs e) { error = e.Exception; };
+			Application.ThreadException += failed;
+			try
+			{
+				using (Form form = new Form())
+				{
+					FunctionView view = new FunctionView();
+					view.Dock = DockStyle.Fill;
+					form.Controls.Add(view);
+					form.Show();
+					Splitter header = Ui.Field<HeaderColumns>(view.Functions, "headerColumns").Splitter;
+					object saved = null;
+					DateTime end = DateTime.Now.AddSeconds(20);
+					while (saved == null && DateTime.Now < end)
+					{
+						header.SplitPosition = 200;
+						Mouse.Wait(50);
+						using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Key))
+						{
+							saved = key.GetValue("SplitterPosFunctionColumnHeader");
+						}
+					}
+					Assert.Null(error);
+					Assert.NotNull(saved);
+				}
+			}
+			finally
+			{
+				Application.ThreadException -= failed;
+				Panel.WriteRegistry();
+			}
+		}
+
 		[Fact]
 		public void ExpandAllShowsEveryLevelAndCollapseAllOnlyTheDevices()
 		{

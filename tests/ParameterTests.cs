@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
 using MELMENEX.rcp.Controls;
@@ -128,6 +129,17 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		[Fact]
+		public void AnEmptyDeviceListLeavesTheParameterViewEmpty()
+		{
+			using (Panel panel = new Panel())
+			{
+				panel.View.Devices = new DevicesList();
+				Assert.Equal(0, panel.Grid.RowsCount);
+				Assert.Equal(0, Ui.Field<GridParameterStandard>(Ui.Field<Parameters>(panel.View, "parameterView"), "gridParameterStandard").RowsCount);
+			}
+		}
+
+		[Fact]
 		public void TheChannelNameCellRenamesTheChannel()
 		{
 			using (Panel panel = new Panel())
@@ -244,6 +256,50 @@ namespace MELMENEX.rcp.Tests.Views
 				IParametersList two = Cells(matrix, second);
 				Assert.Equal(new long[] { 1, 0, 2, 2 }, new[] { two.Item(0).Value, two.Item(1).Value, two.Item(2).Value, two.Item(3).Value });
 				Assert.Equal("Ein", matrix[1, second].Value);
+			}
+		}
+
+		/// <summary>Parameters taken from other lists.</summary>
+		private sealed class Picked : IParametersList
+		{
+			private readonly IParameter[] parameters;
+
+			public Picked(params IParameter[] parameters)
+			{
+				this.parameters = parameters;
+			}
+
+			public int Count
+			{
+				get { return parameters.Length; }
+			}
+
+			public IParameter Item(int index)
+			{
+				return parameters[index];
+			}
+
+			public System.Collections.IEnumerator GetEnumerator()
+			{
+				return parameters.GetEnumerator();
+			}
+		}
+
+		[Fact]
+		public void CopyingValuesEndsWhenAParameterHasNoCounterpart()
+		{
+			using (Panel panel = new Panel())
+			{
+				GridMatrix matrix = Matrix(panel, 0);
+				IParametersList two = Cells(matrix, Column(matrix, "Szene 2"));
+				// Output 1 of scene 1 has its counterpart in scene 2, output 1 of the actuator types
+				// has none there. The values are equal, so the copy changes nothing while it runs on
+				// a thread of its own.
+				IParametersList reference = new Picked(Cells(matrix, Column(matrix, "Szene 1")).Item(0), Cells(matrix, Column(matrix, "Aktortyp")).Item(0));
+				Thread copy = new Thread(() => MELMENEX.rcp.Controls.Utilities.SetParameterValues(two, reference));
+				copy.IsBackground = true;
+				copy.Start();
+				Assert.True(copy.Join(TimeSpan.FromSeconds(30)), "The copy did not end.");
 			}
 		}
 

@@ -192,6 +192,44 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
+		public void ChannelWithoutTheSourcesApplicationKeepsItsSymbolsUse()
+		{
+			string symbols = Path.Combine(Utilities.CurrentDir, RCPInit.PathOfSymbolFiles);
+			Directory.CreateDirectory(symbols);
+			WithGermanTexts(delegate
+			{
+				try
+				{
+					WriteBitmap(Path.Combine(symbols, "s1_11111111-2222-3333-4444-555555555555.bmp"), Color.Black);
+					using (Panel panel = new Panel(7))
+					{
+						Assert.True(InnerProject.RCPUserBitmaps.SymbolManagement());
+						// "Eigenes Symbol" of the first message channel of the display device.
+						IChannel message = panel.Channel(1, 0);
+						MELMENEX.rcp.Controls.GridParameterStandard grid = ParameterTests.Show(panel, message);
+						int row = 0;
+						while (((IParameter)grid.GetItem(row).Tag).Type != MELMENEX.pp.PDBEnums.ParamType.Users)
+						{
+							row++;
+						}
+						ParameterTests.ChooseSecond(grid, row);
+						UserSymbol chosen = InnerProject.RCPUserBitmaps.UserSymbols[1];
+						Assert.Equal(1, chosen.ReferenceCount);
+
+						// A message channel has no switching application to take from a key.
+						Assert.False(MELMENEX.rcp.Controls.Utilities.SetApplication(message, panel.Channel(0, 0)));
+						Assert.Equal("Textanzeige", message.Application.Name);
+						Assert.Equal(1, chosen.ReferenceCount);
+					}
+				}
+				finally
+				{
+					Directory.Delete(symbols, true);
+				}
+			});
+		}
+
+		[Fact]
 		public void FontFollowsTheTextsAndCompilesTheirCharacters()
 		{
 			RCPSystemTexts systemTexts = new RCPSystemTexts(new German());

@@ -181,6 +181,7 @@ namespace MELMENEX.rcp.Controls
 			if(key != null)
 			{
 				key.SetValue("SplitterPosFunction", splitter1.SplitPosition);
+				key.Close();
 			}
 		}
 
@@ -315,8 +316,9 @@ namespace MELMENEX.rcp.Controls
 			if(key != null) 
 			{			
 				// The value was written by SetValue from an int, so it comes back as a boxed int.
-				// The cast needs the value to exist once the key does.
-				splitter1.SplitPosition = (int) key.GetValue("SplitterPosFunction");
+				// A key without the value (the splitter never moved) keeps the current position.
+				splitter1.SplitPosition = (int) key.GetValue("SplitterPosFunction", splitter1.SplitPosition);
+				key.Close();
 			}
 
 			// Both panels restore their inner splitters after a timer delay rather than right

@@ -206,6 +206,7 @@ namespace MELMENEX.rcp.Controls
 			{
 				// Saved as e.X, the splitter's x position from the event.
 				key.SetValue("SplitterPosFunctionColumnHeader", e.X);
+				key.Close();
 			}
 			gridFunctionView.ResizeColumn(headerColumns.Splitter);
 		}
@@ -229,7 +230,9 @@ namespace MELMENEX.rcp.Controls
 			if(key != null)
 			{
 				doNotResetInitialized = true;
-				int iPos = ((int)key.GetValue("SplitterPosFunctionColumnHeader"));
+				// A key without the value (the splitter never moved) keeps the current position.
+				int iPos = ((int)key.GetValue("SplitterPosFunctionColumnHeader", headerColumns.Splitter.SplitPosition));
+				key.Close();
 				headerColumns.Splitter.SplitPosition = iPos;
 			}
 		}

@@ -71,8 +71,8 @@ namespace MELMENEX.rcp.Controls
 		}
 		#endregion
 		/// <summary>
-		/// Each assignment loads the parameters again and adds a new handler, so setting it twice
-		/// raises every event twice.
+		/// Each assignment loads the parameters again. The handlers are removed before they are
+		/// added, so the grid is attached to the database once however often this is set.
 		/// </summary>
 		public IDevice Device
 		{
@@ -80,19 +80,23 @@ namespace MELMENEX.rcp.Controls
 			{
 				// The value must be Data underneath, or the cast throws InvalidCastException.
 				this.grid.InsertParameters(value.Parameters);
+				((Data)value).Database.OnClientCancel -= new ClientCancelDelegate(grid.ParametersChangedHandler);
+				((Data)value).Database.OnFinished -= new ParametersChangedFinishedDelegate(grid.ParametersChangedFinishedHandler);
 				((Data)value).Database.OnClientCancel += new ClientCancelDelegate(grid.ParametersChangedHandler);
 				((Data)value).Database.OnFinished += new ParametersChangedFinishedDelegate(grid.ParametersChangedFinishedHandler);
 			}
 		}
 
 		/// <summary>
-		/// Same wiring as Device; assigning both adds the handlers twice.
+		/// Same wiring as Device, so assigning both still attaches the handlers once.
 		/// </summary>
 		public IApplication Application
 		{
 			set 
 			{
 				this.grid.InsertParameters(value.Parameters);
+				((Data)value).Database.OnClientCancel -= new ClientCancelDelegate(grid.ParametersChangedHandler);
+				((Data)value).Database.OnFinished -= new ParametersChangedFinishedDelegate(grid.ParametersChangedFinishedHandler);
 				((Data)value).Database.OnClientCancel += new ClientCancelDelegate(grid.ParametersChangedHandler);
 				((Data)value).Database.OnFinished += new ParametersChangedFinishedDelegate(grid.ParametersChangedFinishedHandler);
 			}

@@ -214,7 +214,7 @@ namespace MELMENEX.rcp.Controls
 				// Database handlers are attached only once, to the database of the first device
 				// set here. Call ResetEventSubscription to attach them to a later device's
 				// database.
-				if(!eventSubscription)
+				if(!eventSubscription && value != null)
 				{
 					database = (PrjDatabase)((Data)value).Database;
 					database.OnClientCancel += new ClientCancelDelegate(gridParameterStandard.ParametersChangedHandler);
@@ -297,6 +297,7 @@ namespace MELMENEX.rcp.Controls
 			headerColumns.ColumnOneText = ResourceFactory.RManager.GetString("parameters_Title_#Parameteransicht");
 			headerColumns.ColumnTwoText = "";
 			RegistryKey myKey = Registry.CurrentUser.OpenSubKey ("Software\\BelveRix Elektro\\Raum Control Panel");
+			if (myKey != null) myKey.Close();
 			Splitter splitter = headerColumns.Splitter;
 			// A MinExtra of 0 lets the header splitter move right up to the far edge.
 			splitter.MinExtra = 0;
@@ -335,6 +336,7 @@ namespace MELMENEX.rcp.Controls
 					Splitter splitter = headerColumns.Splitter;
 					splitter.SplitPosition = position;
 				}
+				myKey.Close();
 			}
 		}
 
@@ -351,6 +353,7 @@ namespace MELMENEX.rcp.Controls
 			if (myKey != null)
 			{
 				myKey.SetValue("SplitterPosParameterColumnHeader", e.X);
+				myKey.Close();
 			}
 		}
 

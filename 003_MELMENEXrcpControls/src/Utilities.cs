@@ -34,20 +34,20 @@ namespace MELMENEX.rcp.Controls
 			{
 				return true;
 			}
-			// Image references of the old parameter values are released before switching, because
-			// the new application brings its own values.
-			ChangeUserSymbolReference(channel);
 			for (int i = 0; i < channel.Applications.Count; i++)
 			{
 				MELMENEX.pp.BLogic.IPDApplication applicationNew = channel.Applications.Item(i);
 				if (((PDApplication)applicationNew).ItemID.Equals(((MELMENEX.pp.BLogic.Application)channelRef.Application).ProductDBGuid))
 				{
+					// Image references of the old parameter values are released before switching,
+					// because the new application brings its own values.
+					ChangeUserSymbolReference(channel);
 					channel.SetApplication(applicationNew);
 					return true;
 				}
 			}
-			// No application of this channel matches the reference, yet the references were
-			// already released above.
+			// No application of this channel matches the reference, so the channel and its image
+			// references stay as they are.
 			return false;
 		}
 
@@ -153,11 +153,16 @@ namespace MELMENEX.rcp.Controls
 			// and the last pass matched something.
 			while ((isParameterFound && notFound.Count > 0) || isInitial)
 			{
-				isInitial = false;
 				isParameterFound = false;
 
 				for(int ii = 0; ii < pRefListCount; ii++)
 				{
+					// After the first pass only the reference parameters still unmatched are tried
+					// again.
+					if (!isInitial && !notFound.Contains(ii))
+					{
+						continue;
+					}
 					IParameter pRef = pRefList.Item(ii);
 					// Matching uses Equals on the parameters, not their position in the list; null
 					// means there is no counterpart in the target list.
@@ -165,7 +170,11 @@ namespace MELMENEX.rcp.Controls
 
 					if (p == null)
 					{
-						notFound.Add(ii);
+						// An index is recorded once, however many passes miss it.
+						if (!notFound.Contains(ii))
+						{
+							notFound.Add(ii);
+						}
 					}
 					else
 					{
@@ -226,6 +235,7 @@ namespace MELMENEX.rcp.Controls
 						}
 					}
 				}
+				isInitial = false;
 			}
 		}
 		#endregion
