@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Windows.Forms;
 using MELMENEX.pp.BLogic;
+using MELMENEX.pp.PDBEnums;
 using MELMENEX.rcp.Controls;
 using MELMENEX.rcp.RCPData;
 using Xunit;
@@ -25,7 +27,7 @@ namespace MELMENEX.rcp.Tests.Views
 		}
 
 		/// <summary>Types the text into the row's value cell and leaves it; returns the messages shown.</summary>
-		private static string Edit(GridParameterStandard grid, int row, string text)
+		internal static string Edit(GridParameterStandard grid, int row, string text)
 		{
 			return Edit(grid, (Cell)grid[row, grid.ColumnsCount - 1], text);
 		}
@@ -79,6 +81,89 @@ namespace MELMENEX.rcp.Tests.Views
 			}
 		}
 
+		/// <summary>A parameter as a catalogue may give it: its text, type, variable and rows.</summary>
+		private sealed class Given : IParameter, IParametersList
+		{
+			private readonly IParameter[] rows;
+
+			public Given(string text, ParamType type, object variable, params IParameter[] rows)
+			{
+				Text = text;
+				Type = type;
+				Variable = variable;
+				this.rows = rows;
+			}
+
+			public Guid ItemID { get { return Guid.Empty; } }
+			public string Text { get; private set; }
+			public ParamType Type { get; private set; }
+			public long Value { get; set; }
+			public string StringValue { get; set; }
+			public float FloatValue { get; set; }
+			public long Init { get { return 0; } }
+			public int DisplayOrder { get { return 0; } }
+			public bool Visible { get { return true; } }
+			public object Variable { get; private set; }
+			public IParametersList Parameters { get { return this; } }
+			public IChannel Channel { get { return null; } }
+			public IDevice Device { get { return null; } }
+			public int Count { get { return rows.Length; } }
+			public IParameter Item(int index) { return rows[index]; }
+			public IEnumerator GetEnumerator() { return rows.GetEnumerator(); }
+		}
+
+		/// <summary>The options of a given parameter.</summary>
+		private sealed class Options : IVariable_Enum, IOptionStruct
+		{
+			private readonly Option[] options;
+
+			public Options(params Option[] options)
+			{
+				this.options = options;
+			}
+
+			IOptionStruct IVariable_Enum.Option { get { return this; } }
+			public int Count { get { return options.Length; } }
+			Option IOptionStruct.this[int index] { get { return options[index]; } }
+		}
+
+		/// <summary>The format of a given timer parameter.</summary>
+		private sealed class TimerFormat : IVariable_Timer
+		{
+			public TimerFormat(string format)
+			{
+				Format = format;
+			}
+
+			public int Min { get { return 0; } }
+			public int Max { get { return int.MaxValue; } }
+			public string Format { get; private set; }
+		}
+
+		/// <summary>The text a timer cell of the format shows for the value in microseconds.</summary>
+		private static object Shown(string format, long value)
+		{
+			ParameterTimerCell cell = new ParameterTimerCell();
+			cell.Tag = new Given("Zeit", ParamType.TIMER5, new TimerFormat(format));
+			cell.SetInternalValue(value);
+			return cell.Value;
+		}
+
+		[Fact]
+		public void TimerCellsShowSecondsWithTheFormatsFractionDigits()
+		{
+			Assert.Equal("01.5", Shown("0.1s", 1500000));
+			Assert.Equal("01.045", Shown("0.3s", 1045000));
+		}
+
+		/// <summary>Adds the parameter as the grid's last row; returns its row.</summary>
+		private static int Append(GridParameterStandard grid, IParameter parameter)
+		{
+			int row = grid.RowsCount - 1;
+			grid.InsertParameter(parameter, ref row, 0);
+			return row;
+		}
+
 		/// <summary>Chooses the second option in the row's value cell.</summary>
 		internal static void ChooseSecond(GridParameterStandard grid, int row)
 		{
@@ -110,6 +195,36 @@ namespace MELMENEX.rcp.Tests.Views
 				Assert.Equal("Hallo", greeting.StringValue);
 				Edit(display, 4, "");
 				Assert.Equal(((Parameter)greeting).DefaultStringValue, greeting.StringValue);
+			}
+		}
+
+		[Fact]
+		public void AnOptionWithoutTextIsShownAndChosenByItsKey()
+		{
+			using (Panel panel = new Panel())
+			{
+				GridParameterStandard display = Show(panel, panel.Project.RCPDevicesList.Item(1));
+				Given mode = new Given("Modus", ParamType.OPTION, new Options(new Option(0, "aus"), new Option(7, null)));
+				int row = Append(display, mode);
+				ChooseSecond(display, row);
+				Assert.Equal(7L, mode.Value);
+				Assert.Equal("7", display[row, display.ColumnsCount - 1].Value);
+			}
+		}
+
+		[Fact]
+		public void AnOptionCellWithoutOptionsOpensAnEmptyList()
+		{
+			using (Panel panel = new Panel())
+			{
+				GridParameterStandard display = Show(panel, panel.Project.RCPDevicesList.Item(1));
+				int row = Append(display, new Given("Modus", ParamType.OPTION, new Options()));
+				Cell cell = (Cell)display[row, display.ColumnsCount - 1];
+				using (Modal modal = new Modal(DialogResult.OK))
+				{
+					cell.StartEdit(new SourceGrid2.Position(row, display.ColumnsCount - 1), null);
+					Assert.Single(modal.Seen);
+				}
 			}
 		}
 
@@ -172,6 +287,27 @@ namespace MELMENEX.rcp.Tests.Views
 		{
 			typeof(GridMatrix).GetField("activeHeaderCell", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(matrix, column);
 			Ui.Call(matrix, handler, null, EventArgs.Empty);
+		}
+
+		[Fact]
+		public void MatrixColumnsStartAfterTheEditorColumnWhenTheLastRowIsText()
+		{
+			using (Panel panel = new Panel())
+			{
+				GridMatrix matrix = Matrix(panel, 1);
+				IParametersList rows = ((IParameter)matrix[0, 0].Tag).Parameters;
+				IParametersList first = Cells(matrix, Column(matrix, "Programm 1"));
+				// The command row with its editor, then the text row "Schaltzeiten".
+				IParameter command = rows.Item(3);
+				Given times = new Given("Zeitprogramme", ParamType.MATRIX, null,
+					new Given("Zeitprogramm", ParamType.MatrixTimeSwitch, null, command, rows.Item(0)),
+					new Given("Programm 1", ParamType.MatrixTimeSwitch, null, first.Item(3), first.Item(0)));
+				matrix.Redim(0, 0);
+				int row = -1;
+				matrix.InsertParameter(times, ref row, 0);
+				Assert.Equal(2, Column(matrix, "Programm 1"));
+				Assert.Same(command, matrix[1, 1].Tag);
+			}
 		}
 
 		[Fact]

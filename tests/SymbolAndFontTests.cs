@@ -192,6 +192,31 @@ namespace MELMENEX.rcp.Tests
 		}
 
 		[Fact]
+		public void ATextTheFullFontRefusesKeepsTheOldTextInTheFont()
+		{
+			WithGermanTexts(delegate
+			{
+				using (Panel panel = new Panel(7))
+				{
+					// "Begrüßungstext" of the display device; another text uses the same character.
+					MELMENEX.rcp.Controls.GridParameterStandard display = ParameterTests.Show(panel, panel.Project.RCPDevicesList.Item(1));
+					Assert.Equal("", ParameterTests.Edit(display, 4, "\u263a"));
+					Assert.True(InnerProject.RCPFont.AddString("\u263a"));
+					RCPTextPool pool = InnerProject.RCPSystemTexts.CharPool;
+					for (char c = '\u4e00'; pool.Count < RCPInit.MaximumOfCharacters; c++)
+					{
+						Assert.True(pool.AddCharacter(c, true));
+					}
+
+					ParameterTests.Edit(display, 4, "\u263a\u2603");
+					Assert.Equal("\u263a", display[4, display.ColumnsCount - 1].Value);
+					InnerProject.RCPFont.RemoveString("\u263a");
+					Assert.Contains('\u263a', pool.CharList);
+				}
+			});
+		}
+
+		[Fact]
 		public void FontFollowsTheTextsAndCompilesTheirCharacters()
 		{
 			RCPSystemTexts systemTexts = new RCPSystemTexts(new German());

@@ -93,9 +93,9 @@ namespace MELMENEX.rcp.Controls
 				else
 					spaceHeight = rectGrid.Bottom - cell.Grid.Rows[cell.Row].Bottom;
 			
-				// All items share the first item's height; the extra pixel leaves room at the
+				// All items share the list's item height; the extra pixel leaves room at the
 				// bottom, e.g. 5 items of 15 px need 76 px.
-				int neededHeight = lb.GetItemRectangle(0).Height;
+				int neededHeight = lb.ItemHeight;
 				neededHeight = neededHeight * lb.Items.Count;
 				neededHeight = neededHeight + 1;
 
@@ -108,6 +108,7 @@ namespace MELMENEX.rcp.Controls
 					if (size.Width > maxWidth)
 						maxWidth = (int)size.Width;
 				}
+				g.Dispose();
 
 				Size s = new Size();
 				s.Width = Math.Min(255, maxWidth);
@@ -183,7 +184,6 @@ namespace MELMENEX.rcp.Controls
 			{
 				if (e.KeyCode == Keys.Escape)
 				{
-					OnSelectedIndexChanged(System.EventArgs.Empty);
 					OnSelectedIndexChanged(System.EventArgs.Empty);			
 				}
 				else

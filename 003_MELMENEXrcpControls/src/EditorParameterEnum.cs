@@ -25,7 +25,7 @@ namespace MELMENEX.rcp.Controls
 			if(this.IsAttached(gridPanel))
 				this.DetachEditorControl(gridPanel);
 			else if( this.IsAttached(gridPanel.Grid.ScrollablePanel))
-				this.DetachEditorControl(gridPanel);
+				this.DetachEditorControl(gridPanel.Grid.ScrollablePanel);
 			base.AttachEditorControl(gridPanel);
 		}
 		

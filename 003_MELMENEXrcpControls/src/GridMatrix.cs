@@ -82,12 +82,16 @@ namespace MELMENEX.rcp.Controls
 
 		private string GetInitFileName()
 		{
-			switch(((IChannel)this.ParentOfActualList).Application.Type)
+			// Only a channel has an application type; for any other parent no file is named.
+			if(this.ParentOfActualList is IChannel)
 			{
-				case AppType.Scene:
-					return Path.GetTempPath() + "\\SceneMatrixColWidths.bin";
-				case AppType.TimeSwitch:
-					return Path.GetTempPath() + "\\TimeSwitchMatrixColWidths.bin";
+				switch(((IChannel)this.ParentOfActualList).Application.Type)
+				{
+					case AppType.Scene:
+						return Path.GetTempPath() + "\\SceneMatrixColWidths.bin";
+					case AppType.TimeSwitch:
+						return Path.GetTempPath() + "\\TimeSwitchMatrixColWidths.bin";
+				}
 			}
 			Trace.WriteLine("Matrix für unbekannten Anwendungstyp.");
 			return "";
@@ -253,9 +257,9 @@ namespace MELMENEX.rcp.Controls
 					if(p.Parameters.Count > 0)
 					{
 						// Once the label column is built, every column left of the first scene
-						// column is frozen. For example, if the first row parameter is not Text,
-						// the offset is 2: one label column plus one editor column.
-						colOffset = GetColOffset(p.Parameters.Item(0).Type, colOffset);
+						// column is frozen. InsertColumn has moved col there, e.g. to 2 when a row
+						// has an editor: one label column plus one editor column.
+						colOffset = col;
 						this.FixedColumns = colOffset;
 					}
 				}
@@ -340,8 +344,8 @@ namespace MELMENEX.rcp.Controls
 					InsertCell(ref row, col, p, level, "");
 					if(level == 0)
 					{
-						// GetColOffset ignores the running value, so the last visible row decides
-						// where the matrix columns start.
+						// GetColOffset keeps the running value, so a row with an editor column
+						// moves the matrix columns past it even when Text rows follow.
 						colOffset = GetColOffset(p.Type, colOffset);
 					}
 				}
@@ -450,8 +454,8 @@ namespace MELMENEX.rcp.Controls
 			{
 				case ParamType.Text:
 					// Text rows have no editor column, so they use one column fewer than
-					// CellColumnSpan.
-					return this.CellColumnSpan - 1;
+					// CellColumnSpan, unless an earlier row needed the editor column.
+					return Math.Max(colOffset, this.CellColumnSpan - 1);
 				default:
 					return this.CellColumnSpan;
 			}

@@ -608,7 +608,8 @@ namespace MELMENEX.rcp.Controls {
             object[] values = new object[options.Count];
             for (int i = 0; i < options.Count; i++) {
               ((ParameterEnumCell) cell).Add(options[i]);
-              values[i] = options[i].Value;
+              // An option without a text shows its key, as ParameterEnumCell.Add looks it up.
+              values[i] = options[i].Value != null ? options[i].Value : options[i].Key.ToString();
               if (options[i].Key == parameter.Value) {
                 cell.Value = values[i];
                 ((ParameterEnumCell) cell).Index = i;
@@ -903,7 +904,7 @@ namespace MELMENEX.rcp.Controls {
     /// <summary>
     /// Keeps the project font's character set in step with the text values, and only does so when
     /// the project supports Unicode. The string that was there before is removed and the new one is
-    /// added. If AddString fails, the cell goes back to the old text.
+    /// added. If AddString fails, the old string is added again and the cell goes back to it.
     /// </summary>
     private void stringValue_Changed(object sender, PositionEventArgs e) {
       if (!RCPData.InnerProject.RCPSupports.SupportsUnicode) {
@@ -927,6 +928,10 @@ namespace MELMENEX.rcp.Controls {
    
       if (!IsInitialString(parameter,strValue)) {
         if (!RCPData.InnerProject.RCPFont.AddString(strValue)) {
+          // The old text was removed above, so it goes back into the font with the cell.
+          if (!IsInitialString(parameter,initValue)) {
+            RCPData.InnerProject.RCPFont.AddString(initValue);
+          }
           cell.Value = initValue;
         }
       }

@@ -380,7 +380,7 @@ namespace MELMENEX.rcp.Controls
                     sbWidth = sbWidth - this.VScrollBar.Width;
                 
                 int val = sbWidth - Columns[editorColumn].Left;
-                if ((val > minWidth) && (val < maxWidth))
+                if ((val >= minWidth) && (val <= maxWidth))
                 {
                     this.Columns[editorColumn].Width = val;
                 }

@@ -33,7 +33,7 @@ namespace MELMENEX.rcp.Controls
 			// Sonst wird für Value der Key verwendet.
 			if (option.Value == null)
 			{
-				options.Add(option.Key, option.Key);
+				options.Add(option.Key.ToString(), option.Key);
 			}
 			else
 			{
@@ -87,58 +87,62 @@ namespace MELMENEX.rcp.Controls
 				return base.EndEdit(p_bCancel);
 			}
 			isEndEdit = true;
-
-			Grid grid = (Grid)base.Grid;
-			bool changed = base.EndEdit(p_bCancel);
-		    if (changed)
-		    {
-			    IParameter p = (IParameter) Tag;
-			    if (p.Type == ParamType.ChannelNameList)
+			try
+			{
+				Grid grid = (Grid)base.Grid;
+				bool changed = base.EndEdit(p_bCancel);
+			    if (changed)
 			    {
-				    // For channel name lists Index selects the entry in the project channel name
-				    // list, not the combo text.
-				    ChannelName chName = RCPData.InnerProject.ChannelNameList[Index];
-				    if (Value != null && p != null && p.Value != chName.Key)
+				    IParameter p = (IParameter) Tag;
+				    if (p.Type == ParamType.ChannelNameList)
 				    {
-					    System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
-					    // Kanalname mit derselben Nummer aber geänderten Namen
-					    if (Index == 0)
+					    // For channel name lists Index selects the entry in the project channel name
+					    // list, not the combo text.
+					    ChannelName chName = RCPData.InnerProject.ChannelNameList[Index];
+					    if (Value != null && p != null && p.Value != chName.Key)
 					    {
-						    if (chName.NewName.Equals(Value.ToString()))
+						    System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+						    // Kanalname mit derselben Nummer aber geänderten Namen
+						    if (Index == 0)
 						    {
-							    p.Value = chName.Key;
+							    if (chName.NewName.Equals(Value.ToString()))
+							    {
+								    p.Value = chName.Key;
+							    }
+							    else
+							    {
+								    Index = (int) p.Value;
+							    }
 						    }
-						    else
-						    {
-							    Index = (int) p.Value;
-						    }
+	                        else
+	                        {
+	                            p.Value = chName.Key;
+	                        }
 					    }
-                        else
-                        {
-                            p.Value = chName.Key;
-                        }
 				    }
-			    }
-			    else
-			    {
-				    // The displayed text is mapped back to its key through the options table; a
-				    // text not in the table fails the cast to long.
-				    if (Value != null && p != null && p.Value != this[Value.ToString()])
+				    else
 				    {
-					    System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
-					    p.Value = this[Value.ToString()];
+					    // The displayed text is mapped back to its key through the options table; a
+					    // text not in the table fails the cast to long.
+					    if (Value != null && p != null && p.Value != this[Value.ToString()])
+					    {
+						    System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+						    p.Value = this[Value.ToString()];
+					    }
 				    }
 			    }
-		    }
-            if (grid != null)
-            {
-                // Clearing the focus cell ends the grid's focus on this cell after editing.
-                grid.SetFocusCell(null);
-            }
-
-            // Reset so that the next edit runs the full handling again.
-            isEndEdit = false;
-		    return changed;
+	            if (grid != null)
+	            {
+	                // Clearing the focus cell ends the grid's focus on this cell after editing.
+	                grid.SetFocusCell(null);
+	            }
+			    return changed;
+			}
+			finally
+			{
+				// Reset, even after an exception, so that the next edit runs the full handling again.
+				isEndEdit = false;
+			}
 		}
 
 		#endregion

@@ -113,18 +113,18 @@ namespace MELMENEX.rcp.Controls
 					Value = string.Format("{0:d2}{1}{2:d2}",  minuts, sep, seconds);
 					break;
 				case 's':
-					seconds = minuts * 60 + seconds;
+					seconds = (hours * 60 + minuts) * 60 + seconds;
 					string sep2 = SecondSeparator;;
 					switch (milliLen)
 					{
 						case 1:
-							Value = string.Format("{0:d2}{1}{2:d2}",  seconds, sep2, millisec/100);
+							Value = string.Format("{0:d2}{1}{2:d1}",  seconds, sep2, millisec/100);
 							break;
 						case 2:
 							Value = string.Format("{0:d2}{1}{2:d2}",  seconds, sep2, millisec/10);
 							break;
 						default:
-							Value = string.Format("{0:d2}{1}{2:d2}",  seconds, sep2, millisec);
+							Value = string.Format("{0:d2}{1}{2:d3}",  seconds, sep2, millisec);
 							break;
 					}
 					break;
