@@ -194,6 +194,14 @@ namespace MELMENEX.rcp.Tests
 				Assert.Contains(" 1/0/7 ", window.Dialogs[5]);
 				IDevice device = window.OnUi(() => window.Form.InnerProject.RCPDevicesList.Item(0));
 				Assert.NotEqual("Jalousie", device.Channels.Item(3).Application.Name);
+
+				// A file that is no project is refused with its message.
+				File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+				window.Click("mainMenuOpen_Click",
+					ChooseFile(window.Field<OpenFileDialog>("openFileDialog"), file, new List<string>()),
+					HostedWindow.Reply(DialogResult.OK),
+					HostedWindow.Reply(DialogResult.OK));
+				Assert.Equal(9, window.Dialogs.Count);
 			}
 			File.Delete(file);
 		}

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
 using System.Reflection;
@@ -69,6 +71,43 @@ namespace MELMENEX.rcp.Tests
 			Assert.True(pages > 1);
 			Assert.False(File.Exists(Path.Combine(ProgramDir, "print.txt")));
 			Assert.False(File.Exists(Path.Combine(ProgramDir, "image1.bmp")));
+		}
+
+		[Fact]
+		public void ReportDrawsTheUserSymbolTheParameterHolds()
+		{
+			MainForm form = NewWindow();
+			string symbols = Path.Combine(MELMENEX.pp.Utilities.Utilities.CurrentDir, RCPInit.PathOfSymbolFiles);
+			Directory.CreateDirectory(symbols);
+			try
+			{
+				using (Bitmap black = new Bitmap(128, 128))
+				{
+					using (Graphics graphics = Graphics.FromImage(black))
+					{
+						graphics.Clear(Color.Black);
+					}
+					black.Save(Path.Combine(symbols, "s1_11111111-2222-3333-4444-555555555555.bmp"), ImageFormat.Bmp);
+				}
+				Assert.True(InnerProject.RCPUserBitmaps.SymbolManagement());
+				// "Startbild" of the display device takes the imported symbol, index 2.
+				IParameter logo = form.InnerProject.RCPDevicesList.Item(1).Parameters.Item(5);
+				Assert.Equal(MELMENEX.pp.PDBEnums.ParamType.USER_BITMAP, logo.Type);
+				logo.Value = 2;
+
+				string line = (string)Call(form, "GetParameterValueAsString", logo);
+				string file = line.Substring(line.IndexOf("_#File:") + 7);
+				using (Bitmap drawn = new Bitmap(file))
+				{
+					Assert.Equal(Color.Black.ToArgb(), drawn.GetPixel(0, 0).ToArgb());
+				}
+				File.Delete(file);
+			}
+			finally
+			{
+				Directory.Delete(symbols, true);
+				InnerProject.RCPUserBitmaps = null;
+			}
 		}
 
 		[Fact]

@@ -253,7 +253,17 @@ namespace MELMENEX.rcp
 			InnerProject template;
 			using (Stream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read))
 			{
-				template = (InnerProject)new BinaryFormatter().Deserialize(stream);
+				// A file that is no project of this program is refused with its message.
+				try
+				{
+					template = (InnerProject)new BinaryFormatter { Binder = new ProjectBinder() }.Deserialize(stream);
+				}
+				catch (Exception ex)
+				{
+					AddHandlerToRCPFont(true);
+					MessageBox.Show(ex.Message);
+					return;
+				}
 			}
 			if (!this.Compatible(template, this.InnerProject))
 			{
@@ -512,7 +522,7 @@ namespace MELMENEX.rcp
 					}
 					break;
 				case ParamType.USER_BITMAP:
-					image = InnerProject.RCPUserBitmaps.GetImage((ushort)parameter.Value);
+					image = InnerProject.RCPUserBitmaps[(ushort)parameter.Value].PreviewImage;
 					break;
 				default:
 					return parameter.Value.ToString();

@@ -126,6 +126,7 @@ namespace MELMENEX.rcp
 		{
 			Stream stream;
 			IFormatter formatter = new BinaryFormatter();
+			formatter.Binder = new ProjectBinder();
 			string name = "";
 			Cursor.Current = Cursors.WaitCursor;
 			string projectName = PlugInData.ProjectName;

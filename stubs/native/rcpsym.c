@@ -8,8 +8,8 @@
 
    ConvertSymbols(max, folder, query, update), call-backs as CRcpSymbolsDLL.CallBack/CallBack2:
      1. query(i, &bitmap, name, 261) for i = 0, 1, ... until it returns 0: the symbols the
-        program has, K of them. name is zeroed before each call (the caller writes no ending
-        zero); the preview bitmap handle is not used.
+        program has, K of them. name is zeroed before each call (the caller writes the name
+        with its ending zero); the preview bitmap handle is not used.
      2. A symbol file is "s1_<GUID>..." in the folder (GUID as 8-4-4-4-12 hex digits, what the
         program's CheckGuid accepts) that is a readable BMP. Its symbol name is the file name
         without "s1_" (the program adds it again, RCPUserBitmaps.FullName).
