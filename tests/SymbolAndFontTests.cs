@@ -216,6 +216,21 @@ namespace MELMENEX.rcp.Tests
 		[Fact]
 		public void UserSymbolChosenInTheGridSetsTheParameter()
 		{
+			WithImportedSymbol(delegate (Panel panel)
+			{
+				// "Startbild" of the display device.
+				MELMENEX.rcp.Controls.GridParameterStandard display = ParameterTests.Show(panel, panel.Project.RCPDevicesList.Item(1));
+				IParameter logo = (IParameter)display[5, display.ColumnsCount - 1].Tag;
+				ParameterTests.ChooseSecond(display, 5);
+				ushort chosen = InnerProject.RCPUserBitmaps.UserSymbols[1].Index;
+				Assert.Equal(chosen, logo.Value);
+				Assert.Equal(chosen, InnerProject.RCPUserBitmaps.Compile(0x1000)[0]);
+			});
+		}
+
+		/// <summary>A panel of code 7 with German texts and one imported black symbol.</summary>
+		private static void WithImportedSymbol(System.Action<Panel> code)
+		{
 			string symbols = Path.Combine(Utilities.CurrentDir, RCPInit.PathOfSymbolFiles);
 			Directory.CreateDirectory(symbols);
 			WithGermanTexts(delegate
@@ -226,13 +241,7 @@ namespace MELMENEX.rcp.Tests
 					using (Panel panel = new Panel(7))
 					{
 						Assert.True(InnerProject.RCPUserBitmaps.SymbolManagement());
-						// "Startbild" of the display device.
-						MELMENEX.rcp.Controls.GridParameterStandard display = ParameterTests.Show(panel, panel.Project.RCPDevicesList.Item(1));
-						IParameter logo = (IParameter)display[5, display.ColumnsCount - 1].Tag;
-						ParameterTests.ChooseSecond(display, 5);
-						ushort chosen = InnerProject.RCPUserBitmaps.UserSymbols[1].Index;
-						Assert.Equal(chosen, logo.Value);
-						Assert.Equal(chosen, InnerProject.RCPUserBitmaps.Compile(0x1000)[0]);
+						code(panel);
 					}
 				}
 				finally
@@ -305,38 +314,24 @@ namespace MELMENEX.rcp.Tests
 		[Fact]
 		public void ChannelWithoutTheSourcesApplicationKeepsItsSymbolsUse()
 		{
-			string symbols = Path.Combine(Utilities.CurrentDir, RCPInit.PathOfSymbolFiles);
-			Directory.CreateDirectory(symbols);
-			WithGermanTexts(delegate
+			WithImportedSymbol(delegate (Panel panel)
 			{
-				try
+				// "Eigenes Symbol" of the first message channel of the display device.
+				IChannel message = panel.Channel(1, 0);
+				MELMENEX.rcp.Controls.GridParameterStandard grid = ParameterTests.Show(panel, message);
+				int row = 0;
+				while (((IParameter)grid.GetItem(row).Tag).Type != MELMENEX.pp.PDBEnums.ParamType.Users)
 				{
-					WriteBitmap(Path.Combine(symbols, "s1_11111111-2222-3333-4444-555555555555.bmp"), Color.Black);
-					using (Panel panel = new Panel(7))
-					{
-						Assert.True(InnerProject.RCPUserBitmaps.SymbolManagement());
-						// "Eigenes Symbol" of the first message channel of the display device.
-						IChannel message = panel.Channel(1, 0);
-						MELMENEX.rcp.Controls.GridParameterStandard grid = ParameterTests.Show(panel, message);
-						int row = 0;
-						while (((IParameter)grid.GetItem(row).Tag).Type != MELMENEX.pp.PDBEnums.ParamType.Users)
-						{
-							row++;
-						}
-						ParameterTests.ChooseSecond(grid, row);
-						UserSymbol chosen = InnerProject.RCPUserBitmaps.UserSymbols[1];
-						Assert.Equal(1, chosen.ReferenceCount);
+					row++;
+				}
+				ParameterTests.ChooseSecond(grid, row);
+				UserSymbol chosen = InnerProject.RCPUserBitmaps.UserSymbols[1];
+				Assert.Equal(1, chosen.ReferenceCount);
 
-						// A message channel has no switching application to take from a key.
-						Assert.False(MELMENEX.rcp.Controls.Utilities.SetApplication(message, panel.Channel(0, 0)));
-						Assert.Equal("Textanzeige", message.Application.Name);
-						Assert.Equal(1, chosen.ReferenceCount);
-					}
-				}
-				finally
-				{
-					Directory.Delete(symbols, true);
-				}
+				// A message channel has no switching application to take from a key.
+				Assert.False(MELMENEX.rcp.Controls.Utilities.SetApplication(message, panel.Channel(0, 0)));
+				Assert.Equal("Textanzeige", message.Application.Name);
+				Assert.Equal(1, chosen.ReferenceCount);
 			});
 		}
 
