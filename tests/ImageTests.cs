@@ -66,16 +66,10 @@ namespace MELMENEX.rcp.Tests
 			return project.RCPDevicesList.Item(device).Channels.Item(channel).Application.Parameters.Item(parameter);
 		}
 
-		private class German : IAskForLanguage
-		{
-			public string SelectLanguage() { return "de-DE"; }
-			public bool IsLanguageInstalled(string cultureName) { return true; }
-		}
-
 		[Fact]
 		public void ImageOfAUnicodePanelHoldsItsSystemTextsAndFont()
 		{
-			InnerProject.askForLanguage = new German();
+			InnerProject.askForLanguage = new SymbolAndFontTests.German();
 			InnerProject.RCPSupports = null;
 			InnerProject.RCPSystemTexts = null;
 			InnerProject.RCPFont = null;

@@ -331,12 +331,6 @@ namespace MELMENEX.rcp.Tests
 			}
 		}
 
-		private class German : IAskForLanguage
-		{
-			public string SelectLanguage() { return "de-DE"; }
-			public bool IsLanguageInstalled(string cultureName) { return true; }
-		}
-
 		[Fact]
 		public void RecoverThatCannotTakeTheBackupKeepsCountingTheFreeCharacters()
 		{
@@ -344,11 +338,7 @@ namespace MELMENEX.rcp.Tests
 			string backup = Path.GetTempPath() + "_haus_6136_30m_101_0101005.paf";
 			// A backup that is no project (or of an older format), then one of another panel.
 			byte[][] backups = { new byte[] { 1, 2, 3 }, HostedWindow.Blob(false) };
-			InnerProject.askForLanguage = new German();
-			InnerProject.RCPSupports = null;
-			InnerProject.RCPSystemTexts = null;
-			InnerProject.RCPFont = null;
-			InnerProject.RCPUserBitmaps = null;
+			SymbolAndFontTests.Renew(new SymbolAndFontTests.German());
 			HostedWindow window = new HostedWindow();
 			try
 			{
@@ -376,11 +366,7 @@ namespace MELMENEX.rcp.Tests
 			{
 				window.Dispose();
 				File.Delete(backup);
-				InnerProject.askForLanguage = null;
-				InnerProject.RCPSupports = null;
-				InnerProject.RCPSystemTexts = null;
-				InnerProject.RCPFont = null;
-				InnerProject.RCPUserBitmaps = null;
+				SymbolAndFontTests.Renew(null);
 			}
 		}
 

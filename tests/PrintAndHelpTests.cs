@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
 using System.Reflection;
@@ -81,14 +80,7 @@ namespace MELMENEX.rcp.Tests
 			Directory.CreateDirectory(symbols);
 			try
 			{
-				using (Bitmap black = new Bitmap(128, 128))
-				{
-					using (Graphics graphics = Graphics.FromImage(black))
-					{
-						graphics.Clear(Color.Black);
-					}
-					black.Save(Path.Combine(symbols, "s1_11111111-2222-3333-4444-555555555555.bmp"), ImageFormat.Bmp);
-				}
+				SymbolAndFontTests.WriteBitmap(Path.Combine(symbols, "s1_11111111-2222-3333-4444-555555555555.bmp"), Color.Black);
 				Assert.True(InnerProject.RCPUserBitmaps.SymbolManagement());
 				// "Startbild" of the display device takes the imported symbol, index 2.
 				IParameter logo = form.InnerProject.RCPDevicesList.Item(1).Parameters.Item(5);

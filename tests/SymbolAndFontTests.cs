@@ -23,13 +23,13 @@ namespace MELMENEX.rcp.Tests
 	/// </summary>
 	public class SymbolAndFontTests
 	{
-		private class German : IAskForLanguage
+		internal class German : IAskForLanguage
 		{
 			public string SelectLanguage() { return "de-DE"; }
 			public bool IsLanguageInstalled(string cultureName) { return true; }
 		}
 
-		private static void WriteBitmap(string file, Color color)
+		internal static void WriteBitmap(string file, Color color)
 		{
 			using (Bitmap bitmap = new Bitmap(128, 128))
 			{
@@ -166,7 +166,7 @@ namespace MELMENEX.rcp.Tests
 		/// Makes the program build its supports, device texts, font and symbols anew, asking the
 		/// language of the device texts there.
 		/// </summary>
-		private static void Renew(IAskForLanguage language)
+		internal static void Renew(IAskForLanguage language)
 		{
 			InnerProject.askForLanguage = language;
 			InnerProject.RCPSupports = null;
