@@ -106,7 +106,7 @@ namespace MELMENEX.rcp.RCPData
 			uint err = GetLastError();
 			// The error text is limited to 1024 characters.
 			StringBuilder sb = new StringBuilder(1024);
-			GetLastErrorStringEx((StringBuilder)sb, 1024);
+			GetLastErrorStringEx(sb, 1024);
 			throw new ApplicationException(string.Format("CompileFont: {0}", sb));
 		}
 

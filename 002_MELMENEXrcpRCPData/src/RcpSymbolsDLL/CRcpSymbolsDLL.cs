@@ -108,7 +108,7 @@ namespace RcpSymbolsDLL
 			if (!m_ExportPath.EndsWith("\\"))
 				m_ExportPath += "\\";
 			
-			bRetVal = (bool)ConvertScreenSaver(m_ExportPath);
+			bRetVal = ConvertScreenSaver(m_ExportPath);
 
 			return bRetVal;
 		}
@@ -141,7 +141,7 @@ namespace RcpSymbolsDLL
 			if (!m_ExportPath.EndsWith("\\"))
 				m_ExportPath += "\\";
 			
-			bRetVal = (bool)ConvertSymbols(maxSymbolCount,
+			bRetVal = ConvertSymbols(maxSymbolCount,
 											m_ExportPath, cb, cb2);
 
 			// On failure, both out arrays stay null.
@@ -208,7 +208,7 @@ namespace RcpSymbolsDLL
 				if (bDeleted != 0)
 				{
 					UserSymbol			sUserSymbol;
-					sUserSymbol			= m_UserSymbols[nIndex+1] as UserSymbol;
+					sUserSymbol			= m_UserSymbols[nIndex+1];
 
 					m_DeletedSymbols.Add(sUserSymbol.FileName);
 				}
