@@ -126,14 +126,14 @@ namespace MELMENEX.rcp.RCPData
 
 		public void SetName(int index, string name)
 		{
-			ChannelName at = this[index] as ChannelName;
+			ChannelName at = this[index];
 			if(at!=null)
 				at.Name = name;			
 		}
 
 		public void SetNewName(string name, string newName)
 		{
-			ChannelName at = this[name] as ChannelName;
+			ChannelName at = this[name];
 			if(at!=null)
 				at.NewName = newName;
 		}
