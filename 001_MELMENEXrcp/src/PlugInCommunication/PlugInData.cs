@@ -610,7 +610,7 @@ namespace MELMENEX.rcp.PlugInCommunication
 			FImage.SetHost(this.PlugInVersion);
 			// These communication arguments are the same as in GetChangedProjectImage, and the two
 			// calls must be kept in step.
-			FImage.SetImagCommData((short)7,0,(short)6064,(short)0,(short)this.physAddress,(short)this.DomainAddress,0,
+			FImage.SetImagCommData(7,0,6064,0,(short)this.physAddress,(short)this.DomainAddress,0,
 				this.GetCode());
 			
 
@@ -637,7 +637,7 @@ namespace MELMENEX.rcp.PlugInCommunication
 			RCPData.RCPImage.RCPImage FImage = new RCPData.RCPImage.RCPImage();
 
 			FImage.SetHost(plugInVersion);
-			FImage.SetImagCommData((short)7,0,(short)6064,(short)0,(short)this.physAddress,(short)this.DomainAddress,0,
+			FImage.SetImagCommData(7,0,6064,0,(short)this.physAddress,(short)this.DomainAddress,0,
 				this.GetCode());
 
             // ETS-specific call in case of RCPImage ETS ... supplying also the device configuration
