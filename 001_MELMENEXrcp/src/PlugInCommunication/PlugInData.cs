@@ -1103,7 +1103,7 @@ namespace MELMENEX.rcp.PlugInCommunication
 				{
 					if (dco.lDeviceCommObjectId == deviceCommObjectId[i])
 					{
-						association.objectSize = (short)dco.sObjectType;
+						association.objectSize = dco.sObjectType;
 						break;
 					}
 				}
@@ -1155,7 +1155,7 @@ namespace MELMENEX.rcp.PlugInCommunication
 				{
 					if (dco.lDeviceCommObjectId == deviceCommObjectId[i])
 					{
-						association.objectSize = (short)dco.sObjectType;
+						association.objectSize = dco.sObjectType;
 						break;
 					}
 				}
@@ -1507,7 +1507,7 @@ namespace MELMENEX.rcp.PlugInCommunication
             outerDeviceBlob = new SqlBinary(temp);
             // DeserializeDevice yields null when the blob can't be read. The device is then stored
             // as null and only logged.
-            MELMENEX.pp.BLogic.Device ppdevi = (MELMENEX.pp.BLogic.Device)(MELMENEX.pp.BLogic.Device.DeserializeDevice((object)OuterDeviceBlob));
+            MELMENEX.pp.BLogic.Device ppdevi = (MELMENEX.pp.BLogic.Device)MELMENEX.pp.BLogic.Device.DeserializeDevice(OuterDeviceBlob);
             if (ppdevi != null)
                 ppdevi.SetDBConnection();
             ppDevice = ppdevi;
