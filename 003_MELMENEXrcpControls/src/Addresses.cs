@@ -1630,7 +1630,7 @@ namespace MELMENEX.rcp.Controls
 			object obj;
 			foreach(IAction act in Room.Actions)
 			{
-				if(!IsInternal(act) && ((IAction) action).GroupAddress == act.GroupAddress)
+				if(!IsInternal(act) && action.GroupAddress == act.GroupAddress)
 				{
 					for(int i = act.Associations.Count; i > 0; i--)
 					{
@@ -1752,7 +1752,7 @@ namespace MELMENEX.rcp.Controls
                                 case RoomView.RA:
                                 case RoomView.FRA:
                                     IRoom room = (IRoom) parent.Tag;
-                                    if (((object)room).Equals(act.Room))
+                                    if (room.Equals(act.Room))
                                     {
                                         selectedNode.Text = GroupAddress.FormatAddress(act.Name, act.GroupAddress, AddressLevel);
                                     }
@@ -1768,7 +1768,7 @@ namespace MELMENEX.rcp.Controls
                                 case RoomView.RFA:
                                 case RoomView.FA:
                                     IFunction function = (IFunction) parent.Tag;
-                                    if (((object) function).Equals(act.Function))
+                                    if (function.Equals(act.Function))
                                     {
                                         selectedNode.Text = GroupAddress.FormatETSAddress(act.Name, act.GroupAddress);
                                     }
@@ -2246,7 +2246,7 @@ namespace MELMENEX.rcp.Controls
 					obj = FunctionView.GridFunctionView.GetItem(j).Tag;
 					if(obj is IAssociation && IsInternal(((IAssociation) obj).Action) && ((IAssociation) obj).Action.GroupAddress == ia.Address)
 					{
-						FunctionView.GridFunctionView.DeleteAssociation(((IAssociation) obj) as IAssociation);
+						FunctionView.GridFunctionView.DeleteAssociation((IAssociation) obj);
 						FunctionView.GridFunctionView.Rows.Remove(j);
 						j--;
 					}
@@ -2303,7 +2303,7 @@ namespace MELMENEX.rcp.Controls
         /// <returns>Neu:true, nicht neu:false</returns>
 		public bool IsActionNew(IAction action)
 		{
-			return NewActions.ContainsKey((object) action.ItemID);
+			return NewActions.ContainsKey(action.ItemID);
 		}
 
 		/// <summary>
@@ -2336,7 +2336,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in root.Nodes)
 					{
 						IRoom room = (IRoom) node.Tag;
-						if(((object) action.Room).Equals(room)) return node;
+						if(action.Room.Equals(room)) return node;
 					}
 					break;
 				case RoomView.FA:
@@ -2344,7 +2344,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in root.Nodes)
 					{
 						IFunction function = (IFunction) node.Tag;
-						if(((object) action.Function).Equals(function)) return node;
+						if(action.Function.Equals(function)) return node;
 					}
 					break;
 			}
@@ -2365,7 +2365,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in parentNode.Nodes)
 					{
 						IFunction function = (IFunction) node.Tag;
-						if(((object) action.Function).Equals(function)) return node;
+						if(action.Function.Equals(function)) return node;
 					}
 					// Falls die Funktion bisher nirgendswo vorhanden war, so wird sie hier zugefügt 
 					return InsertFunction(parentNode, action.Function);
@@ -2373,7 +2373,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in parentNode.Nodes)
 					{
 						IRoom room = (IRoom) node.Tag;
-						if(((object) action.Room).Equals(room)) return node;
+						if(action.Room.Equals(room)) return node;
 					}
 					// Falls der Raum bisher nirgendswo vorhanden war, so wird sie hier zugefügt 
 					return InsertRoom(parentNode, action.Room);

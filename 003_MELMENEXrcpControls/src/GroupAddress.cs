@@ -274,7 +274,7 @@ namespace MELMENEX.rcp.Controls
             {
                 return false;
             }
-            return action.CanDrop((IData)communicationObject, DropAction.Connect);
+            return action.CanDrop(communicationObject, DropAction.Connect);
         }
 
         /// <summary>
