@@ -1860,10 +1860,10 @@ namespace MELMENEX.rcp.Controls
                                     // matching room action is then rewritten. The names list is
                                     // ordered [sub, middle, main] at level 3 and [sub, main] at
                                     // level 2.
-                                    GroupAddress newGroupAddress = new GroupAddress(AddressLevel);
-                                    newGroupAddress.SubGroup = 0;
-                                    newGroupAddress.MiddleGroup = 0;
-                                    newGroupAddress.MainGroup = oldAddr;
+                                    GroupAddress oldGroupAddress = new GroupAddress(AddressLevel);
+                                    oldGroupAddress.SubGroup = 0;
+                                    oldGroupAddress.MiddleGroup = 0;
+                                    oldGroupAddress.MainGroup = oldAddr;
                                     GroupAddress newGroup = new GroupAddress(AddressLevel);
                                     newGroup.MainGroup = mGroup.address;
                                     ArrayList groupNames = new ArrayList();
@@ -1882,7 +1882,7 @@ namespace MELMENEX.rcp.Controls
 
 									foreach(MiddleGroup middleGroup in mGroup.middleGroups)
 									{
-                                        newGroupAddress.MiddleGroup = middleGroup.address;
+                                        oldGroupAddress.MiddleGroup = middleGroup.address;
                                         newGroup.MiddleGroup = middleGroup.address;
 
                                         if (AddressLevel == 3)
@@ -1895,7 +1895,7 @@ namespace MELMENEX.rcp.Controls
 
                                         foreach (SubGroup subGroup in middleGroup.subGroups)
                                         {
-                                            newGroupAddress.SubGroup = subGroup.address;
+                                            oldGroupAddress.SubGroup = subGroup.address;
 
                                             groupNames.RemoveAt(0);
                                             groupNames.Insert(0, subGroup.name);
@@ -1905,7 +1905,7 @@ namespace MELMENEX.rcp.Controls
 
                                             // Only the first room action with the old number is
                                             // rewritten.
-                                            ChangeAddressFromRaum(newGroupAddress.Number, newGroup);
+                                            ChangeAddressFromRaum(oldGroupAddress.Number, newGroup);
                                         }
 									}
                                     groupNames.Clear();
@@ -1920,12 +1920,12 @@ namespace MELMENEX.rcp.Controls
 									
 									MainGroup mg = (MainGroup) selectedNode.Parent.Tag;
 
-                                    GroupAddress newGA = new GroupAddress(AddressLevel);
-                                    newGA.SubGroup = 0;
+                                    GroupAddress oldGA = new GroupAddress(AddressLevel);
+                                    oldGA.SubGroup = 0;
                                     // The same rewrite as for a main group, with oldAddr as the
                                     // old middle number.
-                                    newGA.MiddleGroup = oldAddr;
-                                    newGA.MainGroup = mg.address;
+                                    oldGA.MiddleGroup = oldAddr;
+                                    oldGA.MainGroup = mg.address;
                                     GroupAddress newG = new GroupAddress(AddressLevel);
                                     newG.MainGroup = mg.address;
                                     newG.MiddleGroup = middleGroup1.address;
@@ -1944,14 +1944,14 @@ namespace MELMENEX.rcp.Controls
 
                                     foreach (SubGroup subGroup in middleGroup1.subGroups)
 									{
-										newGA.SubGroup = subGroup.address;
+										oldGA.SubGroup = subGroup.address;
                                         newG.SubGroup = subGroup.address;
 
                                         groupNam.RemoveAt(0);
                                         groupNam.Insert(0, subGroup.name);
                                         newG.SetName(groupNam);
 
-										ChangeAddressFromRaum(newGA.Number, newG);
+										ChangeAddressFromRaum(oldGA.Number, newG);
 									}
                                     groupNam.Clear();
 
@@ -1962,18 +1962,18 @@ namespace MELMENEX.rcp.Controls
 									subGroup1.address = dg.GroupAddress.SubGroup;
 									subGroup1.name = dg.GroupName;
 									selectedNode.Text = GroupAddress.FormatETSAddress(subGroup1.name, subGroup1.address);
-                                    GroupAddress newGA1, newG1;
+                                    GroupAddress oldGA1, newG1;
                                     ArrayList groupNam1;
                                     if (AddressLevel == 3)
                                     {
                                         MiddleGroup mg1 = (MiddleGroup)selectedNode.Parent.Tag;
                                         MainGroup mg2 = (MainGroup)selectedNode.Parent.Parent.Tag;
-                                        newGA1 = new GroupAddress(AddressLevel);
+                                        oldGA1 = new GroupAddress(AddressLevel);
                                         // One subgroup maps to one room action, so a single
                                         // rewrite is enough.
-                                        newGA1.SubGroup = oldAddr;
-                                        newGA1.MiddleGroup = mg1.address;
-                                        newGA1.MainGroup = mg2.address;
+                                        oldGA1.SubGroup = oldAddr;
+                                        oldGA1.MiddleGroup = mg1.address;
+                                        oldGA1.MainGroup = mg2.address;
                                         newG1 = new GroupAddress(AddressLevel);
                                         newG1.MainGroup = mg2.address;
                                         newG1.MiddleGroup = mg1.address;
@@ -1988,9 +1988,9 @@ namespace MELMENEX.rcp.Controls
                                     else
                                     {
                                         MainGroup mg2 = (MainGroup)selectedNode.Parent.Tag;
-                                        newGA1 = new GroupAddress(AddressLevel);
-                                        newGA1.SubGroup = oldAddr;
-                                        newGA1.MainGroup = mg2.address;
+                                        oldGA1 = new GroupAddress(AddressLevel);
+                                        oldGA1.SubGroup = oldAddr;
+                                        oldGA1.MainGroup = mg2.address;
                                         newG1 = new GroupAddress(AddressLevel);
                                         newG1.MainGroup = mg2.address;
                                         newG1.SubGroup = subGroup1.address;
@@ -2001,7 +2001,7 @@ namespace MELMENEX.rcp.Controls
                                         groupNam1.Clear();
                                     }
 									
-                                    ChangeAddressFromRaum(newGA1.Number, newG1);
+                                    ChangeAddressFromRaum(oldGA1.Number, newG1);
 									
 									RefreshFunctionView();
 									break;
