@@ -3311,9 +3311,9 @@ namespace MELMENEX.rcp.Controls
 						actionNode.Nodes.Clear();
 						foreach(IRoom room in ((IFunction) obj).Rooms)
 						{
-							TreeNode functionNode = InsertRoom(actionNode, room);
+							TreeNode roomNode = InsertRoom(actionNode, room);
 							((ActionsList) room.ActionsOfFunction((IFunction) obj)).SortByGroupAddress(SortOrder.Ascending);
-                            InsertActions(functionNode, room.ActionsOfFunction((IFunction)obj));
+                            InsertActions(roomNode, room.ActionsOfFunction((IFunction)obj));
 						}
 					}
 					else if(obj is MELMENEX.pp.BLogic.Room)
@@ -3353,9 +3353,9 @@ namespace MELMENEX.rcp.Controls
 						actionNode.Nodes.Clear();
 						foreach(IFunction function in ((IRoom) obj).Functions)
 						{
-							TreeNode roomNode = InsertFunction(actionNode, function);
+							TreeNode functionNode = InsertFunction(actionNode, function);
 							((ActionsList) function.ActionsInRoom((IRoom) obj)).SortByGroupAddress(SortOrder.Ascending);
-							InsertActions(roomNode, function.ActionsInRoom((IRoom) obj));
+							InsertActions(functionNode, function.ActionsInRoom((IRoom) obj));
 						}
 					}
 					else
