@@ -111,9 +111,9 @@ namespace MELMENEX.rcp.Controls
         private MELMENEX.pp.BLogic.IAction tempAction = null;
 
         /// <summary>
-        /// Backs TempSubGroup. The locals with the same name in other methods do not touch it.
+        /// Last subgroup highlighted by search. The next search uses it to clear that highlight.
         /// </summary>
-        private SubGroup subGroup = null;
+        private SubGroup tempSubGroup = null;
 
 
         /// <summary>
@@ -3665,8 +3665,8 @@ namespace MELMENEX.rcp.Controls
 
         public SubGroup TempSubGroup
         {
-            get { return subGroup; }
-            set { subGroup = value; }
+            get { return tempSubGroup; }
+            set { tempSubGroup = value; }
         }
 
         #endregion // ende Suchfunktion Baum
