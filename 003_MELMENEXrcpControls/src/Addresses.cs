@@ -856,8 +856,7 @@ namespace MELMENEX.rcp.Controls
 
 			// Splits the flat group address into its three parts. Example: 4660 / 2048 = 2 (main),
 			// (4660 - 4096) / 256 = 2 (middle), 4660 - 4096 - 512 = 52 (sub), so 4660 is 2/2/52.
-			int groupAddress = action.GroupAddress;
-			mainGroup.address = groupAddress / 2048;
+			mainGroup.address = action.GroupAddress / 2048;
 			middleGroup.address = (action.GroupAddress - mainGroup.address * 2048) / 256;
 			subGroup.address = action.GroupAddress - mainGroup.address * 2048 - middleGroup.address * 256;
 
