@@ -111,9 +111,9 @@ namespace MELMENEX.rcp.Controls
         private MELMENEX.pp.BLogic.IAction tempAction = null;
 
         /// <summary>
-        /// Backs TempSubGroup. The locals with the same name in other methods do not touch it.
+        /// Last subgroup highlighted by search. The next search uses it to clear that highlight.
         /// </summary>
-        private SubGroup subGroup = null;
+        private SubGroup tempSubGroup = null;
 
 
         /// <summary>
@@ -856,8 +856,7 @@ namespace MELMENEX.rcp.Controls
 
 			// Splits the flat group address into its three parts. Example: 4660 / 2048 = 2 (main),
 			// (4660 - 4096) / 256 = 2 (middle), 4660 - 4096 - 512 = 52 (sub), so 4660 is 2/2/52.
-			int groupAddress = action.GroupAddress;
-			mainGroup.address = groupAddress / 2048;
+			mainGroup.address = action.GroupAddress / 2048;
 			middleGroup.address = (action.GroupAddress - mainGroup.address * 2048) / 256;
 			subGroup.address = action.GroupAddress - mainGroup.address * 2048 - middleGroup.address * 256;
 
@@ -1630,7 +1629,7 @@ namespace MELMENEX.rcp.Controls
 			object obj;
 			foreach(IAction act in Room.Actions)
 			{
-				if(!IsInternal(act) && ((IAction) action).GroupAddress == act.GroupAddress)
+				if(!IsInternal(act) && action.GroupAddress == act.GroupAddress)
 				{
 					for(int i = act.Associations.Count; i > 0; i--)
 					{
@@ -1752,7 +1751,7 @@ namespace MELMENEX.rcp.Controls
                                 case RoomView.RA:
                                 case RoomView.FRA:
                                     IRoom room = (IRoom) parent.Tag;
-                                    if (((object)room).Equals(act.Room))
+                                    if (room.Equals(act.Room))
                                     {
                                         selectedNode.Text = GroupAddress.FormatAddress(act.Name, act.GroupAddress, AddressLevel);
                                     }
@@ -1768,7 +1767,7 @@ namespace MELMENEX.rcp.Controls
                                 case RoomView.RFA:
                                 case RoomView.FA:
                                     IFunction function = (IFunction) parent.Tag;
-                                    if (((object) function).Equals(act.Function))
+                                    if (function.Equals(act.Function))
                                     {
                                         selectedNode.Text = GroupAddress.FormatETSAddress(act.Name, act.GroupAddress);
                                     }
@@ -1860,10 +1859,10 @@ namespace MELMENEX.rcp.Controls
                                     // matching room action is then rewritten. The names list is
                                     // ordered [sub, middle, main] at level 3 and [sub, main] at
                                     // level 2.
-                                    GroupAddress newGroupAddress = new GroupAddress(AddressLevel);
-                                    newGroupAddress.SubGroup = 0;
-                                    newGroupAddress.MiddleGroup = 0;
-                                    newGroupAddress.MainGroup = oldAddr;
+                                    GroupAddress oldGroupAddress = new GroupAddress(AddressLevel);
+                                    oldGroupAddress.SubGroup = 0;
+                                    oldGroupAddress.MiddleGroup = 0;
+                                    oldGroupAddress.MainGroup = oldAddr;
                                     GroupAddress newGroup = new GroupAddress(AddressLevel);
                                     newGroup.MainGroup = mGroup.address;
                                     ArrayList groupNames = new ArrayList();
@@ -1882,7 +1881,7 @@ namespace MELMENEX.rcp.Controls
 
 									foreach(MiddleGroup middleGroup in mGroup.middleGroups)
 									{
-                                        newGroupAddress.MiddleGroup = middleGroup.address;
+                                        oldGroupAddress.MiddleGroup = middleGroup.address;
                                         newGroup.MiddleGroup = middleGroup.address;
 
                                         if (AddressLevel == 3)
@@ -1895,7 +1894,7 @@ namespace MELMENEX.rcp.Controls
 
                                         foreach (SubGroup subGroup in middleGroup.subGroups)
                                         {
-                                            newGroupAddress.SubGroup = subGroup.address;
+                                            oldGroupAddress.SubGroup = subGroup.address;
 
                                             groupNames.RemoveAt(0);
                                             groupNames.Insert(0, subGroup.name);
@@ -1905,7 +1904,7 @@ namespace MELMENEX.rcp.Controls
 
                                             // Only the first room action with the old number is
                                             // rewritten.
-                                            ChangeAddressFromRaum(newGroupAddress.Number, newGroup);
+                                            ChangeAddressFromRaum(oldGroupAddress.Number, newGroup);
                                         }
 									}
                                     groupNames.Clear();
@@ -1920,12 +1919,12 @@ namespace MELMENEX.rcp.Controls
 									
 									MainGroup mg = (MainGroup) selectedNode.Parent.Tag;
 
-                                    GroupAddress newGA = new GroupAddress(AddressLevel);
-                                    newGA.SubGroup = 0;
+                                    GroupAddress oldGA = new GroupAddress(AddressLevel);
+                                    oldGA.SubGroup = 0;
                                     // The same rewrite as for a main group, with oldAddr as the
                                     // old middle number.
-                                    newGA.MiddleGroup = oldAddr;
-                                    newGA.MainGroup = mg.address;
+                                    oldGA.MiddleGroup = oldAddr;
+                                    oldGA.MainGroup = mg.address;
                                     GroupAddress newG = new GroupAddress(AddressLevel);
                                     newG.MainGroup = mg.address;
                                     newG.MiddleGroup = middleGroup1.address;
@@ -1944,14 +1943,14 @@ namespace MELMENEX.rcp.Controls
 
                                     foreach (SubGroup subGroup in middleGroup1.subGroups)
 									{
-										newGA.SubGroup = subGroup.address;
+										oldGA.SubGroup = subGroup.address;
                                         newG.SubGroup = subGroup.address;
 
                                         groupNam.RemoveAt(0);
                                         groupNam.Insert(0, subGroup.name);
                                         newG.SetName(groupNam);
 
-										ChangeAddressFromRaum(newGA.Number, newG);
+										ChangeAddressFromRaum(oldGA.Number, newG);
 									}
                                     groupNam.Clear();
 
@@ -1962,18 +1961,18 @@ namespace MELMENEX.rcp.Controls
 									subGroup1.address = dg.GroupAddress.SubGroup;
 									subGroup1.name = dg.GroupName;
 									selectedNode.Text = GroupAddress.FormatETSAddress(subGroup1.name, subGroup1.address);
-                                    GroupAddress newGA1, newG1;
+                                    GroupAddress oldGA1, newG1;
                                     ArrayList groupNam1;
                                     if (AddressLevel == 3)
                                     {
                                         MiddleGroup mg1 = (MiddleGroup)selectedNode.Parent.Tag;
                                         MainGroup mg2 = (MainGroup)selectedNode.Parent.Parent.Tag;
-                                        newGA1 = new GroupAddress(AddressLevel);
+                                        oldGA1 = new GroupAddress(AddressLevel);
                                         // One subgroup maps to one room action, so a single
                                         // rewrite is enough.
-                                        newGA1.SubGroup = oldAddr;
-                                        newGA1.MiddleGroup = mg1.address;
-                                        newGA1.MainGroup = mg2.address;
+                                        oldGA1.SubGroup = oldAddr;
+                                        oldGA1.MiddleGroup = mg1.address;
+                                        oldGA1.MainGroup = mg2.address;
                                         newG1 = new GroupAddress(AddressLevel);
                                         newG1.MainGroup = mg2.address;
                                         newG1.MiddleGroup = mg1.address;
@@ -1988,9 +1987,9 @@ namespace MELMENEX.rcp.Controls
                                     else
                                     {
                                         MainGroup mg2 = (MainGroup)selectedNode.Parent.Tag;
-                                        newGA1 = new GroupAddress(AddressLevel);
-                                        newGA1.SubGroup = oldAddr;
-                                        newGA1.MainGroup = mg2.address;
+                                        oldGA1 = new GroupAddress(AddressLevel);
+                                        oldGA1.SubGroup = oldAddr;
+                                        oldGA1.MainGroup = mg2.address;
                                         newG1 = new GroupAddress(AddressLevel);
                                         newG1.MainGroup = mg2.address;
                                         newG1.SubGroup = subGroup1.address;
@@ -2001,7 +2000,7 @@ namespace MELMENEX.rcp.Controls
                                         groupNam1.Clear();
                                     }
 									
-                                    ChangeAddressFromRaum(newGA1.Number, newG1);
+                                    ChangeAddressFromRaum(oldGA1.Number, newG1);
 									
 									RefreshFunctionView();
 									break;
@@ -2246,7 +2245,7 @@ namespace MELMENEX.rcp.Controls
 					obj = FunctionView.GridFunctionView.GetItem(j).Tag;
 					if(obj is IAssociation && IsInternal(((IAssociation) obj).Action) && ((IAssociation) obj).Action.GroupAddress == ia.Address)
 					{
-						FunctionView.GridFunctionView.DeleteAssociation(((IAssociation) obj) as IAssociation);
+						FunctionView.GridFunctionView.DeleteAssociation((IAssociation) obj);
 						FunctionView.GridFunctionView.Rows.Remove(j);
 						j--;
 					}
@@ -2303,7 +2302,7 @@ namespace MELMENEX.rcp.Controls
         /// <returns>Neu:true, nicht neu:false</returns>
 		public bool IsActionNew(IAction action)
 		{
-			return NewActions.ContainsKey((object) action.ItemID);
+			return NewActions.ContainsKey(action.ItemID);
 		}
 
 		/// <summary>
@@ -2336,7 +2335,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in root.Nodes)
 					{
 						IRoom room = (IRoom) node.Tag;
-						if(((object) action.Room).Equals(room)) return node;
+						if(action.Room.Equals(room)) return node;
 					}
 					break;
 				case RoomView.FA:
@@ -2344,7 +2343,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in root.Nodes)
 					{
 						IFunction function = (IFunction) node.Tag;
-						if(((object) action.Function).Equals(function)) return node;
+						if(action.Function.Equals(function)) return node;
 					}
 					break;
 			}
@@ -2365,7 +2364,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in parentNode.Nodes)
 					{
 						IFunction function = (IFunction) node.Tag;
-						if(((object) action.Function).Equals(function)) return node;
+						if(action.Function.Equals(function)) return node;
 					}
 					// Falls die Funktion bisher nirgendswo vorhanden war, so wird sie hier zugefügt 
 					return InsertFunction(parentNode, action.Function);
@@ -2373,7 +2372,7 @@ namespace MELMENEX.rcp.Controls
 					foreach(TreeNode node in parentNode.Nodes)
 					{
 						IRoom room = (IRoom) node.Tag;
-						if(((object) action.Room).Equals(room)) return node;
+						if(action.Room.Equals(room)) return node;
 					}
 					// Falls der Raum bisher nirgendswo vorhanden war, so wird sie hier zugefügt 
 					return InsertRoom(parentNode, action.Room);
@@ -3311,9 +3310,9 @@ namespace MELMENEX.rcp.Controls
 						actionNode.Nodes.Clear();
 						foreach(IRoom room in ((IFunction) obj).Rooms)
 						{
-							TreeNode functionNode = InsertRoom(actionNode, room);
+							TreeNode roomNode = InsertRoom(actionNode, room);
 							((ActionsList) room.ActionsOfFunction((IFunction) obj)).SortByGroupAddress(SortOrder.Ascending);
-                            InsertActions(functionNode, room.ActionsOfFunction((IFunction)obj));
+                            InsertActions(roomNode, room.ActionsOfFunction((IFunction)obj));
 						}
 					}
 					else if(obj is MELMENEX.pp.BLogic.Room)
@@ -3353,9 +3352,9 @@ namespace MELMENEX.rcp.Controls
 						actionNode.Nodes.Clear();
 						foreach(IFunction function in ((IRoom) obj).Functions)
 						{
-							TreeNode roomNode = InsertFunction(actionNode, function);
+							TreeNode functionNode = InsertFunction(actionNode, function);
 							((ActionsList) function.ActionsInRoom((IRoom) obj)).SortByGroupAddress(SortOrder.Ascending);
-							InsertActions(roomNode, function.ActionsInRoom((IRoom) obj));
+							InsertActions(functionNode, function.ActionsInRoom((IRoom) obj));
 						}
 					}
 					else
@@ -3665,8 +3664,8 @@ namespace MELMENEX.rcp.Controls
 
         public SubGroup TempSubGroup
         {
-            get { return subGroup; }
-            set { subGroup = value; }
+            get { return tempSubGroup; }
+            set { tempSubGroup = value; }
         }
 
         #endregion // ende Suchfunktion Baum
