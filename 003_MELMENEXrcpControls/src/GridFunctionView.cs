@@ -115,7 +115,7 @@ namespace MELMENEX.rcp.Controls
 
 		private SourceGrid2.BehaviorModels.CustomEvents GetCustomEvents(SourceGrid2.Cells.Real.Cell cell)
 		{
-			SourceGrid2.BehaviorModels.BehaviorModelCollection models = (SourceGrid2.BehaviorModels.BehaviorModelCollection)cell.Behaviors;
+			SourceGrid2.BehaviorModels.BehaviorModelCollection models = cell.Behaviors;
 			int intCount = models.Count;
 			for (int i=0; i<intCount; i++)
 			{
@@ -1581,7 +1581,7 @@ namespace MELMENEX.rcp.Controls
 
 		private void baseFunctions_ContextMenuPopUp(object sender, SourceGrid2.PositionContextMenuEventArgs e)
 		{
-			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)((PositionEventArgs)e).Cell;
+			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)e.Cell;
 			Item item = GetItem(cell.Row);
 
 			if (base.FocusCell == null)
@@ -1592,7 +1592,7 @@ namespace MELMENEX.rcp.Controls
 				{
 					// Menu items are cloned for each popup. Their Text and Visible values are set
 					// just before cloning, so each popup shows the current state.
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
             else if (item.Tag is IChannel)
@@ -1632,7 +1632,7 @@ namespace MELMENEX.rcp.Controls
 
 				foreach (MenuItem menuItem in contextMenuChannel.MenuItems)
 				{
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
             else if (item.Tag is ICommunicationObject)
@@ -1652,7 +1652,7 @@ namespace MELMENEX.rcp.Controls
 
 				foreach (MenuItem menuItem in contextMenuObject.MenuItems)
 				{
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
             else if (item.Tag is IAssociation)
@@ -1736,7 +1736,7 @@ namespace MELMENEX.rcp.Controls
 
 				foreach (MenuItem menuItem in contextMenuAssociation.MenuItems)
 				{
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
 		}
@@ -3167,8 +3167,8 @@ namespace MELMENEX.rcp.Controls
             {
                 if (newName == null)
                     newName = channel.Name;
-                if (InnerProject.ChannelNameList.HasChannelWithIndex((int) channel.Number))
-                    InnerProject.ChannelNameList.ChangeChannelName((int) channel.Number,
+                if (InnerProject.ChannelNameList.HasChannelWithIndex(channel.Number))
+                    InnerProject.ChannelNameList.ChangeChannelName(channel.Number,
                         channel.ChannelTextItem, newName);
             }
         }
@@ -3383,7 +3383,7 @@ namespace MELMENEX.rcp.Controls
 				return;
             }
 			association.GroupSpeaker=true;
-			SetImage(base.FocusCell.Row, GetImage((IAssociation)association));
+			SetImage(base.FocusCell.Row, GetImage(association));
 			// Refreshes the icons of other association rows that share the action.
 			foreach (IAssociation ass in association.Action.Associations)
 			{
@@ -3412,7 +3412,7 @@ namespace MELMENEX.rcp.Controls
 
 			IAssociation association = (IAssociation)GetItem(base.FocusCell.Row).Tag;
 			association.GroupSpeaker=false;
-			SetImage(base.FocusCell.Row, GetImage((IAssociation)association));
+			SetImage(base.FocusCell.Row, GetImage(association));
 			foreach (IAssociation ass in association.Action.Associations)
 			{
 				for (int i=0; i<base.RowsCount; i++)

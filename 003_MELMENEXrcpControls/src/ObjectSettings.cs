@@ -260,7 +260,7 @@ namespace MELMENEX.rcp.Controls
 			// Cloned before changing, so the image and bold font affect this header cell alone.
 			// Image 1 is the second bitmap added in ImageList.
 			SourceGrid2.VisualModels.Common rowHeader = (SourceGrid2.VisualModels.Common)grid[row, 0].VisualModel.Clone(false);
-			rowHeader.Image = (Image)ImageList.Images[1]; 
+			rowHeader.Image = ImageList.Images[1]; 
 			rowHeader.Font = new Font(Font.FontFamily, Font.Size, FontStyle.Bold);
 			grid[row, 0].VisualModel = rowHeader;
 			// Spans both columns because this row is a section title with no value cell.
@@ -356,7 +356,7 @@ namespace MELMENEX.rcp.Controls
 			// edit.
 			cell.Value = currentState;
 
-			editor.DefaultValue = (object)currentState;
+			editor.DefaultValue = currentState;
 
 			editor.AttachEditorControl(grid.ScrollablePanel);
 			cell.DataModel = editor;
