@@ -1953,7 +1953,6 @@ namespace MELMENEX.rcp.Controls
 			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)base.FocusCell;
 			if (cell == null)
 				return;
-			int rowF = cell.Row;
 			BaseFunctionCollapseAll(cell.Row);
 			BaseFunctionExpandAll(cell.Row);
 		}
@@ -1963,7 +1962,6 @@ namespace MELMENEX.rcp.Controls
 			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)base.FocusCell;
 			if (cell == null)
 				return;
-			int rowF = cell.Row;
 			BaseFunctionCollapseAll(cell.Row);
 		}
 
@@ -2631,7 +2629,6 @@ namespace MELMENEX.rcp.Controls
 			{
 				Node newNode = GetNode(inspectedRow);
 				newNode.State = NodeState.Collapsed;
-				int newLevel = newNode.Level;
 				SourceGrid2.Cells.Real.Cell newCell = (SourceGrid2.Cells.Real.Cell)base[inspectedRow, newNode.Level];
 				newCell.VisualModel = VisualModelNeutral;
 				SourceGrid2.BehaviorModels.CustomEvents customEvents = GetCustomEvents(newCell);
@@ -3337,7 +3334,6 @@ namespace MELMENEX.rcp.Controls
 
 		private void SetImage(int row, Image image)
 		{
-			Item i = GetItem(row);
 			SourceGrid2.Cells.Real.Cell c = (SourceGrid2.Cells.Real.Cell)base[row, GetItem(row).Level];
 			((Common)c.VisualModel).Image = image;
 		}
