@@ -737,8 +737,8 @@ namespace MELMENEX.rcp.Controls
 		/// <returns>x-Position der Mitte der Zelle</returns>
 		public int XClickPositionOfCell(int row, int col)
 		{
-			ColumnInfo col2 = Columns[col];
-			return  col2.Left + (col2.Right - col2.Left) / 2;
+			ColumnInfo columnInfo = Columns[col];
+			return  columnInfo.Left + (columnInfo.Right - columnInfo.Left) / 2;
 		}
 
 		/// <summary>
@@ -749,8 +749,8 @@ namespace MELMENEX.rcp.Controls
 		/// <returns>y-Position der Mitte der Zelle</returns>
 		public int YClickPositionOfCell(int row, int col)
 		{
-			RowInfo row2 = Rows[row];
-			return row2.Top + (row2.Bottom - row2.Top) / 2;
+			RowInfo rowInfo = Rows[row];
+			return rowInfo.Top + (rowInfo.Bottom - rowInfo.Top) / 2;
 		}
 
 		public object GetSelectedObject()
@@ -2576,11 +2576,11 @@ namespace MELMENEX.rcp.Controls
 					IAssociation association = CreateAssociation(row, 
 						communicationObject,
 						connectObject.InternalAddress);
-					// Despite its name, displayOrder holds the object's level. The association is
-					// inserted on the row right after the object, one level deeper.
-					int displayOrder = GetItem(row).Level;
+					// The association is inserted on the row right after the object, one level
+					// deeper.
+					int level = GetItem(row).Level;
 					row++;
-					InsertItem(ref row, displayOrder+1, association, 
+					InsertItem(ref row, level+1, association, 
 						GroupAddress.FormatInternalAddress(association.Action.Name,
 						(uint)association.Action.GroupAddress), GetImage(association));
 				}
@@ -3488,18 +3488,18 @@ namespace MELMENEX.rcp.Controls
 			Image image = this.ImageList.Images[8];
 			// Row of the new association: the object row plus the display order. Example: object
 			// row 12 with display order 3 inserts at row 15.
-			int displayOrderAssiciation = inspectedRow + association.DisplayOrder;
-			int displayOrder;
+			int associationRow = inspectedRow + association.DisplayOrder;
+			int col;
 			// ExpandNode(int) returns the object item. Its children are indented one level deeper.
 			if (item is Node)
 			{
-				displayOrder = item.Level + 1;
+				col = item.Level + 1;
 			}
 			else
 			{
-				displayOrder = item.Level;
+				col = item.Level;
 			}
-			InsertItem(ref displayOrderAssiciation, displayOrder, association,
+			InsertItem(ref associationRow, col, association,
 				GroupAddress.FormatAddress(association.Action.Name,
 				association.Action.GroupAddress, AddressLevel), image);
 			if (AddressCtrl.IsSearchMode)
@@ -3533,17 +3533,17 @@ namespace MELMENEX.rcp.Controls
 				groupAddress);
 			// Anzeigen
 			Image image = this.ImageList.Images[8];
-			int displayOrderAssiciation = inspectedRow + association.DisplayOrder;
-			int displayOrder;
+			int associationRow = inspectedRow + association.DisplayOrder;
+			int col;
 			if (item is Node)
 			{
-				displayOrder = item.Level + 1;
+				col = item.Level + 1;
 			}
 			else
 			{
-				displayOrder = item.Level;
+				col = item.Level;
 			}
-			InsertItem(ref displayOrderAssiciation, displayOrder, association,
+			InsertItem(ref associationRow, col, association,
 				GroupAddress.FormatAddress(association.Action.Name,
 				association.Action.GroupAddress, AddressLevel), image);
 			if (AddressCtrl.IsSearchMode)
@@ -3588,17 +3588,17 @@ namespace MELMENEX.rcp.Controls
 			IAssociation association = CreateAssociation(row, communicationObject,
 				internalAddress);
 			// Anzeigen
-			int displayOrderAssiciation = inspectedRow + association.DisplayOrder;
-			int displayOrder;
+			int associationRow = inspectedRow + association.DisplayOrder;
+			int col;
 			if (item is Node)
 			{
-				displayOrder = item.Level + 1;
+				col = item.Level + 1;
 			}
 			else
 			{
-				displayOrder = item.Level;
+				col = item.Level;
 			}
-			InsertItem(ref displayOrderAssiciation, displayOrder, association,
+			InsertItem(ref associationRow, col, association,
 				GroupAddress.FormatInternalAddress(association.Action.Name,
 				(uint)association.Action.GroupAddress), GetImage(association));
 			if (AddressCtrl.IsSearchMode)
