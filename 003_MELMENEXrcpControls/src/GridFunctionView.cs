@@ -115,7 +115,7 @@ namespace MELMENEX.rcp.Controls
 
 		private SourceGrid2.BehaviorModels.CustomEvents GetCustomEvents(SourceGrid2.Cells.Real.Cell cell)
 		{
-			SourceGrid2.BehaviorModels.BehaviorModelCollection models = (SourceGrid2.BehaviorModels.BehaviorModelCollection)cell.Behaviors;
+			SourceGrid2.BehaviorModels.BehaviorModelCollection models = cell.Behaviors;
 			int intCount = models.Count;
 			for (int i=0; i<intCount; i++)
 			{
@@ -737,8 +737,8 @@ namespace MELMENEX.rcp.Controls
 		/// <returns>x-Position der Mitte der Zelle</returns>
 		public int XClickPositionOfCell(int row, int col)
 		{
-			ColumnInfo col2 = Columns[col];
-			return  col2.Left + (col2.Right - col2.Left) / 2;
+			ColumnInfo columnInfo = Columns[col];
+			return  columnInfo.Left + (columnInfo.Right - columnInfo.Left) / 2;
 		}
 
 		/// <summary>
@@ -749,8 +749,8 @@ namespace MELMENEX.rcp.Controls
 		/// <returns>y-Position der Mitte der Zelle</returns>
 		public int YClickPositionOfCell(int row, int col)
 		{
-			RowInfo row2 = Rows[row];
-			return row2.Top + (row2.Bottom - row2.Top) / 2;
+			RowInfo rowInfo = Rows[row];
+			return rowInfo.Top + (rowInfo.Bottom - rowInfo.Top) / 2;
 		}
 
 		public object GetSelectedObject()
@@ -1581,7 +1581,7 @@ namespace MELMENEX.rcp.Controls
 
 		private void baseFunctions_ContextMenuPopUp(object sender, SourceGrid2.PositionContextMenuEventArgs e)
 		{
-			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)((PositionEventArgs)e).Cell;
+			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)e.Cell;
 			Item item = GetItem(cell.Row);
 
 			if (base.FocusCell == null)
@@ -1592,7 +1592,7 @@ namespace MELMENEX.rcp.Controls
 				{
 					// Menu items are cloned for each popup. Their Text and Visible values are set
 					// just before cloning, so each popup shows the current state.
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
             else if (item.Tag is IChannel)
@@ -1632,7 +1632,7 @@ namespace MELMENEX.rcp.Controls
 
 				foreach (MenuItem menuItem in contextMenuChannel.MenuItems)
 				{
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
             else if (item.Tag is ICommunicationObject)
@@ -1652,7 +1652,7 @@ namespace MELMENEX.rcp.Controls
 
 				foreach (MenuItem menuItem in contextMenuObject.MenuItems)
 				{
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
             else if (item.Tag is IAssociation)
@@ -1736,7 +1736,7 @@ namespace MELMENEX.rcp.Controls
 
 				foreach (MenuItem menuItem in contextMenuAssociation.MenuItems)
 				{
-					e.ContextMenu.Add((MenuItem)menuItem.CloneMenu());
+					e.ContextMenu.Add(menuItem.CloneMenu());
 				}
 			}
 		}
@@ -1953,7 +1953,6 @@ namespace MELMENEX.rcp.Controls
 			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)base.FocusCell;
 			if (cell == null)
 				return;
-			int rowF = cell.Row;
 			BaseFunctionCollapseAll(cell.Row);
 			BaseFunctionExpandAll(cell.Row);
 		}
@@ -1963,7 +1962,6 @@ namespace MELMENEX.rcp.Controls
 			SourceGrid2.Cells.Real.Cell cell = (SourceGrid2.Cells.Real.Cell)base.FocusCell;
 			if (cell == null)
 				return;
-			int rowF = cell.Row;
 			BaseFunctionCollapseAll(cell.Row);
 		}
 
@@ -2578,11 +2576,11 @@ namespace MELMENEX.rcp.Controls
 					IAssociation association = CreateAssociation(row, 
 						communicationObject,
 						connectObject.InternalAddress);
-					// Despite its name, displayOrder holds the object's level. The association is
-					// inserted on the row right after the object, one level deeper.
-					int displayOrder = GetItem(row).Level;
+					// The association is inserted on the row right after the object, one level
+					// deeper.
+					int level = GetItem(row).Level;
 					row++;
-					InsertItem(ref row, displayOrder+1, association, 
+					InsertItem(ref row, level+1, association, 
 						GroupAddress.FormatInternalAddress(association.Action.Name,
 						(uint)association.Action.GroupAddress), GetImage(association));
 				}
@@ -2631,7 +2629,6 @@ namespace MELMENEX.rcp.Controls
 			{
 				Node newNode = GetNode(inspectedRow);
 				newNode.State = NodeState.Collapsed;
-				int newLevel = newNode.Level;
 				SourceGrid2.Cells.Real.Cell newCell = (SourceGrid2.Cells.Real.Cell)base[inspectedRow, newNode.Level];
 				newCell.VisualModel = VisualModelNeutral;
 				SourceGrid2.BehaviorModels.CustomEvents customEvents = GetCustomEvents(newCell);
@@ -3167,8 +3164,8 @@ namespace MELMENEX.rcp.Controls
             {
                 if (newName == null)
                     newName = channel.Name;
-                if (InnerProject.ChannelNameList.HasChannelWithIndex((int) channel.Number))
-                    InnerProject.ChannelNameList.ChangeChannelName((int) channel.Number,
+                if (InnerProject.ChannelNameList.HasChannelWithIndex(channel.Number))
+                    InnerProject.ChannelNameList.ChangeChannelName(channel.Number,
                         channel.ChannelTextItem, newName);
             }
         }
@@ -3337,7 +3334,6 @@ namespace MELMENEX.rcp.Controls
 
 		private void SetImage(int row, Image image)
 		{
-			Item i = GetItem(row);
 			SourceGrid2.Cells.Real.Cell c = (SourceGrid2.Cells.Real.Cell)base[row, GetItem(row).Level];
 			((Common)c.VisualModel).Image = image;
 		}
@@ -3383,7 +3379,7 @@ namespace MELMENEX.rcp.Controls
 				return;
             }
 			association.GroupSpeaker=true;
-			SetImage(base.FocusCell.Row, GetImage((IAssociation)association));
+			SetImage(base.FocusCell.Row, GetImage(association));
 			// Refreshes the icons of other association rows that share the action.
 			foreach (IAssociation ass in association.Action.Associations)
 			{
@@ -3412,7 +3408,7 @@ namespace MELMENEX.rcp.Controls
 
 			IAssociation association = (IAssociation)GetItem(base.FocusCell.Row).Tag;
 			association.GroupSpeaker=false;
-			SetImage(base.FocusCell.Row, GetImage((IAssociation)association));
+			SetImage(base.FocusCell.Row, GetImage(association));
 			foreach (IAssociation ass in association.Action.Associations)
 			{
 				for (int i=0; i<base.RowsCount; i++)
@@ -3492,18 +3488,18 @@ namespace MELMENEX.rcp.Controls
 			Image image = this.ImageList.Images[8];
 			// Row of the new association: the object row plus the display order. Example: object
 			// row 12 with display order 3 inserts at row 15.
-			int displayOrderAssiciation = inspectedRow + association.DisplayOrder;
-			int displayOrder;
+			int associationRow = inspectedRow + association.DisplayOrder;
+			int col;
 			// ExpandNode(int) returns the object item. Its children are indented one level deeper.
 			if (item is Node)
 			{
-				displayOrder = item.Level + 1;
+				col = item.Level + 1;
 			}
 			else
 			{
-				displayOrder = item.Level;
+				col = item.Level;
 			}
-			InsertItem(ref displayOrderAssiciation, displayOrder, association,
+			InsertItem(ref associationRow, col, association,
 				GroupAddress.FormatAddress(association.Action.Name,
 				association.Action.GroupAddress, AddressLevel), image);
 			if (AddressCtrl.IsSearchMode)
@@ -3537,17 +3533,17 @@ namespace MELMENEX.rcp.Controls
 				groupAddress);
 			// Anzeigen
 			Image image = this.ImageList.Images[8];
-			int displayOrderAssiciation = inspectedRow + association.DisplayOrder;
-			int displayOrder;
+			int associationRow = inspectedRow + association.DisplayOrder;
+			int col;
 			if (item is Node)
 			{
-				displayOrder = item.Level + 1;
+				col = item.Level + 1;
 			}
 			else
 			{
-				displayOrder = item.Level;
+				col = item.Level;
 			}
-			InsertItem(ref displayOrderAssiciation, displayOrder, association,
+			InsertItem(ref associationRow, col, association,
 				GroupAddress.FormatAddress(association.Action.Name,
 				association.Action.GroupAddress, AddressLevel), image);
 			if (AddressCtrl.IsSearchMode)
@@ -3592,17 +3588,17 @@ namespace MELMENEX.rcp.Controls
 			IAssociation association = CreateAssociation(row, communicationObject,
 				internalAddress);
 			// Anzeigen
-			int displayOrderAssiciation = inspectedRow + association.DisplayOrder;
-			int displayOrder;
+			int associationRow = inspectedRow + association.DisplayOrder;
+			int col;
 			if (item is Node)
 			{
-				displayOrder = item.Level + 1;
+				col = item.Level + 1;
 			}
 			else
 			{
-				displayOrder = item.Level;
+				col = item.Level;
 			}
-			InsertItem(ref displayOrderAssiciation, displayOrder, association,
+			InsertItem(ref associationRow, col, association,
 				GroupAddress.FormatInternalAddress(association.Action.Name,
 				(uint)association.Action.GroupAddress), GetImage(association));
 			if (AddressCtrl.IsSearchMode)
