@@ -110,7 +110,7 @@ namespace MELMENEX.rcp.Controls
                 {
                     visualModelNodeCollapsed = new SourceGrid2.VisualModels.Common(false);
                     InitVisualModel(visualModelNodeCollapsed);
-                    visualModelNodeCollapsed.Image = (Image)ImageList.Images[0];
+                    visualModelNodeCollapsed.Image = ImageList.Images[0];
                 }
                 return visualModelNodeCollapsed;
             }
@@ -123,7 +123,7 @@ namespace MELMENEX.rcp.Controls
                 {
                     visualModelNodeExpanded = new SourceGrid2.VisualModels.Common(false);
                     InitVisualModel(visualModelNodeExpanded);
-                    visualModelNodeExpanded.Image = (Image)ImageList.Images[1];
+                    visualModelNodeExpanded.Image = ImageList.Images[1];
                 }
                 return visualModelNodeExpanded;
             }

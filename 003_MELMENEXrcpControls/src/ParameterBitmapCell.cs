@@ -80,7 +80,7 @@ namespace MELMENEX.rcp.Controls
         this.externalIndex = value;
         internalIndex = this.GetInternalIndex(value);
         SourceGrid2.VisualModels.Common model = (SourceGrid2.VisualModels.Common)this.VisualModel;
-        model.Image = (Image)this.GetImage(internalIndex);
+        model.Image = this.GetImage(internalIndex);
         // Row is -1 while the cell is not placed in a grid, so the row height is only adjusted
         // once it is.
         if (this.Row > -1)
@@ -118,7 +118,7 @@ namespace MELMENEX.rcp.Controls
         int externalIndex = this.GetExternalIndex(value);
 
         SourceGrid2.VisualModels.Common model = (SourceGrid2.VisualModels.Common)this.VisualModel;
-        model.Image = (Image)this.GetImage(value);
+        model.Image = this.GetImage(value);
         IParameter p = (IParameter)Tag;
         if (p.Value != externalIndex)
         {

@@ -81,7 +81,7 @@ namespace MELMENEX.rcp.Controls
 
         public override System.Drawing.Image GetImage(int index)
         {
-            return (Image)RCPData.InnerProject.RCPUserBitmaps.GetImage((ushort)index);
+            return RCPData.InnerProject.RCPUserBitmaps.GetImage((ushort)index);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace MELMENEX.rcp.Controls
                 try
                 {
                     SourceGrid2.VisualModels.Common model = (SourceGrid2.VisualModels.Common)this.VisualModel;
-                    model.Image = (Image)RCPData.InnerProject.RCPUserBitmaps[id].PreviewImage;
+                    model.Image = RCPData.InnerProject.RCPUserBitmaps[id].PreviewImage;
                     if (this.Row > -1)
                     {
                         Grid grid = (Grid)this.Grid;
