@@ -139,11 +139,11 @@ public class BitmapComboBoxBase : UserControl
         {
             // Both out-of-range exceptions, from the cell or from the list, fall back to the image
             // at SymbolValueRangeMin; that index must itself be valid, or this throws again.
-            return (System.Drawing.Image)this.ImageList[(int)RCPInit.SymbolValueRangeMin];
+            return (System.Drawing.Image)this.ImageList[RCPInit.SymbolValueRangeMin];
         }
         catch (System.ArgumentOutOfRangeException)
         {
-            return (System.Drawing.Image)this.ImageList[(int)RCPInit.SymbolValueRangeMin];
+            return (System.Drawing.Image)this.ImageList[RCPInit.SymbolValueRangeMin];
         }
     }
 

@@ -29,7 +29,7 @@ namespace MELMENEX.rcp.Controls
 			IParameter tmpParam = (IParameter)userCell.Tag;
 			ushort userBitmapID = Convert.ToUInt16(tmpParam.Value);
 
-			BitmapComboBoxBase combo = (BitmapComboBoxBase)GetEditorComboBox((Grid)cell.Grid);
+			BitmapComboBoxBase combo = GetEditorComboBox((Grid)cell.Grid);
 			combo.EditObject = MELMENEX.rcp.RCPData.InnerProject.RCPUserBitmaps[userBitmapID].PreviewImage;
 		}
 	}

@@ -484,7 +484,7 @@ namespace MELMENEX.rcp.Controls
 			{
 				// Clones are added because the grid builds a new menu on each popup. The template
 				// items stay owned by contextMenuSceneView.
-				e.ContextMenu.Add((MenuItem)mi.CloneMenu());
+				e.ContextMenu.Add(mi.CloneMenu());
 			}
 		}
 		private void cell_ContextMenuMatrixCol_TimeSwitch_PopUp(object sender, SourceGrid2.PositionContextMenuEventArgs e)
@@ -502,7 +502,7 @@ namespace MELMENEX.rcp.Controls
 
 			foreach(MenuItem mi in contextMenuTimeSwitch.MenuItems)
 			{
-				e.ContextMenu.Add((MenuItem)mi.CloneMenu());
+				e.ContextMenu.Add(mi.CloneMenu());
 			}
 		}
 

@@ -134,11 +134,11 @@ namespace MELMENEX.rcp.Controls {
 						actualRowEditMode = FocusCell.Row;
 						actualColEditMode = FocusCell.Column;
 					} 
-					verticalValue = (int)HScrollBar.Value;
+					verticalValue = HScrollBar.Value;
 				}
 			} else {
 				if ( VScrollBar != null ) {
-					verticalValue = (int)VScrollBar.Value;
+					verticalValue = VScrollBar.Value;
 				}
 			}
 
