@@ -255,12 +255,12 @@ namespace MELMENEX.rcp.Controls
 		/// <summary>
 		/// The argument is in microseconds, the same unit as Min and Max.
 		/// </summary>
-		private bool CheckLength(long milliseconds)
+		private bool CheckLength(long microseconds)
 		{
 			IParameter parameter = this.Tag as IParameter;			
 			IVariable_Timer var = parameter.Variable as IVariable_Timer;
 
-			if (milliseconds >= (long)var.Min && milliseconds <= (long)var.Max)
+			if (microseconds >= (long)var.Min && microseconds <= (long)var.Max)
 			{
 				return true;
 			}
