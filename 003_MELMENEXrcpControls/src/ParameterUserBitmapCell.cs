@@ -105,8 +105,8 @@ namespace MELMENEX.rcp.Controls
             EditorParameterUserBitmap editorModel = (EditorParameterUserBitmap)this.DataModel;
             BitmapComboBox cb = (BitmapComboBox)editorModel.GetEditorComboBox((Grid)this.Grid);
             IParameter p = (IParameter)this.Tag;
-            UserSymbol[] index = RCPData.InnerProject.RCPUserBitmaps.UserSymbols;
-            ushort id = index[selectedItem].Index; 
+            UserSymbol[] symbols = RCPData.InnerProject.RCPUserBitmaps.UserSymbols;
+            ushort id = symbols[selectedItem].Index; 
 
             if (p.Value != id)
             {
