@@ -41,11 +41,6 @@ namespace MELMENEX.rcp.Controls
 						case 'm'	:
 							string sep = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.TimeSeparator;
 							String[] strArr = base.Value.ToString().Split(sep.ToCharArray(),2);
-							long minutesl = long.Parse(strArr[0]);
-							minutesl = minutesl * 60; // Minuten
-							long secondsl = long.Parse(strArr[1]);
-							long millisl = minutesl + secondsl; // Sekunden
-							millisl = millisl * 1000000;
 							// Example: "02:30" gives (2 * 60 + 30) * 1000000 = 150000000
 							// microseconds.
 							long micros = ((long.Parse(strArr[0]) * 60) + (long.Parse(strArr[1]))) * 1000000;
@@ -207,9 +202,6 @@ namespace MELMENEX.rcp.Controls
 						{
 							return 3;
 						}					
-						minutesl = minutesl * 60; // Minuten
-						long millisl = minutesl + secondsl; // Sekunden
-						millisl = millisl * 1000000;
 						long micros = ((long.Parse(strArr[0]) * 60) + (long.Parse(strArr[1]))) * 1000000;
 
 						if (CheckLength(micros))
