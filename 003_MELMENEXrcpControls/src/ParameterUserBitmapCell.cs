@@ -81,7 +81,7 @@ namespace MELMENEX.rcp.Controls
 
         public override System.Drawing.Image GetImage(int index)
         {
-            return (Image)RCPData.InnerProject.RCPUserBitmaps.GetImage((ushort)index);
+            return RCPData.InnerProject.RCPUserBitmaps.GetImage((ushort)index);
         }
 
         /// <summary>
@@ -105,15 +105,15 @@ namespace MELMENEX.rcp.Controls
             EditorParameterUserBitmap editorModel = (EditorParameterUserBitmap)this.DataModel;
             BitmapComboBox cb = (BitmapComboBox)editorModel.GetEditorComboBox((Grid)this.Grid);
             IParameter p = (IParameter)this.Tag;
-            UserSymbol[] index = RCPData.InnerProject.RCPUserBitmaps.UserSymbols;
-            ushort id = index[selectedItem].Index; 
+            UserSymbol[] symbols = RCPData.InnerProject.RCPUserBitmaps.UserSymbols;
+            ushort id = symbols[selectedItem].Index; 
 
             if (p.Value != id)
             {
                 try
                 {
                     SourceGrid2.VisualModels.Common model = (SourceGrid2.VisualModels.Common)this.VisualModel;
-                    model.Image = (Image)RCPData.InnerProject.RCPUserBitmaps[id].PreviewImage;
+                    model.Image = RCPData.InnerProject.RCPUserBitmaps[id].PreviewImage;
                     if (this.Row > -1)
                     {
                         Grid grid = (Grid)this.Grid;
