@@ -55,11 +55,11 @@ namespace MELMENEX.rcp
                                 // The send flag goes to the host as 1 or 0.
                                 if (association.Send == true)
                                 {
-                                    value = (short)1;
+                                    value = 1;
                                 }
                                 else
                                 {
-                                    value = (short)0;
+                                    value = 0;
                                 }
                                 foreach (PlugInCommunication.ETS.Association plugInAssociation in PlugInData.Associations)
                                 {
@@ -81,7 +81,7 @@ namespace MELMENEX.rcp
                                 }
                                 else
                                 {
-                                    plugInEvents.CreateAssociation(deviceCommObject.lDeviceCommObjectId, subGroup.id, (short)value, (short)(association.GroupSpeaker ? 1 : 0));
+                                    plugInEvents.CreateAssociation(deviceCommObject.lDeviceCommObjectId, subGroup.id, value, (short)(association.GroupSpeaker ? 1 : 0));
                                     groupResponder = false;
                                     // The acknowledge flag is set only when some association on
                                     // the same action is a group speaker.

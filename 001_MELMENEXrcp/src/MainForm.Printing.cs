@@ -827,11 +827,11 @@ namespace MELMENEX.rcp
                     // Pfad zur BMP-Datei
                     fileText = fileText.Substring(charPosition + 7);
                     Image image = Image.FromFile(fileText);
-                    ev.Graphics.DrawImage((Image) image, 
+                    ev.Graphics.DrawImage(image, 
                         leftMargin + 200,
                         topMargin + (2 + curLine) * lineHeight);
                     int charHeight = PrintFont.Height;
-                    int heightImage = image.Height + (int) (charHeight / 2);
+                    int heightImage = image.Height + charHeight / 2;
                     image.Dispose();
                     int numLines = heightImage / charHeight;
                     while (numLines > 0)
