@@ -36,7 +36,7 @@ namespace MELMENEX.rcp
             string sOutputGroupadress = System.Configuration.ConfigurationSettings.AppSettings["Output:GroupAdress"];
             // The sub-group objectSize is compared against -1 through this name, so a sub-group
             // whose objectSize is -1 accepts an action of any object size.
-            const int True = -1;
+            const int AnySize = -1;
             bool isValid = (sOutputGroupadress != null) && (sOutputGroupadress != "") && (sOutputGroupadress != "0");
             if (isValid)
             { OutputGroupadress(inPrj); }
@@ -97,7 +97,7 @@ namespace MELMENEX.rcp
                                                             // add address and size
                                                             if ((subGrp.id == null) && !(subGrp.guid.Equals(System.Guid.Empty))) 
                                                                 if (association.Action.GroupAddress == subGrp.groupAddress)
-                                                                if ((subGrp.type == 0) || ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.type) || (subGrp.objectSize == -1))
+                                                                if ((subGrp.type == 0) || ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.type) || (subGrp.objectSize == AnySize))
                                                                 {
                                                                     // Each break leaves only the innermost loop. The "if
                                                                     // (found) break" after every level of groups carries
@@ -203,7 +203,7 @@ namespace MELMENEX.rcp
                                                     // A sub-group with a matching id but a different
                                                     // address or size is not used as a fallback, and the
                                                     // search goes on.
-                                                    if ((association.Action.GroupAddress == subGrp.groupAddress) && ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == True))
+                                                    if ((association.Action.GroupAddress == subGrp.groupAddress) && ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == AnySize))
                                                     {
                                                         found = true;
                                                         break;
@@ -213,7 +213,7 @@ namespace MELMENEX.rcp
                                                 // external not defined
                                                 // search in 3-tupel  this action's address
                                                 else if (association.Action.GroupAddress == subGrp.groupAddress) 
-                                                    if ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == True)
+                                                    if ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == AnySize)
                                                     {
                                                         ((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID = subGrp.id;
                                                         found = true;
@@ -273,7 +273,7 @@ namespace MELMENEX.rcp
                                                     // add address and size
                                                     if ((subGrp.id == null) && !(subGrp.guid.Equals(System.Guid.Empty)))
                                                         if (association.Action.GroupAddress == subGrp.groupAddress)
-                                                            if ((subGrp.type == 0) || ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.type) || (subGrp.objectSize == -1))
+                                                            if ((subGrp.type == 0) || ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.type) || (subGrp.objectSize == AnySize))
                                                             {
                                                                 found = true;
                                                                 break;
@@ -353,7 +353,7 @@ namespace MELMENEX.rcp
                                                 || ((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID != null
                                                 && ((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID.Equals(subGrp.id))
                                         {
-                                            if ((association.Action.GroupAddress == subGrp.groupAddress) && ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == True))
+                                            if ((association.Action.GroupAddress == subGrp.groupAddress) && ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == AnySize))
                                             {
                                                 found = true;
                                                 break;
@@ -363,7 +363,7 @@ namespace MELMENEX.rcp
                                         // external not defined
                                         // search in 3-tupel  this action's address
                                         else if (association.Action.GroupAddress == subGrp.groupAddress)
-                                            if ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == True)
+                                            if ((short)((MELMENEX.pp.BLogic.Action)association.Action).ObjectSize == subGrp.objectSize || subGrp.objectSize == AnySize)
                                             {
                                                 ((MELMENEX.pp.BLogic.Action)association.Action).ExternalGroupAddressID = subGrp.id;
                                                 found = true;
