@@ -350,23 +350,23 @@ namespace MELMENEX.rcp
 		/// </summary>	
 		public event System.EventHandler ProjectChanged
 		{
-			// Subscribers to ProjectChanged are stored in FreeCharactersChangedHandler, which
+			// Subscribers to ProjectChanged are stored in projectChangedHandler, which
 			// OnProjectChanged invokes.
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				FreeCharactersChangedHandler += value;
+				projectChangedHandler += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				FreeCharactersChangedHandler -= value;
+				projectChangedHandler -= value;
 			}
 		}
 
 		private void OnProjectChanged(object sender, EventArgs e) 
 		{
-			FreeCharactersChangedHandler(sender, EventArgs.Empty);
+			projectChangedHandler(sender, EventArgs.Empty);
 		}
 
 		private void PrjParameter_GlobalParameterChanged(MELMENEX.pp.Persistence.PrjParameter parameter, MELMENEX.pp.Persistence.PrjParameter.GlobalParameterChangedEventArgs eventArgs)

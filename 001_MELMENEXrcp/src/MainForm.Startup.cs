@@ -361,7 +361,7 @@ namespace MELMENEX.rcp
 
             #endregion
             #region set event handler
-            this.FreeCharactersChangedHandler += new EventHandler(this.MainForm_ProjectChanged);
+            this.projectChangedHandler += new EventHandler(this.MainForm_ProjectChanged);
             this.addressCtrl.ProjectChanged += new EventHandler(this.MainForm_ProjectChanged);
             this.functionView.ProjectChanged += new EventHandler(this.MainForm_ProjectChanged);
 

@@ -117,7 +117,7 @@ namespace MELMENEX.rcp
 		private Hashtable newAssociations = new Hashtable();
 		private Hashtable tempNewAssociations = new Hashtable();
 		private Hashtable addedAssociations = new Hashtable();
-		private EventHandler FreeCharactersChangedHandler;
+		private EventHandler projectChangedHandler;
 
 		private long fileNumber;
 		private bool projectChanged;
