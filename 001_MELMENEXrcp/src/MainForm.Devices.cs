@@ -306,8 +306,7 @@ namespace MELMENEX.rcp
 		}
 		private string GetProductName(int code)
 		{
-			int productcode = Convert.ToInt32(code);
-			switch (productcode)
+			switch (code)
 			{
 				case (int)ProductTypeAndSubType.P6136_30M: 
 					return "6136/30M";
