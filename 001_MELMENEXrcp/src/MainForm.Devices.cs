@@ -355,9 +355,9 @@ namespace MELMENEX.rcp
 		/// </summary>
 		public void OutputGroupadress(InnerProject inPrj)
 		{
-			IDevicesList xlist = inPrj.RCPDevicesList;
+			IDevicesList devices = inPrj.RCPDevicesList;
 			// The group addresses are taken from the room of the first device in the list.
-			IActions groupAdresses = (xlist.Item(0).Room as IRoom).Actions;
+			IActions groupAdresses = (devices.Item(0).Room as IRoom).Actions;
 			// With no group addresses, no file is created and any earlier file is left as it is.
 			if(groupAdresses.Count == 0)
 				return;

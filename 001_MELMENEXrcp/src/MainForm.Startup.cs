@@ -44,8 +44,8 @@ namespace MELMENEX.rcp
             RegistrationServices cr = new RegistrationServices();
             // The type's own GUID is used as the registration class ID, so COM clients find
             // PlugInData under its declared GUID.
-            Guid gProp2 = typeof(PlugInData).GUID;
-            cr.RegisterTypeForComClients(typeof(PlugInData), ref gProp2);
+            Guid classId = typeof(PlugInData).GUID;
+            cr.RegisterTypeForComClients(typeof(PlugInData), ref classId);
         }
 
 
