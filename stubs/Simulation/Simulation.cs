@@ -1,7 +1,7 @@
 // Stands in for the device's screen simulator (the panel's screen shown from a compiled image),
 // which cannot be had here. It shows which image file it was last handed and the parts the image
 // layout names (header values, section table, and per device the counts of its parts), read with
-// the layout described at the top of 002_MELMENEXrcpRCPData/src/RCPImage/RCPImage.cs, and the last
+// the layout described at the top of MELMENEX.rcp.RCPData/src/RCPImage/RCPImage.cs, and the last
 // context. The program (its Preview class) starts it as Simulation.exe, SimulationWithUnicode.exe
 // or SimulationWithUnicode102.exe with standard input redirected and writes lines to it:
 //   image <full path of the .pid file>

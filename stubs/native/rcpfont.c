@@ -1,5 +1,5 @@
 /* Stands in for RcpFont.DLL (version 0x1000), the native library behind
-   002_MELMENEXrcpRCPData/src/CRcpFontDLL.cs: it turns the characters the panel needs (system
+   MELMENEX.rcp.RCPData/src/CRcpFontDLL.cs: it turns the characters the panel needs (system
    texts and projected texts of panels of code 7 and more, RCPFont.Compile) into the font part
    of the panel image. The characters are rasterized in one bit per pixel with FreeType, the
    font found by fontconfig for the given name (its best match when the name is not installed).

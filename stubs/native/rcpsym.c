@@ -1,5 +1,5 @@
 /* Stands in for RcpSym.DLL (version 0x1003), the native library behind
-   002_MELMENEXrcpRCPData/src/RcpSymbolsDLL/CRcpSymbolsDLL.cs: the user symbols and the
+   MELMENEX.rcp.RCPData/src/RcpSymbolsDLL/CRcpSymbolsDLL.cs: the user symbols and the
    screen-saver pictures of panels of code 7 and more. The original showed its own dialogs in
    which the user imported, converted and deleted files in the given folder; there are no such
    windows here: the folder is taken as the user left it, and that is what gets reported.
